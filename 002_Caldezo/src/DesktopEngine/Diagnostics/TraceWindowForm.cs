@@ -1,0 +1,156 @@
+using System;
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Diagnostics;
+using System.Text;
+
+
+namespace Caldezo.DesktopEngine.Diagnostics {
+	/// <summary>
+	/// MDI child window that shows everything written to Trace while it is open.
+	/// </summary>
+	public class TraceWindowForm : Caldezo.Windows.Forms.DesktopComponent {
+		private StringBuilder log;
+		private TraceWindowListener listener;
+		private System.Windows.Forms.TextBox txtActivity;
+		private System.Windows.Forms.Panel panel1;
+		private System.Windows.Forms.Button btnClose;
+		private System.Windows.Forms.Button btnClear;
+		private System.ComponentModel.Container components = null;
+
+		public TraceWindowForm() {
+			InitializeComponent();	
+			log = new StringBuilder();
+			// The listener is created here but only registered on Load and removed on Closed, so
+			// tracing reaches the form only while it is shown.
+			listener = new TraceWindowListener(this);
+		}
+		protected override void Dispose( bool disposing ) {
+			if( disposing ) {
+				if (components != null) {
+					components.Dispose();
+				}
+			}
+			base.Dispose( disposing );
+		}
+
+		private void InitializeComponent () {
+			this.txtActivity = new System.Windows.Forms.TextBox();
+			this.panel1 = new System.Windows.Forms.Panel();
+			this.btnClose = new System.Windows.Forms.Button();
+			this.btnClear = new System.Windows.Forms.Button();
+			this.panel1.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// txtActivity
+			// 
+			this.txtActivity.BackColor = System.Drawing.Color.White;
+			this.txtActivity.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.txtActivity.Location = new System.Drawing.Point(0, 0);
+			this.txtActivity.Multiline = true;
+			this.txtActivity.Name = "txtActivity";
+			this.txtActivity.ReadOnly = true;
+			this.txtActivity.ScrollBars = System.Windows.Forms.ScrollBars.Both;
+			this.txtActivity.Size = new System.Drawing.Size(328, 233);
+			this.txtActivity.TabIndex = 0;
+			this.txtActivity.Text = "";
+			// 
+			// panel1
+			// 
+			this.panel1.BackColor = System.Drawing.Color.AntiqueWhite;
+			this.panel1.Controls.Add(this.btnClear);
+			this.panel1.Controls.Add(this.btnClose);
+			this.panel1.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.panel1.Location = new System.Drawing.Point(0, 233);
+			this.panel1.Name = "panel1";
+			this.panel1.Size = new System.Drawing.Size(328, 40);
+			this.panel1.TabIndex = 1;
+			// 
+			// btnClose
+			// 
+			this.btnClose.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right));
+			this.btnClose.BackColor = System.Drawing.Color.PeachPuff;
+			this.btnClose.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.btnClose.Location = new System.Drawing.Point(248, 8);
+			this.btnClose.Name = "btnClose";
+			this.btnClose.TabIndex = 0;
+			this.btnClose.Text = "Close";
+			this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
+			// 
+			// btnClear
+			// 
+			this.btnClear.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right));
+			this.btnClear.BackColor = System.Drawing.Color.PeachPuff;
+			this.btnClear.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.btnClear.Location = new System.Drawing.Point(168, 8);
+			this.btnClear.Name = "btnClear";
+			this.btnClear.TabIndex = 1;
+			this.btnClear.Text = "Clear";
+			this.btnClear.Click += new System.EventHandler(this.btnClear_Click);
+			// 
+			// TraceWindowForm
+			// 
+			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+			this.ClientSize = new System.Drawing.Size(328, 273);
+			this.Controls.Add(this.txtActivity);
+			this.Controls.Add(this.panel1);
+			this.Name = "TraceWindowForm";
+			this.Text = "Trace Window";
+			this.Load += new System.EventHandler(this.DebugTraceForm_Load);
+			this.Closed += new System.EventHandler(this.DebugTraceForm_Closed);
+			this.panel1.ResumeLayout(false);
+			this.ResumeLayout(false);
+
+		}
+		private void DebugTraceForm_Load(object sender, EventArgs e) {
+			Trace.Listeners.Add(this.listener);
+		}
+
+		private void DebugTraceForm_Closed(object sender, EventArgs e) {
+			Trace.Listeners.Remove(this.listener);
+		}
+		/// <summary>
+		/// Rebuilds the whole text box from the log on every write, so the cost of each write grows
+		/// with the amount already logged.
+		/// </summary>
+		public void Write(string message) {
+			log.Append(message);
+			this.txtActivity.Text = log.ToString();
+		}
+
+		public void WriteLine(string message) {
+			log.Append(message);
+			log.Append(Environment.NewLine);
+			this.txtActivity.Text = log.ToString();
+		}
+
+		/// <summary>
+		/// At most one trace window is kept per main window; a second call returns if one is
+		/// already open.
+		/// </summary>
+		public static void ShowWindow() {
+			// Assumes the primary window is a PrimaryWindowForm; any other type leaves mainForm
+			// null and the loop throws.
+			PrimaryWindowForm mainForm = Caldezo.Windows.Forms.Application.Instance.PrimaryWindow as PrimaryWindowForm;
+			foreach(Form mdiChild in mainForm.MdiChildren) {
+				if (mdiChild is TraceWindowForm) {
+					return;
+				}
+			}
+			TraceWindowForm traceForm = new TraceWindowForm();
+			traceForm.MdiParent = mainForm;
+			traceForm.Show();
+		}
+
+		private void btnClose_Click(object sender, System.EventArgs e) {
+			this.Close();
+		}
+
+		private void btnClear_Click(object sender, System.EventArgs e) {
+			// Clearing replaces the buffer and the shown text; the listener stays registered.
+			log = new StringBuilder();
+			this.txtActivity.Text = log.ToString();
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+
+namespace Caldezo.Runtime {
+	public class SurrogateComposite : DisposableObject, IConnector, IComposite, ICloneable {
+		internal IConnector m_DomainConnector;
+		internal object m_Component;
+
+		public SurrogateComposite(IWorkspace domain) {
+			// Accepts either a DomainConnector or a NativeDomain wrapping one; any other type
+			// leaves the connector null, or throws when it is not a NativeDomain.
+			if((m_DomainConnector = domain as DomainConnector)==null) {
+				NativeDomain nd = domain as NativeDomain;
+				m_DomainConnector = nd.Reference as DomainConnector;
+			}
+		}
+		public SurrogateComposite(INativeDomain domain) {
+			if((m_DomainConnector = domain as DomainConnector)==null) {
+				NativeDomain nd = domain as NativeDomain;
+				m_DomainConnector = nd.Reference as DomainConnector;
+			}
+		}
+
+		public override ObjectHandle PlasmaHandle => ObjectHandle.Null;
+		public override ObjectHandle LiquidHandle => ObjectHandle.Null;
+		public override ObjectHandle GroundHandle => ObjectHandle.Null;
+		public ObjectHandle ParentHandle => ObjectHandle.Null;
+		public override ObjectHandle TypeIdHandle => ObjectHandle.Null;
+
+		public override ObjectHandle KindIdHandle => ObjectHandle.Null;
+
+		public override object Component {
+			get => m_Component;
+			set => m_Component = value;
+		}
+
+		public override IConnector GetPrecedent() => null;
+
+		public override IWorkspace Workspace => m_DomainConnector.Workspace;
+
+		/// <summary>
+		/// Shallow copy: the clone shares the domain connector and component.
+		/// </summary>
+		public override object Clone() => MemberwiseClone();
+	}
+}

@@ -1,0 +1,34 @@
+using System.Text;
+using System.Runtime.CompilerServices;
+
+namespace Caldezo.Runtime
+{
+    partial class WMasterTraverse
+    {
+        StringBuilder m_sb;
+        public WMasterTraverse(StringBuilder sb)
+        {
+            m_sb = sb;
+        }
+
+        /// <summary>
+        /// Dumps a _vnmf_rv_char block to the string field
+        /// </summary>
+        public unsafe void DumpToken(VNPI._s_vnmf_rv_char *temp)
+        {
+            uint lo;
+            uint hi;
+
+            // The first 4 bytes hold a reference to a preceding token; zero ends the chain, so
+            // earlier characters are appended first.
+            lo = (uint)(*(int*)temp);
+            if (lo != 0)
+                DumpToken(lo);
+
+            // Offset 8 holds this token's character; zero appends nothing.
+            hi = (uint)(*(int *)((byte*)temp + 8));
+            if (hi != 0)
+                m_sb.Append((char)hi);
+        }
+    }
+}
