@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Caldezo.Integrator;
-using Caldezo.Typedef;
 
 namespace Caldezo.Management
 {
@@ -104,7 +103,7 @@ namespace Caldezo.Management
 		/// Each loaded workspace gets its activator replaced with an Integrator.Activator before it
 		/// is returned to the caller.
 		/// </summary>
-		public override Typedef.IWorkspace LoadContext(string databaseFileName)
+		public override IWorkspace LoadContext(string databaseFileName)
 		{			
 			IWorkspace ws = base.LoadContext(databaseFileName);
 			ws.Activator = new Integrator.Activator();
@@ -112,7 +111,7 @@ namespace Caldezo.Management
 		}	
 
 
-		public override Typedef.IWorkspace InitContext(string databaseFileName, string domainName)
+		public override IWorkspace InitContext(string databaseFileName, string domainName)
 		{
 			// The seeding runs with a plain Activator, and only afterwards is the
 			// Integrator.Activator installed, so InitDataBase never sees the integrator one.

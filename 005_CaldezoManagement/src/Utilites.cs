@@ -99,6 +99,9 @@ namespace Caldezo.Management
 		{
 			using (NativeSector sector = domain.GetSector() as NativeSector)
 			{
+				// New objects take handles from the sequence: it starts past the system handles.
+				if (((IComparable)sector.CurrSequence).CompareTo(Concepts.FirstUserHandle) < 0)
+					sector.CurrSequence = Concepts.FirstUserHandle;
 				InitTypeDescriptor(sector, Concepts.ObjectHandleTypeId, "Caldezo.ObjectHandle, Caldezo.Typedef", KernelObjectKindId.Scalar);
 				InitTypeDescriptor(sector, Concepts.SystemStringTypeId, "System.String", KernelObjectKindId.Scalar);
 				InitTypeDescriptor(sector, Concepts.SystemInt16TypeId, "System.Int16", KernelObjectKindId.Scalar);
@@ -172,6 +175,9 @@ namespace Caldezo.Management
 						EngageHelper(view, sector, Concepts.DependentFieldIdAttribute);
 						EngageHelper(view, sector, Concepts.DisplayFieldIdAttribute);
 						EngageHelper(view, sector, Concepts.DerivedFlagAttribute);
+						EngageHelper(view, sector, Concepts.GroundHandleAttribute);
+						EngageHelper(view, sector, Concepts.KindIdHandleAttribute);
+						EngageHelper(view, sector, Concepts.ReadOnlyAttribute);
 					}
 				}
 
@@ -303,11 +309,8 @@ namespace Caldezo.Management
 		}
 
 
-		private static void ImportWorkspace(IWorkspace workspace,  XmlNode root)
+		private static void ImportWorkspace(IWorkspace workspace,  XmlNode root, IDictionary plasmaMap)
 		{
-
-
-			HandleObjectDictionary plasmaMap = null;
 
 			HandleObjectDictionary objectMap = new HandleObjectDictionary();
 			HandleObjectDictionary souls = new HandleObjectDictionary();
@@ -339,8 +342,10 @@ namespace Caldezo.Management
 
 			using (NativeSector __sector = workspace.GetSector() as NativeSector)
 			{
-				if (plasmaMap == null)
-					__sector.CurrSequence = new ObjectHandle(Convert.ToInt64(root.Attributes["sequence"].Value));
+				// Only raised: handles already given out in this database must not come again.
+				ObjectHandle sequence = new ObjectHandle(Convert.ToInt64(root.Attributes["sequence"].Value));
+				if (plasmaMap == null && ((IComparable)__sector.CurrSequence).CompareTo(sequence) < 0)
+					__sector.CurrSequence = sequence;
 				objectMap[sectorHandle] = __sector.GroundHandle;
 			}
 
@@ -480,11 +485,13 @@ namespace Caldezo.Management
 
 			using (TableView table = GetView(context, TableName))
 			{
-				PropertyDescriptor pd = table.GetItemProperties(null)[FieldName];
-				for (int index=0; index<table.Count; ++index)
+				// A missing table or field resolves nothing.
+				PropertyDescriptor pd = table == null ? null : table.GetItemProperties(null)[FieldName];
+				for (int index=0; pd != null && index<table.Count; ++index)
 				{
 					object value = pd.GetValue(table[index]);
-					resolver[value] = table[index].ObjectHandle;
+					if (value != null)
+						resolver[value] = table[index].ObjectHandle;
 				}
 			}
 

@@ -10,7 +10,7 @@ using Caldezo.Reflection;
 namespace Caldezo.Data
 {
   public abstract class AttributePropertyDescriptor 
-    : PropertyDescriptor, IDisposable
+    : PropertyDescriptor, System.IDisposable
   {
     private Type m_PropertyType;
     private ObjectHandle m_AttributePlasmaHandle;
@@ -58,6 +58,10 @@ namespace Caldezo.Data
     public override Type ComponentType { get { return typeof(ComponentItemView); } }
     public override Type PropertyType { get { return m_PropertyType; } }
     public bool Derived { get { return m_Derived; } }
+
+    public override bool CanResetValue(object component) { return false; }
+    public override void ResetValue(object component) { }
+    public override bool ShouldSerializeValue(object component) { return false; }
 
     //IDisposable
     public void Dispose() { /* Nothing yet!!! */ }

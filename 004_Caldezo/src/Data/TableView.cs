@@ -10,6 +10,17 @@ namespace Caldezo.Data {
 /// </summary>
 public class TableView : SimpleView 
 {
+  /// <summary>
+  /// Both arguments are cloned, so the caller may dispose its own.
+  /// </summary>
+  public TableView(IContainer sector, IConnector tableDescConn) {
+    m_Container = (NativeWarden) ((System.ICloneable) sector).Clone();
+    m_TableDescConn = (IConnector) ((System.ICloneable) tableDescConn).Clone();
+    using (NativeWarden rows = TableDescriptor.GetSelectedComponentsVector()) {
+      Init(rows);
+    }
+  }
+
   protected override void Dispose(bool disposing) {
     if (disposing) {
       if (m_Container != null) {

@@ -6,6 +6,15 @@ using Caldezo.Runtime;
 namespace Caldezo.Data {
 public class VectorView : SimpleView 
 {
+  /// <summary>
+  /// The view takes over the vector and the column descriptors and disposes them with itself.
+  /// </summary>
+  public VectorView(NativeWarden vector, PropertyDescriptorCollection attributes) {
+    m_Container = vector;
+    m_Attributes = attributes;
+    Init(vector);
+  }
+
   protected override void Dispose(bool disposing) {
     if (disposing) {
       // dispose container
@@ -44,7 +53,7 @@ public class VectorView : SimpleView
     m_NewRow = CreateItemViewByObjectHandle(ObjectHandle.Null);
     OnListChanged(new ListChangedEventArgs(
       ListChangedType.ItemAdded, 
-      this.Count));
+      base.Count));
     return m_NewRow;
   }
 

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Caldezo.Data;
+using Caldezo.Reflection;
 using Caldezo.Runtime;
 using Caldezo.Specialized;
 
@@ -69,6 +70,18 @@ public class DomainContext : GenericComponent, IContainer
             }
         }
         base.Dispose (disposing);
+    }
+
+    /// <summary>
+    /// Writes the database and closes the workspace.
+    /// </summary>
+    protected override void OnShutdown()
+    {
+        IWorkspace workspace = m_Connector as IWorkspace;
+        if (workspace != null) {
+            workspace.Savepoints.Flush();
+            workspace.Dispose();
+        }
     }
 
     //

@@ -100,11 +100,11 @@ namespace Caldezo.Integrator
                     {
                         if (args == null)
                         {
-                            obj = Activator.CreateInstance(cls);
+                            obj = System.Activator.CreateInstance(cls);
                         }
                         else
                         {
-                            obj = Activator.CreateInstance(cls, args);
+                            obj = System.Activator.CreateInstance(cls, args);
                         }
                     }
                 }

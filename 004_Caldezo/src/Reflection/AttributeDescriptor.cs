@@ -68,11 +68,11 @@ public class AttributeDescriptor : MemberDescriptor, IAttributeDescriptor
         SerializeDirection direction, IConnector connector) {
         base.SetConnector (direction, connector);
         switch (direction) {
-            case SerializeDirection.Output:
+            case SerializeDirection.New:
                 NativeWarden childComponents = GetChildComponents() as NativeWarden;
                 try {
-                    // On output, a DefaultTypeId child is created and set to the scalar node type,
-                    // so a newly written attribute always has a type.
+                    // On creation, a DefaultTypeId child is created and set to the scalar node
+                    // type, so a new attribute always has a type.
                     childComponents.Newobj(Specialized.Concepts.DefaultTypeIdAttribute, KernelObjectKindId.Scalar);
                     IComposite attr = childComponents.AttachConnector(Specialized.Concepts.DefaultTypeIdAttribute);
                     try {

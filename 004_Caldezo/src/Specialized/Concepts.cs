@@ -56,6 +56,56 @@ namespace Caldezo.Specialized
         public static readonly ObjectHandle SystemByteArrayTypeId;
 
         public static readonly ObjectHandle ReadOnlyAttribute;
+        /// <summary>
+        /// System handles are 1 and up in the order above; handles from FirstUserHandle on are left to
+        /// templates and to the objects a database makes.
+        /// </summary>
+        static Concepts()
+        {
+            FirstUserHandle = new ObjectHandle(1000);
+            GroundHandleAttribute = new ObjectHandle(1);
+            KindIdHandleAttribute = new ObjectHandle(2);
+            TypeIdHandleAttribute = new ObjectHandle(3);
+            PlasmaHandleAttribute = new ObjectHandle(4);
+            NameAttribute = new ObjectHandle(5);
+            DescriptionAttribute = new ObjectHandle(6);
+            SelectedAttributesAttribute = new ObjectHandle(7);
+            SelectedComponentsAttribute = new ObjectHandle(8);
+            AttributeDescriptorTypeId = new ObjectHandle(9);
+            WardenNodeTypeId = new ObjectHandle(10);
+            QualifiedTypeNameAttribute = new ObjectHandle(11);
+            DefaultTypeIdAttribute = new ObjectHandle(12);
+            TypeDescriptorTypeId = new ObjectHandle(13);
+            ObjectHandleTypeId = new ObjectHandle(14);
+            SystemStringTypeId = new ObjectHandle(15);
+            TableDescriptorTypeId = new ObjectHandle(16);
+            AttributesTableId = new ObjectHandle(17);
+            TypesTableId = new ObjectHandle(18);
+            TablesTableId = new ObjectHandle(19);
+            DisplayNameAttribute = new ObjectHandle(20);
+            BindingListTypeId = new ObjectHandle(21);
+            SingleObjectHandleVectorId = new ObjectHandle(22);
+            KernelObjectKindIdAttribute = new ObjectHandle(23);
+            MessageDescriptorTypeId = new ObjectHandle(24);
+            MessagesTableId = new ObjectHandle(25);
+            SystemInt16TypeId = new ObjectHandle(26);
+            SystemInt32TypeId = new ObjectHandle(27);
+            SystemInt64TypeId = new ObjectHandle(28);
+            DisplayFieldIdAttribute = new ObjectHandle(29);
+            DependentFieldIdAttribute = new ObjectHandle(30);
+            PrecedentTableIdAttribute = new ObjectHandle(31);
+            FieldDescriptorTypeId = new ObjectHandle(32);
+            SystemBooleanTypeId = new ObjectHandle(33);
+            SystemDateTimeTypeId = new ObjectHandle(34);
+            DerivedFlagAttribute = new ObjectHandle(35);
+            ScalarNodeTypeId = new ObjectHandle(36);
+            FieldsTableId = new ObjectHandle(37);
+            GenericComponentTypeId = new ObjectHandle(38);
+            DomainContextTypeId = new ObjectHandle(39);
+            SystemByteArrayTypeId = new ObjectHandle(40);
+            ReadOnlyAttribute = new ObjectHandle(41);
+        }
+
         private Concepts()
         {
         }
