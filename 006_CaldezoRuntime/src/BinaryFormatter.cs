@@ -38,5 +38,24 @@ namespace Caldezo.Runtime
                 }
             }
         }
+
+        /// <summary>
+        /// Reads what Serialize wrote, in the same order: marker, object, then the persistent data.
+        /// </summary>
+        public virtual object Deserialize(IConnector connector, System.IO.Stream stream)
+        {
+            ObjectHandle kernelClass = ObjectHandle.ReadFrom(stream);
+            if (kernelClass != KernelSerialTypeId.SystemObject)
+            {
+                throw new NativeException(kernelClass, "Not a serialized system object.");
+            }
+            object component = this.formatter.Deserialize(stream);
+            IPersistent persistent = component as IPersistent;
+            if (persistent != null)
+            {
+                persistent.Serialize(SerializeDirection.Load, connector, stream);
+            }
+            return component;
+        }
     }
 }

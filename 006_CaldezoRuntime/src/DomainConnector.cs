@@ -2,7 +2,7 @@ using System;
 using VNPI;
 
 namespace Caldezo.Runtime {
-	internal class DomainConnector : ActiveMemoryBundleConnector, INativeDomain {
+	internal partial class DomainConnector : LiquidReference, INativeDomain, IConnectorEx {
 		protected internal Environment m_Environment;
 		protected internal IActivator m_Activator;
 		protected internal IFormatter m_Formatter;
@@ -41,11 +41,13 @@ namespace Caldezo.Runtime {
 			if(m_Domain==sender) {
 				m_Domain.Disposing -= OnDomainDisposing;
 				m_Domain = null;
+				// closing the workspace writes its store
+				KernelObject.m_Ground.Save();
 			}
 		}
 
-		public unsafe DomainConnector(_s_itbl_GenericObject* classRef, _s_root_GenericObject** p_KernelObject)
-			: base(classRef, p_KernelObject) {
+		public unsafe DomainConnector(KernelObject domain)
+			: base(domain) {
 
 			m_Environment = null;
 			m_Activator = null;
@@ -57,9 +59,9 @@ namespace Caldezo.Runtime {
 			m_SectorDemand = 0;
 		}
 
-		public override IActivator Activator => m_Activator;
+		public IActivator Activator => m_Activator;
 
-		public override IFormatter Formatter => m_Formatter;
+		public IFormatter Formatter => m_Formatter;
 
 		/// <summary>
 		/// Lazily caches the sector; it may be dropped again by OnMemoryCollecting.

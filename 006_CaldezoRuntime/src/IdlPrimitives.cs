@@ -2,9 +2,9 @@ using System;
 namespace Caldezo.Runtime {
 
 	/// <summary>
-	/// Object is 2, following Scalar = 1.
+	/// Object is 2, following Scalar = 1; Delete removes a mapping.
 	/// </summary>
-	public enum MapAccess { Scalar = 1, Object, }
+	public enum MapAccess { Scalar = 1, Object, Delete }
 
 	public interface IDiaphragm : IDisposable {
 		IReference Reference { get; }

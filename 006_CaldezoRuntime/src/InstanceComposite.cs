@@ -8,7 +8,7 @@ namespace Caldezo.Runtime
     /// A connector that also carries the plasma handle and the parent ground handle it was created
     /// with.
     /// </summary>
-    public class InstanceComposite : InstanceConnector, ICompositeEx
+    public partial class InstanceComposite : InstanceConnector, ICompositeEx
     {
         public InstanceComposite(IReference reference, [MarshalAs(UnmanagedType.U1)] bool exclusive, ObjectHandle objectPlasma, ObjectHandle parentGround ) : base( reference, exclusive )
         {

@@ -8,20 +8,12 @@ namespace Caldezo.Runtime
     public class InstanceConnector : InstanceDiaphragm, Caldezo.IConnector
     {
         /// <summary>
-        /// Turns a connector into a composite: bundle connectors are wrapped by kernel class as
-        /// non-exclusive, and any other connector is cloned.
+        /// Turns a connector into a composite: the connector is cloned into a new view of the same
+        /// kernel object.
         /// </summary>
         public static IComposite FromConnector(Object connector)
         {
-            BundleConnector bundleConnector = (connector as BundleConnector);
-            if (bundleConnector != null)
-            {
-                return (IComposite)NativeConnector.GetComposite((NativeConnector)bundleConnector, false, global::Caldezo.ObjectHandle.Null, global::Caldezo.ObjectHandle.Null);
-            }
-            else
-            {
-                return (IComposite)((System.ICloneable)connector).Clone();
-            }
+            return (IComposite)((System.ICloneable)connector).Clone();
         }        
 
         public InstanceConnector(IReference reference, [MarshalAs(UnmanagedType.U1)] bool exclusive) : base(reference, exclusive)

@@ -15,7 +15,7 @@ namespace Caldezo.Runtime
 			this.InternalConstructor((INativeReferenceEx)reference, exclusive);
 		}
 
-		public override IReference Reference
+		public virtual IReference Reference
 		{
 		    get
 		    {
@@ -31,7 +31,7 @@ namespace Caldezo.Runtime
         /// Builds a clone that shares or copies the reference depending on exclusivity and always
         /// takes one extra lock on it.
         /// </summary>
-        public override object Clone()
+        public virtual object Clone()
         {
             InstanceDiaphragm clonedDiaphragm = (base.MemberwiseClone() as InstanceDiaphragm);
             // The clone gets its own creation trace when diagnostics are on; otherwise the trace

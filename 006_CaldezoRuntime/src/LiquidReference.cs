@@ -19,17 +19,17 @@ namespace Caldezo.Runtime
             m_KernelObject = @object;
         }
 
-        public override NativeObject AttachNativeObject()
+        public NativeObject AttachNativeObject()
         {
             return new NativeObject(this);
         }
 
-        public override unsafe _s_root_GenericObject* AttachObject()
+        public unsafe _s_root_GenericObject* AttachObject()
         {
             return m_KernelObject;
         }
 
-        public override unsafe void DetachObject(_s_root_GenericObject* o_KernelObject)
+        public unsafe void DetachObject(_s_root_GenericObject* o_KernelObject)
         {
             // Intentionally left blank.
             ;
@@ -38,12 +38,12 @@ namespace Caldezo.Runtime
         /// <summary>
         /// A constant 1 here and 0 from DecreaseLock mean callers never see a real count change.
         /// </summary>
-        public override int IncreaseLock()
+        public int IncreaseLock()
         {
             return 1;
         }
 
-        public override int DecreaseLock()
+        public int DecreaseLock()
         {
             return 0;
         }
@@ -88,12 +88,12 @@ namespace Caldezo.Runtime
             return;
         }
 
-        public override NativeObject AttachNativeObject()
+        public NativeObject AttachNativeObject()
         {
             return new NativeObject(this);
         }
 
-		public override Object Clone()
+		public Object Clone()
 		{
 			// The memberwise clone shares the same server and handle pointers; only the stored
 			// disposal trace is cleared.
@@ -102,7 +102,7 @@ namespace Caldezo.Runtime
 			return clonedReference;
 		}
 
-        protected internal override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Captures a stack trace only on the first disposal and only while StackTraceSwitch is
             // set.

@@ -6,7 +6,7 @@ namespace Caldezo.Runtime {
 	/// Enumerates several containers in step; the key is the current native handle and the value is
 	/// the array of per-container targets.
 	/// </summary>
-	internal class MultiJoinEnumerator : InstanceDiaphragm, IDictionaryEnumerator {
+	internal partial class MultiJoinEnumerator : InstanceDiaphragm, IDictionaryEnumerator {
 		internal uint m_Count;
 		internal unsafe void* m_Handle;
 		internal ObjectHandle[] m_arrTargets;

@@ -16,7 +16,7 @@ namespace Caldezo.Runtime {
 
 		public IConnector Ground => ((DomainConnector)m_Reference).m_GroundConnector;
 
-		public override IContainer GetSector() => ((DomainConnector)m_Reference).GetSector();
+		public IContainer GetSector() => ((DomainConnector)m_Reference).GetSector();
 
 		public IActivator Activator {
 			get => ((DomainConnector)m_Reference).m_Activator;
@@ -34,9 +34,9 @@ namespace Caldezo.Runtime {
 			}
 		}
 
-		public override IFormatter Formatter => ((DomainConnector)m_Reference).m_Formatter;
+		public IFormatter Formatter => ((DomainConnector)m_Reference).m_Formatter;
 
-		public override ISavepoints Savepoints {
+		public ISavepoints Savepoints {
 			get {
 				// Created once and cached; stays null while there is no reference.
 				if(m_Savepoints==null) {
@@ -47,24 +47,24 @@ namespace Caldezo.Runtime {
 		}
 
 		public override object Component {
-			set => ((BundleConnector)m_Reference).Component = value;
+			set => ((DomainConnector)m_Reference).Component = value;
 
-			get => ((BundleConnector)m_Reference).Component;
+			get => ((DomainConnector)m_Reference).Component;
 		}
 
-		public override object GetContainer() => ((NativeConnector)m_Reference).GetContainer();
+		public object GetContainer() => ((DomainConnector)m_Reference).GetContainer();
 
 		public override IWorkspace Workspace => ((DomainConnector)m_Reference).PeekDomain();
 
-		public override string Name => ((DomainConnector)m_Reference).m_Name;
+		public string Name => ((DomainConnector)m_Reference).m_Name;
 
-		public override NativeObject AttachNativeObject() => ((LiquidReference)m_Reference).AttachNativeObject();
+		public NativeObject AttachNativeObject() => ((LiquidReference)m_Reference).AttachNativeObject();
 
 		/// <summary>
 		/// Each sector call below raises the sector demand so a memory collection during the call
 		/// cannot dispose the sector in use; finally restores it even on exceptions.
 		/// </summary>
-		public override IComposite CreateConnector(ObjectHandle handle, ObjectHandle typeID) {
+		public IComposite CreateConnector(ObjectHandle handle, ObjectHandle typeID) {
 			DomainConnector dc = (DomainConnector)m_Reference;
 			dc.m_SectorDemand++;
 			try {
@@ -75,7 +75,7 @@ namespace Caldezo.Runtime {
 			}
 		}
 
-		public override IComposite AttachConnector(ObjectHandle plasma) {
+		public IComposite AttachConnector(ObjectHandle plasma) {
 			DomainConnector dc = (DomainConnector)m_Reference;
 			dc.m_SectorDemand++;
 			try {
@@ -86,7 +86,7 @@ namespace Caldezo.Runtime {
 			}
 		}
 
-		public override void EngageConnector(ObjectHandle handle, IConnector connector) {
+		public void EngageConnector(ObjectHandle handle, IConnector connector) {
 			DomainConnector dc = (DomainConnector)m_Reference;
 			dc.m_SectorDemand++;
 			try {
@@ -97,7 +97,7 @@ namespace Caldezo.Runtime {
 			}
 		}
 
-		public override void RemoveConnector(ObjectHandle plasma) {
+		public void RemoveConnector(ObjectHandle plasma) {
 			DomainConnector dc = (DomainConnector)m_Reference;
 			dc.m_SectorDemand++;
 			try {
@@ -108,7 +108,7 @@ namespace Caldezo.Runtime {
 			}
 		}
 
-		public override ObjectHandle CurrSequence() {
+		public ObjectHandle CurrSequence() {
 			DomainConnector dc = (DomainConnector)m_Reference;
 			dc.m_SectorDemand++;
 			try {
@@ -120,7 +120,7 @@ namespace Caldezo.Runtime {
 			}
 		}
 
-		public override ObjectHandle NextSequence() {
+		public ObjectHandle NextSequence() {
 			DomainConnector dc = (DomainConnector)m_Reference;
 			dc.m_SectorDemand++;
 			try {

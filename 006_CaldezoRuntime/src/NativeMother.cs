@@ -49,5 +49,15 @@ namespace Caldezo.Runtime
             }
             return;
         }
+
+        /// <summary>
+        /// The managed type registered for the kernel class of this kind, or null.
+        /// </summary>
+        public Type GetTypeOfKernelClass(ObjectHandle kernelClass)
+        {
+            IntPtr classPtr = global::Module.ClassOfKind(kernelClass.ToInt32());
+            Hashtable map = Environment.Current.m_MotherClassesMap;
+            return (classPtr == IntPtr.Zero || map == null) ? null : map[classPtr] as Type;
+        }
     }
 }

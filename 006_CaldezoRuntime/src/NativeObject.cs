@@ -21,7 +21,7 @@ namespace Caldezo.Runtime
             return;
         }
 
-        public override unsafe System.IntPtr ObjectIntPtr
+        public unsafe System.IntPtr ObjectIntPtr
         {
             get
             {

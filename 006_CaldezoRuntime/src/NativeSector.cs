@@ -12,6 +12,24 @@ namespace Caldezo.Runtime
 			: base(reference, exclusive, objectPlasma, parentGround) {
 		}
 
+		/// <summary>
+		/// The last plasma handle handed out; set when a database is imported.
+		/// </summary>
+		public ObjectHandle CurrSequence {
+			get => new ObjectHandle(KernelObject.Sequence);
+			set {
+				KernelObject sector = KernelObject;
+				sector.Sequence = value.ToInt32();
+				sector.m_Ground.Changed = true;
+			}
+		}
+
+		public ObjectHandle NextSequence() {
+			KernelObject sector = KernelObject;
+			sector.m_Ground.Changed = true;
+			return new ObjectHandle(++sector.Sequence);
+		}
+
 	}
 
 }

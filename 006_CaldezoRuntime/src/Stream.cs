@@ -11,7 +11,7 @@ namespace Caldezo.Runtime
     /// Adapts a kernel reference to System.IO.Stream; it disposes the reference on Close only when
     /// it was created as exclusive.
     /// </summary>
-    public class Stream : System.IO.Stream, IDiaphragm
+    public partial class Stream : System.IO.Stream, IDiaphragm
     {
 		internal INativeReferenceEx m_Reference;
 		internal bool m_Exclusive;
@@ -45,22 +45,12 @@ namespace Caldezo.Runtime
             m_Exclusive = exclusive;
         }
         
-        public static unsafe Stream FromContainer(Caldezo.IReference container, ObjectHandle handle)
-		{
-            ActiveMemoryBundleConnector localConnector = new ActiveMemoryBundleConnector(global::Module.get_itbl_CStreamReaderWriter(), null);
-            NativeObject localReference;
-            NativeObject containerObject = container.AttachNativeObject();
-		    localReference = ((LiquidReference)localConnector).AttachNativeObject();
-            // The container object and the local object are kept as precedents so that disposing
-            // the connector releases both, in this order.
-            localConnector.Precedents = new System.IDisposable[2];
-            localConnector.Precedents[0] = containerObject;
-            localConnector.Precedents[1] = localReference;
-            // The reader/writer is constructed over the attached local object, reading from the
-            // container at the given handle with a starting offset of 0.
-            global::Module.CStreamReaderWriter__ctor(localReference.m_KernelObject, containerObject.m_KernelObject, handle.ToInt32(), 0L);
-            // The stream is exclusive, so Close disposes the connector and with it the precedents.
-            return new Stream(localConnector, true);
+        /// <summary>
+        /// Opens the container's child stream at the given handle, from offset 0; Close releases it.
+        /// </summary>
+        public static Stream FromContainer(IContainer container, ObjectHandle handle)
+        {
+            return (Stream)container.AttachConnector(handle);
         }
     }
 }

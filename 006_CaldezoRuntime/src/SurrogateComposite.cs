@@ -20,26 +20,29 @@ namespace Caldezo.Runtime {
 			}
 		}
 
-		public override ObjectHandle PlasmaHandle => ObjectHandle.Null;
-		public override ObjectHandle LiquidHandle => ObjectHandle.Null;
-		public override ObjectHandle GroundHandle => ObjectHandle.Null;
+		public ObjectHandle PlasmaHandle => ObjectHandle.Null;
+		public ObjectHandle LiquidHandle => ObjectHandle.Null;
+		public ObjectHandle GroundHandle => ObjectHandle.Null;
 		public ObjectHandle ParentHandle => ObjectHandle.Null;
-		public override ObjectHandle TypeIdHandle => ObjectHandle.Null;
+		public ObjectHandle TypeIdHandle {
+			get => ObjectHandle.Null;
+			set { }
+		}
 
-		public override ObjectHandle KindIdHandle => ObjectHandle.Null;
+		public ObjectHandle KindIdHandle => ObjectHandle.Null;
 
-		public override object Component {
+		public object Component {
 			get => m_Component;
 			set => m_Component = value;
 		}
 
-		public override IConnector GetPrecedent() => null;
+		public IConnector GetPrecedent() => null;
 
-		public override IWorkspace Workspace => m_DomainConnector.Workspace;
+		public IWorkspace Workspace => m_DomainConnector.Workspace;
 
 		/// <summary>
 		/// Shallow copy: the clone shares the domain connector and component.
 		/// </summary>
-		public override object Clone() => MemberwiseClone();
+		public object Clone() => MemberwiseClone();
 	}
 }

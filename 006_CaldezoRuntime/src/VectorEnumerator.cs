@@ -11,7 +11,7 @@ namespace Caldezo.Runtime
     /// Enumerates kernel key/value pairs as ObjectHandle entries, taking the key from m_Handle and
     /// the value from m_Target.
     /// </summary>
-    class VectorEnumerator : InstanceDiaphragm, System.Collections.IDictionaryEnumerator 
+    partial class VectorEnumerator : InstanceDiaphragm, System.Collections.IDictionaryEnumerator 
 	{
 	    internal VectorEnumerator(IReference reference, [MarshalAs(UnmanagedType.U1)] bool exclusive) : base(reference, exclusive)
 	    {

@@ -130,6 +130,11 @@ namespace Caldezo
 			get { return new ObjectHandle(0); }
 		}
 
+		public static ObjectHandle Void
+		{
+			get { return new ObjectHandle(-1); }
+		}
+
 		/// <summary>
 		/// Reads four bytes in BitConverter order, which is the host byte order. This must match
 		/// WriteTo.

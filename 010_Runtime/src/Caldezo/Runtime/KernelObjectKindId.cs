@@ -13,6 +13,29 @@ namespace Caldezo.Runtime
             : base(reference, exclusive, objectPlasma, parentGround)
         {
         }
+
+        public void VnSetType(ObjectHandle kernel, ObjectHandle packetType)
+        {
+            VNPI.KernelLayer.SetType(KernelObject, kernel.ToInt32(), packetType.ToInt32());
+        }
+
+        public void VnSetValue(ObjectHandle kernel, int value)
+        {
+            VNPI.KernelLayer.SetValue(KernelObject, kernel.ToInt32(), value);
+        }
+
+        public int VnGetValue(ObjectHandle kernel)
+        {
+            return VNPI.KernelLayer.GetValue(KernelObject, kernel.ToInt32());
+        }
+
+        /// <summary>
+        /// One pass of the layer; returns how many kernel values changed.
+        /// </summary>
+        public int VnCalculate()
+        {
+            return VNPI.KernelLayer.Calculate(KernelObject);
+        }
     }
 }
 
@@ -46,6 +69,8 @@ namespace Caldezo.Runtime.Extension
         /// </summary>
         public static readonly ObjectHandle KernelNeuron = new ObjectHandle(31);
         public static readonly ObjectHandle ExpertNeuron = new ObjectHandle(32);
+        public static readonly ObjectHandle Kernel = KernelNeuron;
+        public static readonly ObjectHandle Layer = ExpertNeuron;
         KernelObjectKindId() { }
     }
 }

@@ -29,5 +29,28 @@ namespace Caldezo.Runtime
             )
         {
         }
+
+        public void VnSetType(Caldezo.ObjectHandle kernel, Caldezo.ObjectHandle packetType)
+        {
+            VNPI.KernelLayer.SetType(KernelObject, kernel.ToInt32(), packetType.ToInt32());
+        }
+
+        public void VnSetValue(Caldezo.ObjectHandle kernel, int value)
+        {
+            VNPI.KernelLayer.SetValue(KernelObject, kernel.ToInt32(), value);
+        }
+
+        public int VnGetValue(Caldezo.ObjectHandle kernel)
+        {
+            return VNPI.KernelLayer.GetValue(KernelObject, kernel.ToInt32());
+        }
+
+        /// <summary>
+        /// One pass of the layer; returns how many kernel values changed.
+        /// </summary>
+        public int VnCalculate()
+        {
+            return VNPI.KernelLayer.Calculate(KernelObject);
+        }
     }
 }
