@@ -15,6 +15,18 @@ namespace Caldezo.Elex.Specialized {
     public static readonly ObjectHandle ElexAMAXPacketType;
     public static readonly ObjectHandle ElexANMINPacketType;
     public static readonly ObjectHandle ElexANMAXPacketType;
+    static Concepts() {
+      ElexPrecedentStreamHandle = new ObjectHandle(0x101);
+      ElexDependentStreamHandle = new ObjectHandle(0x102);
+      ElexFirstActiveVectorHandle = new ObjectHandle(0x103);
+      ElexSecondActiveVectorHandle = new ObjectHandle(0x104);
+      ElexAMINPacketType = new ObjectHandle(0x201);
+      ElexAMAXPacketType = new ObjectHandle(0x202);
+      ElexANMINPacketType = new ObjectHandle(0x203);
+      ElexANMAXPacketType = new ObjectHandle(0x204);
+      ElexInitLayerInvokeReason = new ObjectHandle(0x301);
+      CaldezoExpertElexDomainName = "Caldezo.Expert.ElexApplication";
+    }
     private Concepts() {
     }
     /// <summary>
