@@ -92,7 +92,7 @@ namespace Caldezo.Management
 					else if (child.KindIdHandle == KernelObjectKindId.Stream)
 					{
 						WriteSoulStart(xw, child, "stream");
-						using (System.IO.Stream stream = Caldezo.Runtime.Stream.FromContainer((IReference)composite, plasma))
+						using (System.IO.Stream stream = Caldezo.Runtime.Stream.FromContainer(composite, plasma))
 						{
 							MemoryStream bytes = new MemoryStream();
 							stream.CopyTo(bytes);
@@ -210,7 +210,7 @@ namespace Caldezo.Management
 			if (soul.Name == "stream")
 			{
 				byte[] bytes = Convert.FromBase64String(soul.InnerText);
-				using (System.IO.Stream stream = Caldezo.Runtime.Stream.FromContainer((IReference)container, plasma))
+				using (System.IO.Stream stream = Caldezo.Runtime.Stream.FromContainer(container, plasma))
 				{
 					stream.SetLength(0);
 					stream.Write(bytes, 0, bytes.Length);

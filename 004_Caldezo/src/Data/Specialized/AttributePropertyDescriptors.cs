@@ -138,7 +138,7 @@ namespace Caldezo.Data.Specialized
     {
       using (IComposite row= ((ComponentItemView) component).GetComposite()) {
         if (row == null || !((NativeWarden) row).HasMap(AttributePlasmaHandle)) return DBNull.Value;
-        using (System.IO.Stream stream= Caldezo.Runtime.Stream.FromContainer((IReference) row, AttributePlasmaHandle)) {
+        using (System.IO.Stream stream= Caldezo.Runtime.Stream.FromContainer((IContainer) row, AttributePlasmaHandle)) {
           MemoryStream bytes= new MemoryStream();
           stream.CopyTo(bytes);
           return bytes.ToArray();
@@ -151,7 +151,7 @@ namespace Caldezo.Data.Specialized
       using (IComposite row= ((ComponentItemView) component).GetComposite()) {
         NativeWarden children= (NativeWarden) row;
         if (!children.HasMap(AttributePlasmaHandle)) children.Newobj(AttributePlasmaHandle, KernelObjectKindId.Stream);
-        using (System.IO.Stream stream= Caldezo.Runtime.Stream.FromContainer((IReference) row, AttributePlasmaHandle)) {
+        using (System.IO.Stream stream= Caldezo.Runtime.Stream.FromContainer((IContainer) row, AttributePlasmaHandle)) {
           byte[] bytes= Convert.IsDBNull(value) || value == null ? new byte[0] : (byte[]) value;
           stream.SetLength(0);
           stream.Write(bytes, 0, bytes.Length);
