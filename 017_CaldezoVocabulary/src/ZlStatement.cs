@@ -47,8 +47,26 @@ namespace Caldezo.Vocabulary
         ZlStatement.DomainProperties m_Properties;
         bool m_IsChanged;
         private ObjectHandle WordBaseGround; // слово
-        public ObjectHandle PrefixModelGround;
-        public ObjectHandle EndingModelGround;
+        private ObjectHandle m_PrefixModelGround;
+        private ObjectHandle m_EndingModelGround;
+
+        /// <summary>
+        /// Ground of the prefix transform linked through the PrefixModel attribute.
+        /// </summary>
+        public ObjectHandle PrefixModelGround
+        {
+            get { return ModelGround(Properties.PrefixModelHandle, m_PrefixModelGround); }
+            set { m_PrefixModelGround = value; }
+        }
+
+        /// <summary>
+        /// Ground of the ending transform linked through the EndingModel attribute.
+        /// </summary>
+        public ObjectHandle EndingModelGround
+        {
+            get { return ModelGround(Properties.EndingModelHandle, m_EndingModelGround); }
+            set { m_EndingModelGround = value; }
+        }
 
         #endregion internal handlers
 
@@ -85,6 +103,18 @@ namespace Caldezo.Vocabulary
                 return m_Properties;
 
             }
+        }
+
+        // The model is read from the attribute connector while attached; the serialized value
+        // stands in when there is no connector.
+        private ObjectHandle ModelGround(ObjectHandle attribute, ObjectHandle stored)
+        {
+            if (m_Connector == null)
+                return stored;
+
+            using (IContainer children = GetChildComponents())
+            using (IComposite model = children.AttachConnector(attribute))
+                return model != null ? model.GroundHandle : ObjectHandle.Null;
         }
 
         public override string ToString()

@@ -10,12 +10,10 @@ namespace Caldezo.Vocabulary.Library
 	using Caldezo.Runtime;
 	using Caldezo.Runtime.Semiotics;
 	using Caldezo.Specialized;
-	using Caldezo.Management.Storage.Rdbms;
-	using Caldezo.Management.DataAccess;
 	using Caldezo.Vocabulary.Desktop;
 	using Caldezo.Vocabulary.DataModel;
 	using Caldezo.Vocabulary;
-	using Concepts;
+	using static Caldezo.Vocabulary.Concepts;
 
 	/// <summary>
 	/// Summary description for Application.
@@ -150,7 +148,7 @@ namespace Caldezo.Vocabulary.Library
 			// initializing again.
 			if(KOKIS == KernelObjectKindIdState.Unregister)
 			{
-				KernelObjectKindId.Register();
+				Caldezo.Runtime.Semiotics.KernelObjectKindId.Register();
 
 				KOKIS = KernelObjectKindIdState.Register;
 			}
@@ -202,7 +200,7 @@ namespace Caldezo.Vocabulary.Library
 			// Disposed before base shutdown, while the workspace it was created on is still open.
 			if(m_WMaster != null)
 			{
-				((IDisposable)m_WMaster).Dispose();
+				((System.IDisposable)m_WMaster).Dispose();
 				m_WMaster = null;
 			}
 

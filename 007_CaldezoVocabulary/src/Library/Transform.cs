@@ -7,13 +7,11 @@ namespace Caldezo.Vocabulary.Library{
 	using Caldezo.Collections;
 	using Caldezo.Collections.Specialized;
 	using Caldezo.Integrator;
-	using Caldezo.Management.Storage.Rdbms;
 	using Caldezo.Management;
-	using Caldezo.Management.DataAccess;
 	using Caldezo.Vocabulary.DataModel;
 	using Caldezo.Vocabulary.Desktop;
 	using Caldezo.Vocabulary;
-	using Concepts;
+	using static Caldezo.Vocabulary.Concepts;
 
 	/// <summary>
 	/// Summary description for Transform.
@@ -205,9 +203,9 @@ namespace Caldezo.Vocabulary.Library{
 					HandleCollection alStats = null;
 					using (IComposite wave = wmaster.AttachConnector(alWaves[j]))
 					{
-						if(wave is Stream)
+						if(wave is System.IO.Stream)
 						{
-							Stream st = wave as Stream;
+							System.IO.Stream st = wave as System.IO.Stream;
 							if(st.Length > 0)
 							{
 								alStats = new HandleCollection();
@@ -243,8 +241,8 @@ namespace Caldezo.Vocabulary.Library{
 										{
 											// The statement applies only when its ending model
 											// accepts one of the parsed ending models.
-											ObjectHandle[] passed = (EM as NativeWarden).KeysOf(hCheckModel);
-											if(passed.Length > 0)
+											ObjectHandle[] passed = EM != null ? (EM as NativeWarden).KeysOf(hCheckModel) : null;
+											if(passed != null && passed.Length > 0)
 											{
 												DoTransform(habSM, null, EM, strBase, strEnding, mode, htRes);
 											}
@@ -325,9 +323,9 @@ namespace Caldezo.Vocabulary.Library{
 									alStats.Add(hWarden);
 								}
 							}
-							if(wave is Stream)
+							if(wave is System.IO.Stream)
 							{
-								Stream st = wave as Stream;
+								System.IO.Stream st = wave as System.IO.Stream;
 								if(st.Length > 0)
 								{
 									if(alStats == null)
@@ -503,9 +501,9 @@ namespace Caldezo.Vocabulary.Library{
 						}
 					}
 				}
-				else if(wordCollection is Stream)
+				else if(wordCollection is System.IO.Stream)
 				{
-					Stream st = wordCollection as Stream;
+					System.IO.Stream st = wordCollection as System.IO.Stream;
 					HandleCollection alStats = new HandleCollection();
 					alStats.Serialize(SerializeDirection.In,null,st);
 
@@ -754,8 +752,8 @@ namespace Caldezo.Vocabulary.Library{
 			}
 
 			// Outer-join enumerators may hold connectors, so they are released here.
-			if(enumerator is IDisposable)
-				((IDisposable)enumerator).Dispose();
+			if(enumerator is System.IDisposable)
+				((System.IDisposable)enumerator).Dispose();
         }
 
 		private ObjectHandle[] ParseHToken(HFacade wmaster, string text, bool readOnly)
