@@ -1,17 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
 using Trace = System.Diagnostics.Trace;
-using Environment = Caldezo.Runtime.Environment;
-using ObjectMender = Caldezo.Runtime.ObjectMender;
-using ObjectString = Caldezo.Runtime.ObjectString;
 using ObjectHandle = Caldezo.ObjectHandle;
-using ObjectAnchor = Caldezo.ObjectAnchor;
-using ObjectStorage = Caldezo.ObjectStorage;
-using LiteralString = Caldezo.Runtime.LiteralString;
 using SchemeChar = System.Char;
 using ScopeW = VNPI._s_root_GenericObject;
-using CallbackPeer = VNPI._s_scheme_resolve_char_jack;
-using CallbackMark = VNPI._s_scheme_restore_track_callback; 
 
 namespace Caldezo.Runtime
 {
@@ -23,12 +15,126 @@ namespace Caldezo.Runtime
     {
         internal Boolean m_MatrixCreated;
 
+        internal IWorkspace m_Workspace;
+
         internal HFacade(IReference reference, [MarshalAs(UnmanagedType.U1)] Boolean exclusive) : base(reference,exclusive)
         {
             m_MatrixCreated = false;
         }
 
-        unsafe public override void ReviveSector(ObjectHandle plasma)
+        /// <summary>
+        /// A facade over the semiotic sectors of the workspace; CreateSector or ReviveSector picks one.
+        /// </summary>
+        unsafe public static HFacade CreateInstance(IWorkspace workspace)
+        {
+            HFacade facade = new HFacade(new DirectReference(Module.CreateFacade(workspace, 0)), false);
+            facade.m_Workspace = workspace;
+            return facade;
+        }
+
+        unsafe VNPI.SemioticMatrix Matrix
+        {
+            get
+            {
+                using (NativeObject _nat_this = Reference.AttachNativeObject())
+                    return Module.Matrix((ScopeW*)_nat_this.ObjectIntPtr.ToPointer());
+            }
+        }
+
+        unsafe public ObjectHandle CreateSector()
+        {
+            ObjectHandle plasma = m_Workspace.NextSequence();
+            using (NativeObject _nat_this = Reference.AttachNativeObject())
+            {
+                ScopeW* _this = (ScopeW*)_nat_this.ObjectIntPtr.ToPointer();
+                Module.VnpiEnterOperativeLock();
+                try
+                {
+                    Module.M2Facade__CreateSector(_this, plasma.ToInt32());
+                    m_MatrixCreated = true;
+                }
+                finally
+                {
+                    Module.VnpiLeaveOperativeLock();
+                }
+            }
+            return plasma;
+        }
+
+        /// <summary>
+        /// The text object of the text, made unless readOnly; the same text gives the same handle.
+        /// </summary>
+        public ObjectHandle[] ParseToken(string text, [MarshalAs(UnmanagedType.U1)] bool readOnly)
+        {
+            return Handles(Matrix.ParseToken(text, readOnly));
+        }
+
+        /// <summary>
+        /// Any object of the workspace by its ground handle: the texts, and the components that use them.
+        /// </summary>
+        unsafe public IComposite AttachConnector(ObjectHandle ground)
+        {
+            using (NativeObject _nat_this = Reference.AttachNativeObject())
+                return Module.AttachFacadeObject((ScopeW*)_nat_this.ObjectIntPtr.ToPointer(), ground.ToInt32());
+        }
+
+        public ObjectHandle StrokeRoot()
+        {
+            return new ObjectHandle(Matrix.StrokeRoot());
+        }
+
+        /// <summary>
+        /// The node one character on from prevNode, or Null when no text goes that way.
+        /// </summary>
+        public ObjectHandle StrokeNode(SchemeChar ch, ObjectHandle prevNode, [MarshalAs(UnmanagedType.U1)] bool readOnly)
+        {
+            return new ObjectHandle(Matrix.StrokeNode(ch, prevNode.ToInt32(), readOnly));
+        }
+
+        /// <summary>
+        /// The lines through the node: a line is the node where a text (or its start) begins.
+        /// </summary>
+        public ObjectHandle[] SelectLine(ObjectHandle node)
+        {
+            return Handles(Matrix.SelectLine(node.ToInt32()));
+        }
+
+        /// <summary>
+        /// The texts that run from the line to the node.
+        /// </summary>
+        public ObjectHandle[] SelectWave(ObjectHandle node, ObjectHandle line)
+        {
+            return Handles(Matrix.SelectWave(node.ToInt32(), line.ToInt32()));
+        }
+
+        /// <summary>
+        /// The text from the line to the node, each symbol in brackets.
+        /// </summary>
+        public string ObtainPath(ObjectHandle node, ObjectHandle line, ObjectHandle wave)
+        {
+            return Matrix.ObtainPath(node.ToInt32(), line.ToInt32());
+        }
+
+        /// <summary>
+        /// The text of a text object, each symbol in brackets.
+        /// </summary>
+        public string ObtainText(IComposite text)
+        {
+            if (text == null)
+                return string.Empty;
+            string value = Matrix.TextOf(text.GroundHandle.ToInt32());
+            return VNPI.SemioticMatrix.Track(value != null ? value : Convert.ToString(text.Component));
+        }
+
+        static ObjectHandle[] Handles(int[] handles)
+        {
+            ObjectHandle[] res = new ObjectHandle[handles.Length];
+            for (int i = 0; i < handles.Length; i++)
+                res[i] = new ObjectHandle(handles[i]);
+            return res;
+        }
+
+        unsafe public void ReviveSector(ObjectHandle plasma)
         {
             using(NativeObject _nat_this = Reference.AttachNativeObject())
             {
@@ -39,6 +145,7 @@ namespace Caldezo.Runtime
                 try
                 {
                     Module.M2Facade__ReviveSector(_this, (void*)plasma.ToInt32());
+                    m_MatrixCreated = true;
                 }
                 finally
                 {

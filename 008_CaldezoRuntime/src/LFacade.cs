@@ -16,6 +16,16 @@ namespace Caldezo.Runtime {
 		{
 		}
 
+		/// <summary>
+		/// A facade over the semiotic sectors of the workspace; CreateSector or ReviveSector picks one.
+		/// </summary>
+		public static unsafe LFacade CreateInstance(IWorkspace workspace)
+		{
+			LFacade facade = new LFacade(new DirectReference(Module.CreateFacade(workspace, 0)), false);
+			facade.m_Workspace = workspace;
+			return facade;
+		}
+
 		#endregion
 
 		#region Nested types declarations
@@ -25,6 +35,7 @@ namespace Caldezo.Runtime {
 		#endregion
 
 		#region Field members declarations
+		internal IWorkspace m_Workspace;
 		#endregion
 
 		#region Explicit interface implementations
@@ -40,9 +51,77 @@ namespace Caldezo.Runtime {
 		#endregion
 
 		#region Public methods and operators
+
+			public unsafe ObjectHandle CreateSector()
+			{
+				ObjectHandle plasma = m_Workspace.NextSequence();
+				Module.VnpiEnterOperativeLock();
+				try
+				{
+					using (NativeObject nativeObject = Reference.AttachNativeObject())
+						Module.M1Facade__CreateSector((VNPI._s_root_GenericObject*)nativeObject.ObjectIntPtr.ToPointer(), plasma.ToInt32());
+				}
+				finally
+				{
+					Module.VnpiLeaveOperativeLock();
+				}
+				return plasma;
+			}
+
+			/// <summary>
+			/// The text object of the text, made unless readOnly; the same text gives the same handle.
+			/// </summary>
+			public unsafe ObjectHandle[] ParseToken(string text, [MarshalAs(UnmanagedType.U1)] bool readOnly)
+			{
+				using (NativeObject nativeObject = Reference.AttachNativeObject())
+				{
+					int[] handles = Module.Matrix((VNPI._s_root_GenericObject*)nativeObject.ObjectIntPtr.ToPointer()).ParseToken(text, readOnly);
+					ObjectHandle[] res = new ObjectHandle[handles.Length];
+					for (int i = 0; i < handles.Length; i++)
+						res[i] = new ObjectHandle(handles[i]);
+					return res;
+				}
+			}
+
+			/// <summary>
+			/// Any object of the workspace by its ground handle: the texts, and the components that use them.
+			/// </summary>
+			public unsafe IComposite AttachConnector(ObjectHandle ground)
+			{
+				using (NativeObject nativeObject = Reference.AttachNativeObject())
+					return Module.AttachFacadeObject((VNPI._s_root_GenericObject*)nativeObject.ObjectIntPtr.ToPointer(), ground.ToInt32());
+			}
+
+			/// <summary>
+			/// Steps the fringe over the symbol of the character.
+			/// </summary>
+			[return: MarshalAs( UnmanagedType.U1 )]
+			public unsafe bool StrokeNode(char ch, [MarshalAs(UnmanagedType.U1 )] bool readOnly)
+			{
+				void* symbol = null;
+				using (NativeObject nativeObject = Reference.AttachNativeObject())
+					Module.M1Facade__ResolveChar((VNPI._s_root_GenericObject*)nativeObject.ObjectIntPtr.ToPointer(), ch, &symbol, readOnly ? 1 : 0);
+				return StrokeNode(new ObjectHandle((int)symbol), readOnly);
+			}
+
+			/// <summary>
+			/// The text objects whose text ends at the fringe.
+			/// </summary>
+			public unsafe ObjectHandle[] SelectWave()
+			{
+				using (NativeObject nativeObject = Reference.AttachNativeObject())
+				{
+					int[] handles = Module.Matrix((VNPI._s_root_GenericObject*)nativeObject.ObjectIntPtr.ToPointer()).ObtainFringe();
+					ObjectHandle[] res = new ObjectHandle[handles.Length];
+					for (int i = 0; i < handles.Length; i++)
+						res[i] = new ObjectHandle(handles[i]);
+					return res;
+				}
+			}
+
 		#endregion // Public methods and operators
 
-			public override unsafe void ReviveSector(ObjectHandle plasma)
+			public unsafe void ReviveSector(ObjectHandle plasma)
 			{
 				Module.VnpiEnterOperativeLock();
 				

@@ -204,6 +204,13 @@ namespace Caldezo.Vocabulary.Library
 				m_WMaster = null;
 			}
 
+			// Once this instance is shut down, a new one opens its database again.
+			if(m_Instance == this)
+			{
+				m_Instance = null;
+				KOKIS = KernelObjectKindIdState.Unregister;
+			}
+
 			base.Shutdown ();
 		}
 
