@@ -41,8 +41,8 @@ namespace Caldezo.Runtime {
 			if(m_Domain==sender) {
 				m_Domain.Disposing -= OnDomainDisposing;
 				m_Domain = null;
-				// closing the workspace writes its store
-				KernelObject.m_Ground.Save();
+				// closing the workspace writes and closes its store
+				KernelObject.m_Ground.Close();
 			}
 		}
 

@@ -70,11 +70,14 @@ namespace Caldezo.Runtime
 
 		public IDiaphragm CurrentObjectMother => m_Mother;
 
+		/// <summary>
+		/// The file that the vendor registered under the handle; null for an object of a liquid memory.
+		/// </summary>
 		static string FileOf(IConnector vendor, ObjectHandle file)
 		{
-			KernelObject entry = NativeWarden.KernelOf(vendor).Child(file.ToInt32());
-			if (entry == null || entry.Kind != KernelObject.File) throw new NativeException(file, "No file " + file + " with this vendor.");
-			return (string)entry.Value;
+			KernelObject entry = NativeWarden.KernelOf(vendor).m_Ground.Get(file.ToInt32());
+			if (entry == null) throw new NativeException(file, "No file " + file + " with this vendor.");
+			return entry.Kind == KernelObject.File ? (string)entry.Value : null;
 		}
 
 		static KernelGround GroundOf(IConnector ground)
