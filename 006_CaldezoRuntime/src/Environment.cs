@@ -128,7 +128,10 @@ namespace Caldezo.Runtime
 			if (domain == null) throw new NativeException(root, "No object " + root + " for the domain.");
 			domain.Kind = KernelObject.Domain;
 			domain.Value = name;
-			domain.Link = store.Allocate(KernelObject.Sector).Handle;
+			KernelObject sector = store.Allocate(KernelObject.Sector);
+			// a new sector hands out plasma handles from 65536 on; the lower ones are left to the schema's fixed handles
+			sector.Sequence = 0xFFFF;
+			domain.Link = sector.Handle;
 			return BindDomain(domain, ground, factory, true);
 		}
 
