@@ -83,6 +83,7 @@ namespace Caldezo.Runtime
 		{
 			DomainConnector domain = DomainOf(kernelObject);
 			if (domain == null || domain.m_Activator == null) return null;
+			kernelObject.Revived = true;
 			object instance = null;
 			ObjectHandle kind = new ObjectHandle(kernelObject.Kind);
 			domain.m_Activator.CreateInstance(domain.PeekDomain(), new ObjectHandle(kernelObject.TypeId), null, ref instance, ref kind);

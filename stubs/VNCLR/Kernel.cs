@@ -42,6 +42,8 @@ namespace VNPI
 		/// </summary>
 		internal static Func<KernelObject, object> Revive;
 		bool m_Reviving;
+		// set once an activator was asked for the component, so one that gives none is not asked again
+		internal bool Revived;
 
 		internal unsafe _s_root_GenericObject* Pointer
 		{
@@ -62,7 +64,7 @@ namespace VNPI
 		internal object GetComponent()
 		{
 			if (IsScalar) return Value;
-			if (Component == null && TypeId != 0 && Revive != null && !m_Reviving)
+			if (Component == null && TypeId != 0 && Revive != null && !m_Reviving && !Revived)
 			{
 				m_Reviving = true;
 				try { Revive(this); }
