@@ -1,5 +1,4 @@
 using Caldezo;
-using Caldezo.Typedef;
 using Caldezo.Integrator;
 
 namespace Caldezo.Vocabulary

@@ -1,5 +1,4 @@
 using Caldezo;
-using Caldezo.IO;
 using Caldezo.Runtime;
 using Caldezo.Integrator;
 using Caldezo.Specialized;

@@ -1,9 +1,9 @@
 using System.Collections;
 
 using Caldezo;
-using Caldezo.IO;
 using Caldezo.Integrator;
 using Caldezo.Management;
+using Utilites = Caldezo.Management.Utilites;
 using Caldezo.Specialized;
 using Caldezo.Reflection;
 using Caldezo.Runtime;

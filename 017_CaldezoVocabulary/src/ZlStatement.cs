@@ -1,11 +1,11 @@
 using System.IO;
 
 using Caldezo;
-using Caldezo.IO;
 using Caldezo.Runtime;
 using Caldezo.Integrator;
 using Caldezo.Specialized;
 using Caldezo.Management;
+using Utilites = Caldezo.Management.Utilites;
 
 namespace Caldezo.Vocabulary
 {
@@ -133,7 +133,7 @@ namespace Caldezo.Vocabulary
 
 
 
-        public void Serialize(SerializeDirection direction, IConnector connector, Stream stream)
+        public void Serialize(SerializeDirection direction, IConnector connector, System.IO.Stream stream)
         {
             switch (direction)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 
 using Caldezo;
-using Caldezo.IO;
 using Caldezo.Integrator;
 using Caldezo.Specialized;
 using Caldezo.Management;

@@ -1,0 +1,119 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Caldezo;
+using Caldezo.Data;
+using Caldezo.Integrator;
+using Caldezo.Runtime;
+using Caldezo.Vocabulary;
+using Caldezo.Vocabulary.DataModel;
+using Caldezo.Vocabulary.Library;
+using Xunit;
+
+namespace Caldezo.Tests.Vocabulary
+{
+	/// <summary>
+	/// A new dictionary through the headless Library.Application: attributes Sg/Pl, specifiers NSg/NPl,
+	/// the ending transform N1 (NSg "", NPl "s", example "cat") and the statement "dog" of N1.
+	/// </summary>
+	public class LibraryTests : System.IDisposable
+	{
+		readonly string m_File = Path.Combine(Path.GetTempPath(), "voc-" + Guid.NewGuid().ToString("N") + ".vnn");
+
+		public void Dispose()
+		{
+			File.Delete(m_File);
+		}
+
+		Caldezo.Vocabulary.Library.Application Open()
+		{
+			// the template ships beside the library (the test runner shadow-copies the library alone)
+			return new Caldezo.Vocabulary.Library.Application(m_File, "", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Vocabulary.xvnn"));
+		}
+
+		Caldezo.Vocabulary.Library.Application NewDictionary()
+		{
+			Caldezo.Vocabulary.Library.Application app = Open();
+			Assert.NotNull(app.m_WMaster);
+			VocabularyImport import = new VocabularyImport(app.MasterContext, app.m_WMaster);
+			import.Attribute("Sg", "singular", "number");
+			import.Attribute("Pl", "plural", "number");
+			import.Specifier("NSg", "Sg");
+			import.Specifier("NPl", "Pl");
+			import.EndingTransform("N1", "cat", new string[] { "NSg", "" }, new string[] { "NPl", "s" });
+			import.Statement("dog", "N1");
+			return app;
+		}
+
+		static string Forms(WordInfo[] infos)
+		{
+			return string.Join(" ", infos.SelectMany(wi => wi.WordFormInfoList.Cast<WordFormInfo>())
+				.Select(f => f.Word + ":" + f.SpecifierName).OrderBy(s => s, StringComparer.Ordinal));
+		}
+
+		static string Reopened(Caldezo.Vocabulary.Library.Application app, Func<Transform, WordInfo[]> job)
+		{
+			Transform t = new Transform(app.MasterContext, app.m_WMaster);
+			return Forms(job(t));
+		}
+
+		[Fact]
+		public void TransformWordGivesTheParadigm()
+		{
+			string before, after;
+			using (var app = NewDictionary())
+			{
+				Transform t = new Transform(app.MasterContext, app.m_WMaster);
+				before = Forms(t.TransformWord("dogs"));
+				Assert.Equal("", Forms(t.TransformWord("xyz")));
+				app.Shutdown();
+			}
+			Assert.Equal("dog:NSg dogs:NPl", before);
+			using (var app = Open())
+			{
+				after = Reopened(app, t => t.TransformWord("dogs"));
+				app.Shutdown();
+			}
+			Assert.Equal(before, after);
+		}
+
+		[Fact]
+		public void MorphologicalAnalysisGivesTheFormsOfTheWord()
+		{
+			using (var app = NewDictionary())
+			{
+				Transform t = new Transform(app.MasterContext, app.m_WMaster);
+				WordInfo[] infos = t.MorphologicalAnalysisOfWord("cats");
+				Assert.Equal("cats:NPl", Forms(infos));
+				Assert.Equal("N1", infos[0].EndingTransform);
+				WordFormInfo form = (WordFormInfo)infos[0].WordFormInfoList[0];
+				Assert.Equal("plural", ((AttributeInfo)form.AttributesList[0]).DisplayName);
+				Assert.Empty(t.MorphologicalAnalysisOfWord("dogz"));
+				app.Shutdown();
+			}
+			using (var app = Open())
+			{
+				Assert.Equal("cats:NPl", Reopened(app, t => t.MorphologicalAnalysisOfWord("cats")));
+				app.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void LemmatizeGivesThePrimaryForm()
+		{
+			using (var app = NewDictionary())
+			{
+				Transform t = new Transform(app.MasterContext, app.m_WMaster);
+				Assert.Equal("dog:NSg", Forms(t.Lemmatize("dogs")));
+				Assert.Empty(t.Lemmatize("xyz"));
+				app.Shutdown();
+			}
+			using (var app = Open())
+			{
+				Assert.Equal("cat:NSg", Reopened(app, t => t.Lemmatize("cats")));
+				app.Shutdown();
+			}
+		}
+	}
+}
