@@ -48,12 +48,12 @@ namespace Caldezo.Expert.Console
 		/// </summary>
 		protected override IContextFactory CreateContextFactory()
 		{
-      string current = Environment.CurrentDirectory;
+      string current = System.Environment.CurrentDirectory;
       string appDir = this.ApplicationDirectory;
 
       string databaseFilePath = Path.Combine(current, this.DatabaseFileName);
       string traceFilePath = Path.Combine(current, "Caldezo.Expert.Console.log");
-      string backupDirectory = Path.Combine(appDir, @"Elex\Import\elexdb");
+      string backupDirectory = Path.Combine(appDir, "Elex", "Import", "elexdb");
 
       return new SimpleContextFactory(this, databaseFilePath, traceFilePath, 4, true, backupDirectory, true);
     }

@@ -161,7 +161,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
       }
 
       Application context = new Application();
-      context.MasterContextDomainName = Concepts.CaldezoExpertElexDomainName;
+      context.MasterContextDomainName = Caldezo.Elex.Specialized.Concepts.CaldezoExpertElexDomainName;
       context.DatabaseFileName = source_file;
       // Instance is set before Initialize so code reached during initialization can find the
       // application.
@@ -170,7 +170,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
 
       // Kind ids are registered after the context is initialized and before any knowledge base is
       // opened.
-      KernelObjectKindId.Register();
+      Caldezo.Runtime.Extension.KernelObjectKindId.Register();
 
       try
       {
@@ -254,7 +254,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
     /// </summary>
     public static void SaveInputs(KnowledgeBase kb, StringBuilder sb, bool enabled)
     {
-      sb.Append("Description;Value" + Environment.NewLine);
+      sb.Append("Description;Value" + System.Environment.NewLine);
 
       for (int index = 0; index < kb.ElexNodesView.Count; index++)
       {
@@ -275,14 +275,14 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
           int value = kb.GetNodeValue(nodeView);
           // Each row ends with a trailing separator, e.g. "Speed;3;", which LoadInputs tolerates
           // because it reads columns by header index.
-          sb.Append(description + ";" + value + ";" + Environment.NewLine);
+          sb.Append(description + ";" + value + ";" + System.Environment.NewLine);
         }
       }
     }
 
     public static void SaveOutputs(KnowledgeBase kb, StringBuilder sb)
     {
-      sb.Append("Description;Value" + Environment.NewLine);
+      sb.Append("Description;Value" + System.Environment.NewLine);
 
       for (int index = 0; index < kb.ElexNodesView.Count; index++)
       {
@@ -294,7 +294,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
 
         string description = Convert.ToString(nodeView[KnownNames.Description]);
         int value = kb.GetNodeValue(nodeView);
-        sb.Append(description + ";" + value + ";" + Environment.NewLine);
+        sb.Append(description + ";" + value + ";" + System.Environment.NewLine);
 
       }
     }
@@ -324,7 +324,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
 
       // Splitting on both CR and LF yields an empty string between them; such lines, like unknown
       // descriptions, find no node and are skipped.
-      foreach (string line in text.Split(Environment.NewLine.ToCharArray()))
+      foreach (string line in text.Split(System.Environment.NewLine.ToCharArray()))
       {
         string[] pieces = line.Split(new char[] { ';' });
 
