@@ -20,12 +20,13 @@ namespace Caldezo.Management
 	// <scalar Type="System.String">text</scalar> (Type is a .NET type name; an empty text is an
 	// empty string, or no value for other types; Caldezo.ObjectHandle values are handles),
 	// <stream> (base64 text) or <object Kind="n">; an optional TypeId="h" names its type. A warden
-	// lists its children as <item PlasmaHandle="h" GroundHandle="g"/>; the object G is the sector,
-	// where each named object is listed under its handle. A handle h is a number (kept as it is,
-	// or renumbered on a merge import when it is at least Concepts.FirstUserHandle), "#n" (kept)
-	// or "?Table.Field='value'" (the row of that table, looked up once the rest is imported). An
-	// item without GroundHandle puts the named object h itself into the warden. Objects that exist
-	// already under a handle are kept, and the file's children are added to them.
+	// lists its children as <item PlasmaHandle="h" GroundHandle="g"/>. The object G is the sector:
+	// its items (plain numbers) are the database's named objects (Specialized.Concepts has the
+	// system ones). A handle h is a number (kept, or renumbered on a merge import when it is at
+	// least Concepts.FirstUserHandle), "#n" (kept) or "?Table.Field='value'" (the row of that
+	// table, looked up once the rest is imported). An item without GroundHandle puts the named
+	// object h itself into the warden. Objects that exist already under a handle are kept and get
+	// the file's children added; S only raises the database's sequence.
 	public sealed partial class Utilites
 	{
 		/// <summary>

@@ -182,5 +182,33 @@ namespace Caldezo.Tests.Integrator
 				Assert.Equal(6, tables.Count);
 			app.Shutdown();
 		}
+
+		[Fact]
+		public void VectorTakesANewRowByItsObjectHandle()
+		{
+			TestApplication app = TestApplication.Open(PathOf("vector.db"));
+			ObjectHandle readOnly = Caldezo.Specialized.Concepts.ReadOnlyAttribute;
+			using (TableView tables = Caldezo.Management.Utilites.GetView(app.MasterContext, "Tables"))
+			{
+				ComponentItemView messages = tables[tables.Find(tables.GetItemProperties(null)["Name"], "Messages")];
+				int count;
+				using (VectorView columns = messages["SelectedAttributes"] as VectorView)
+				{
+					count = columns.Count;
+					int added = -1;
+					columns.ListChanged += delegate(object sender, System.ComponentModel.ListChangedEventArgs e) { if (added < 0) added = e.NewIndex; };
+					ComponentItemView column = columns.AddNew();
+					Assert.Equal(count, added);
+					Assert.Same(column, columns[count]);
+					column[Caldezo.Specialized.KnownNames.ObjectHandle] = readOnly;
+				}
+				using (VectorView columns = messages["SelectedAttributes"] as VectorView)
+				{
+					Assert.Equal(count + 1, columns.Count);
+					Assert.True(columns.ContainsObject(readOnly));
+				}
+			}
+			app.Shutdown();
+		}
 	}
 }
