@@ -210,5 +210,32 @@ namespace Caldezo.Tests.Integrator
 			}
 			app.Shutdown();
 		}
+
+		[Fact]
+		public void MergeFileAddsARowWithANewHandle()
+		{
+			string template = PathOf("notes.xml");
+			File.WriteAllText(template, NotesTemplate);
+			TestApplication app = TestApplication.Open(PathOf("merge.db"), template);
+			// the row 1003 of the file goes into the Notes table found by name, under a new handle
+			const string merge = @"<workspace sequence='1' SectorGround='1'>
+  <warden GroundHandle='1'><item PlasmaHandle='1003' GroundHandle='2'/><item PlasmaHandle='19' GroundHandle='3'/></warden>
+  <warden GroundHandle='2' TypeId='10'><item PlasmaHandle='6' GroundHandle='4'/></warden>
+  <scalar GroundHandle='4' Type='System.String'>merged</scalar>
+  <warden GroundHandle='3'><item PlasmaHandle='8' GroundHandle='5'/></warden>
+  <warden GroundHandle='5'><item PlasmaHandle=""?Tables.Name='Notes'"" GroundHandle='6'/></warden>
+  <warden GroundHandle='6'><item PlasmaHandle='8' GroundHandle='7'/></warden>
+  <warden GroundHandle='7'><item PlasmaHandle='1003'/></warden>
+</workspace>";
+			using (System.Xml.XmlTextReader xr = new System.Xml.XmlTextReader(new StringReader(merge)))
+				Caldezo.Management.Utilites.ImportDatabase(app.MasterContext.Workspace, xr, new Hashtable());
+			using (TableView notes = Caldezo.Management.Utilites.GetView(app.MasterContext, "Notes"))
+			{
+				Assert.Equal(new object[] { "first", "second", "merged" }, Column(notes, "Description").ToArray());
+				Assert.NotEqual(new ObjectHandle(1003), notes[2].ObjectHandle);
+				Assert.NotEqual(notes[2].ObjectHandle, notes.AddNew().ObjectHandle);
+			}
+			app.Shutdown();
+		}
 	}
 }
