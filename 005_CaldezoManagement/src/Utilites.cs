@@ -333,7 +333,7 @@ namespace Caldezo.Management
 			{
 				XmlAttribute attGround = item.Attributes["GroundHandle"];
 				XmlAttribute attPlasmaHandle = item.Attributes["PlasmaHandle"];
-				ObjectHandle plasmaHandle = ObjectHandle.Parse(attPlasmaHandle.Value);
+				ObjectHandle plasmaHandle = ObjectHandle.Parse(attPlasmaHandle.Value.TrimStart('#'));
 				ObjectHandle ground = ObjectHandle.Parse(attGround.Value);
 				if (map[plasmaHandle] != null)
 					throw new Exception("PlasmaHandle = '"+plasmaHandle.ToString()+"' is duplicated");

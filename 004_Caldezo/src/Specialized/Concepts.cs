@@ -62,7 +62,7 @@ namespace Caldezo.Specialized
         /// </summary>
         static Concepts()
         {
-            FirstUserHandle = new ObjectHandle(65536);
+            FirstUserHandle = new ObjectHandle(1000);
             GroundHandleAttribute = new ObjectHandle(1);
             KindIdHandleAttribute = new ObjectHandle(2);
             TypeIdHandleAttribute = new ObjectHandle(3);
