@@ -8,7 +8,6 @@ using Caldezo.Integrator;
 using Caldezo.Management;
 using Caldezo.Runtime;
 using Caldezo.Runtime.Semiotics;
-using Caldezo.Typedef;
 using Caldezo.Vocabulary;
 using Caldezo.Vocabulary.Library;
 using Caldezo.Windows.Forms;
@@ -31,7 +30,7 @@ namespace Caldezo.Vocabulary
         /// </summary>
         static AppUiService()
         {
-            KernelObjectKindId.Register();
+            Caldezo.Runtime.Semiotics.KernelObjectKindId.Register();
         }
 
         public AppUiService()

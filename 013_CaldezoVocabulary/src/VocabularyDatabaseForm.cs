@@ -7,13 +7,12 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Caldezo.Data;
-using Caldezo.Typedef;
 using Caldezo.Windows.Forms;
 
 using Caldezo.Runtime;
 using Caldezo.Management;
+using Utilites = Caldezo.Management.Utilites;
 
-using Caldezo.Integrator.Typedef.KernelInternal;
 
 namespace Caldezo.Vocabulary
 {
@@ -309,7 +308,7 @@ namespace Caldezo.Vocabulary
 					k.Component=mh;
 				}
 				string s=string.Empty;
-				s=s+"MH = "+mh.ToString()+Environment.NewLine;
+				s=s+"MH = "+mh.ToString()+System.Environment.NewLine;
 			}
 		}
 
@@ -564,7 +563,7 @@ namespace Caldezo.Vocabulary
 						{
 							ZlTransform zt=(ZlTransform)ic.Component;
 							ForExportWords fe=new ForExportWords();
-							fe.TransformName=Convert.ToString(Caldezo.Integrator.Utilites.ObtainComponent(ic,Caldezo.Specialized.Concepts.NameAttribute));
+							fe.TransformName=Convert.ToString(Caldezo.Integrator.Utilites.ObtainComponent((IContainer)ic,Caldezo.Specialized.Concepts.NameAttribute));
 							fe.FlexiaList=ZlTransform.GetFlexiaSortedList(ic);
 							ObjectHandle pSpHandle=(ObjectHandle)zt.GetAttributeVal("PrimarySpecifier");
 							fe.PrimarySpecFlexia=zt.GetAttributeComponent(pSpHandle).ToString();
@@ -803,9 +802,9 @@ namespace Caldezo.Vocabulary
 
 		private void m_TextBox1_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
-			// Enter sends '\r', which is part of Environment.NewLine on Windows. Marking it
+			// Enter sends '\r', which is part of System.Environment.NewLine on Windows. Marking it
 			// handled keeps it out of the single-line box, and Enter runs Transform.
-			if (Environment.NewLine.IndexOf(e.KeyChar)>=0)
+			if (System.Environment.NewLine.IndexOf(e.KeyChar)>=0)
 			{
 				e.Handled=true;
 				this.m_btnTransform_Click(sender, e);

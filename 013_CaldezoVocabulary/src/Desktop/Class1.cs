@@ -20,7 +20,8 @@ namespace Caldezo.Vocabulary.Desktop
 	{
 		Standard,
 		Indexing,
-		Vector
+		Vector,
+		Text
 	}
 
 }

@@ -10,7 +10,7 @@ using Caldezo.Windows.Forms.Reflection;
 using Caldezo.Windows.Forms;
 using Caldezo.Vocabulary.Desktop;
 using Caldezo;
-using Caldezo.Vocabulary.Concepts;
+using static Caldezo.Vocabulary.Concepts;
 using Caldezo.Vocabulary;
 using Caldezo.Data;
 
@@ -19,7 +19,7 @@ namespace Caldezo.Vocabulary.Desktop
 	/// <summary>
 	/// Summary description for ExportCSV.
 	/// </summary>
-	public class ExportCSV
+	public partial class ExportCSV
 	{
 		private DomainContext m_DomainContext;
 		private HFacade m_WMaster; 
@@ -194,7 +194,7 @@ namespace Caldezo.Vocabulary.Desktop
 							PrefixModelSpecifierName = "";
 							EndingModelSpecifierName = "";
 
-							using(IComposite PrefixModelSpecifierNameCT = currentStObj.AttachConnector(PrefixModelSpecifierHandle))
+							using(IComposite PrefixModelSpecifierNameCT = ((IContainer)currentStObj).AttachConnector(PrefixModelSpecifierHandle))
 							{
 								if (PrefixModelSpecifierNameCT != null)
 								{ 
@@ -215,7 +215,7 @@ namespace Caldezo.Vocabulary.Desktop
 								}
 							}
 
-							using(IComposite EndingModelSpecifierNameCT = currentStObj.AttachConnector(EndingModelSpecifierHandle))
+							using(IComposite EndingModelSpecifierNameCT = ((IContainer)currentStObj).AttachConnector(EndingModelSpecifierHandle))
 							{
 								if (EndingModelSpecifierNameCT != null)
 								{
@@ -232,7 +232,7 @@ namespace Caldezo.Vocabulary.Desktop
 								}
 							}
 
-							using(IComposite WordBaseCT = currentStObj.AttachConnector(WordBaseHandle))
+							using(IComposite WordBaseCT = ((IContainer)currentStObj).AttachConnector(WordBaseHandle))
 							{
 								// When an HFacade is available, the word base is its filtered
 								// text. Otherwise the raw component value is used.

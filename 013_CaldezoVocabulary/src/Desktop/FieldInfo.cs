@@ -1,10 +1,5 @@
 namespace Caldezo.Vocabulary.Desktop
 {
-	public enum WayOfDataRecording
-	{
-		RecordInSyntax,
-			RecordInSemantics
-	}
 	/// <summary>
 	/// Maps a CSV column to an attribute, together with its source table, a load flag and how it is
 	/// recorded. The values are fixed at construction.

@@ -6,14 +6,6 @@ using System.Collections;
 namespace Caldezo.Vocabulary.Desktop
 {
 	/// <summary>
-	/// Chooses which FieldInfo property FindIndex and Contains compare against.
-	/// </summary>
-	public enum FindFieldContains
-	{
-		FieldNameInCSV,
-			AttributeName
-	}
-	/// <summary>
 	/// An ordered list of FieldInfo. Lookups are linear and return the first match. Duplicates are
 	/// allowed.
 	/// </summary>

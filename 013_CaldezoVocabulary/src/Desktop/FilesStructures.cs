@@ -2,10 +2,7 @@ using System.Collections;
 
 using Caldezo;
 using Caldezo.Data;
-using Caldezo.Get;
 using Caldezo.Management;
-using Caldezo.Z;
-using Caldezo.Zms;
 
 namespace Caldezo.Vocabulary.Desktop
 {

@@ -9,7 +9,7 @@ using Caldezo.Collections.Specialized;
 using Caldezo.Integrator;
 using Caldezo.Management;
 using Caldezo.Vocabulary;
-using Caldezo.Vocabulary.Concepts;
+using static Caldezo.Vocabulary.Concepts;
 using Caldezo.Windows.Forms;
 using Caldezo.Runtime;
 
@@ -256,7 +256,7 @@ namespace Caldezo.Vocabulary.Desktop
             { for (int i = 0; i < viewS.Count; i++)
               { using (IComposite spSpec = viewS[i].GetComposite())
                 { if (spSpec != null)
-                    Caldezo.Integrator.Utilites.EngageConnector(container, viewS[i].ObjectHandle, spSpec, true);
+                    Caldezo.Integrator.Utilites.EngageConnector(container, viewS[i].ObjectHandle);
                 }
               }
             }
@@ -498,7 +498,7 @@ namespace Caldezo.Vocabulary.Desktop
             try
             {
               // Each group is logged with the count of statements accepted before it.
-              byte[] buffer = Encoding.Default.GetBytes("[" + strNames + "] " + NumberValid.ToString() + Environment.NewLine); fslog.Write(buffer, 0, buffer.Length); fslog.Flush();
+              byte[] buffer = Encoding.Default.GetBytes("[" + strNames + "] " + NumberValid.ToString() + System.Environment.NewLine); fslog.Write(buffer, 0, buffer.Length); fslog.Flush();
               string transformPrefix = string.Empty;
               string transformEnding = string.Empty;
               //в инфо определяем, какой именно "трансформ" является префиксным
@@ -525,7 +525,7 @@ namespace Caldezo.Vocabulary.Desktop
               { string wordform = alValues[alc].ToString();
                 string wordBase = VerifyStatement(checkFlexia, transformPrefix, wordform, transformEnding, strNames);
                 CreateStatement(htZlStatements, viewS, wordBase, strNames, compPrefixTransform, compEndingTransform, statementProps, grammarSensitive);
-                buffer = Encoding.Default.GetBytes(wordform + " " + transformEnding + Environment.NewLine); fslog.Write(buffer, 0, buffer.Length); fslog.Flush();
+                buffer = Encoding.Default.GetBytes(wordform + " " + transformEnding + System.Environment.NewLine); fslog.Write(buffer, 0, buffer.Length); fslog.Flush();
                 NumberValid++;
               }
             }
@@ -681,8 +681,8 @@ namespace Caldezo.Vocabulary.Desktop
     { if (compText is IContainer)
         ((IContainer)compText).EngageConnector(compItem.PlasmaHandle, compItem);
       else
-        if (compText is Stream)
-        { Stream str = compText as Stream;
+        if (compText is System.IO.Stream)
+        { System.IO.Stream str = compText as System.IO.Stream;
           HandleCollection hc = new HandleCollection();
           if (str.Length > 0)
           { str.Seek(0, SeekOrigin.Begin);

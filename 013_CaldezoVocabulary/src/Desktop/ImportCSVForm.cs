@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using Caldezo;
 using Caldezo.Data;
-using Caldezo.Get;
 using Caldezo.Management;
 using Wnd = Caldezo.Windows.Forms;
 
@@ -395,13 +394,13 @@ namespace Caldezo.Vocabulary.Desktop
 				// were not imported, and attributes or specifiers alone leave the grid unchanged.
 				if ( bolStatements )
 				{
-					tvZlStatements = Utilites.GetView( dbForm.DomainContext, "ZlStatements" );
+					tvZlStatements = Caldezo.Management.Utilites.GetView( dbForm.DomainContext, "ZlStatements" );
 					dbForm.m_DataGrid1.DataSource = tvZlStatements;
 				}
 				else
 					if ( bolTransforms )
 					{
-						tvTransforms = Utilites.GetView( dbForm.DomainContext, "ZlTransforms" );
+						tvTransforms = Caldezo.Management.Utilites.GetView( dbForm.DomainContext, "ZlTransforms" );
 						dbForm.m_DataGrid1.DataSource = tvTransforms;
 					}
 				System.DateTime dt2 = DateTime.Now;

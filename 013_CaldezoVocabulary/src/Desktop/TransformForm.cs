@@ -4,7 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 using Caldezo.Vocabulary.DataModel;
 using Caldezo.Vocabulary.Library;
-using Caldezo.Typedef;
 using Caldezo.Runtime;
 using Caldezo.Integrator;
 
@@ -240,12 +239,12 @@ namespace Caldezo.Vocabulary.Desktop
 
                 foreach(DictionaryEntry de in hash)
                 {
-                    s2.Append("Statement: " + de.Key.ToString() + Environment.NewLine);
+                    s2.Append("Statement: " + de.Key.ToString() + System.Environment.NewLine);
                     Hashtable hs=(Hashtable)de.Value;
 
                     foreach(DictionaryEntry de_in in hs)
                     {
-                        s2.Append(de_in.Key.ToString()+ Environment.NewLine);
+                        s2.Append(de_in.Key.ToString()+ System.Environment.NewLine);
                         ArrayList al=(ArrayList)de_in.Value;
 
                         for(int i=0; i < al.Count; i++)
@@ -263,7 +262,7 @@ namespace Caldezo.Vocabulary.Desktop
                                     s2.Append(", ");
                                 }
                             }
-                            s2.Append(")" + Environment.NewLine);
+                            s2.Append(")" + System.Environment.NewLine);
                         }
                     }
                 }
@@ -298,7 +297,7 @@ namespace Caldezo.Vocabulary.Desktop
                             txtResult.Text += EAI.DisplayName + ", ";
                         }
                         // Drops the trailing ", " left by the loop before closing the parenthesis.
-                        txtResult.Text = txtResult.Text.Substring(0, txtResult.Text.Length - 2) + ")" + Environment.NewLine;
+                        txtResult.Text = txtResult.Text.Substring(0, txtResult.Text.Length - 2) + ")" + System.Environment.NewLine;
                     }
                 }
             }
@@ -324,7 +323,7 @@ namespace Caldezo.Vocabulary.Desktop
                     for (int i = 0; i < cwi_array.Length; i++)
                     {
                         txtResult.Text += "PrefixTransform: " + cwi_array[i].PrefixTransform;
-                        txtResult.Text += "; EndingTransform: " + cwi_array[i].EndingTransform + Environment.NewLine;
+                        txtResult.Text += "; EndingTransform: " + cwi_array[i].EndingTransform + System.Environment.NewLine;
                         // Reset for each WordInfo, so a Statement header is printed again when the
                         // next WordInfo starts.
                         string ts = "";
@@ -336,10 +335,10 @@ namespace Caldezo.Vocabulary.Desktop
                             // forms with the same Statement share one header.
                             if (ts != cwfi.Statement)
                             {
-                                txtResult.Text += "Statement: " + cwfi.Statement + Environment.NewLine;
+                                txtResult.Text += "Statement: " + cwfi.Statement + System.Environment.NewLine;
                                 ts = cwfi.Statement;
                             }
-                            txtResult.Text += cwfi.Word + Environment.NewLine;
+                            txtResult.Text += cwfi.Word + System.Environment.NewLine;
                         }
                     }
                 }
@@ -371,10 +370,10 @@ namespace Caldezo.Vocabulary.Desktop
 
         private void txtWordForm_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Enter arrives as '\r', which is part of Environment.NewLine on Windows. Marking it
+            // Enter arrives as '\r', which is part of System.Environment.NewLine on Windows. Marking it
             // handled keeps the key from reaching the single-line box, and only Transform runs on
             // Enter.
-            if (Environment.NewLine.IndexOf(e.KeyChar) >= 0)
+            if (System.Environment.NewLine.IndexOf(e.KeyChar) >= 0)
             {
                 e.Handled = true;
                 btnTransform_Click(sender, e);

@@ -87,7 +87,7 @@ namespace Caldezo.WorkWithFormsOfDatabases
 				(
 				(Caldezo.Integrator.Application)app,DBPath,null,4,true,"",false);
 
-			IWorkspace IConn = Factory.LoadContext(DBPath);
+			IWorkspace IConn = Factory.LoadContext(DBPath, false);
 			Reval = ((IConnector)IConn).Component as DomainContext;
 			app.AddDomain(Reval);
 
