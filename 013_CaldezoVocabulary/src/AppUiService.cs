@@ -91,9 +91,42 @@ namespace Caldezo.Vocabulary
             VocabularyDatabaseForm m = new VocabularyDatabaseForm();
             m.SetConnector(SerializeDirection.Output, new SurrogateComposite(c.Workspace));
             m.MdiParent = Caldezo.Windows.Forms.Application.Instance.PrimaryWindow;
+            // The form reads the semiotic sector of the database (60001/60002) before any job uses it.
+            m.PreOpen();
             m.Show();
 
             return m;
+        }
+
+        /// <summary>
+        /// Message "New": a new dictionary database from the vocabulary template, shown in its form.
+        /// </summary>
+        private static void New()
+        {
+            Caldezo.Windows.Forms.Application app = Caldezo.Windows.Forms.Application.Instance;
+            DomainContext c = CreateAndOpenDB.CreateDocument(app, "Caldezo.Vocabulary", Path.Combine(Path.GetDirectoryName(typeof(Caldezo.Vocabulary.Library.Transform).Assembly.Location), "Vocabulary.xvnn"));
+            if (c != null)
+                Open(c);
+        }
+
+        /// <summary>
+        /// Message "Import": the import dialog of the active dictionary.
+        /// </summary>
+        private void Import()
+        {
+            VocabularyDatabaseForm form = PickupVocDbForm();
+            if (form != null)
+                new ImportCSVForm(form).ShowDialog(form);
+        }
+
+        /// <summary>
+        /// Message "Export": the export of the active dictionary.
+        /// </summary>
+        private void Export()
+        {
+            VocabularyDatabaseForm form = PickupVocDbForm();
+            if (form != null)
+                form.ExportCSVFiles();
         }
 
         /// <summary>

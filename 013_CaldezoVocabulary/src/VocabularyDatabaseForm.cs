@@ -802,9 +802,9 @@ namespace Caldezo.Vocabulary
 
 		private void m_TextBox1_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
-			// Enter sends '\r', which is part of System.Environment.NewLine on Windows. Marking it
-			// handled keeps it out of the single-line box, and Enter runs Transform.
-			if (System.Environment.NewLine.IndexOf(e.KeyChar)>=0)
+			// Enter sends '\r'. Marking it handled keeps it out of the single-line box, and Enter
+			// runs Transform.
+			if (e.KeyChar=='\r')
 			{
 				e.Handled=true;
 				this.m_btnTransform_Click(sender, e);

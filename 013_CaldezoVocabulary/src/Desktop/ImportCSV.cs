@@ -263,7 +263,8 @@ namespace Caldezo.Vocabulary.Desktop
           }
         }
 
-        string[] Lines = fi.FileText.Split(LineSpliter);//разбили строки файла
+        // CRLF counts as one line break, so that index i is row i+1 of the file in the messages below.
+        string[] Lines = fi.FileText.Replace("\r\n", "\n").Split(LineSpliter);//разбили строки файла
         string[] FieldsNameInCSV = Lines[0].Split(new char[1] { ';' });//разбили строку названий на массив
         ObjectHandle ohAttributeWordBase = Caldezo.Management.Utilites.ResolveHandle(m_DomainContext, "Attributes", "Name", "WordBase");
         ObjectHandle ohAttributePrimarySpecifier = Caldezo.Management.Utilites.ResolveHandle(m_DomainContext, "Attributes", "Name", "PrimarySpecifier");
@@ -287,9 +288,8 @@ namespace Caldezo.Vocabulary.Desktop
         }
         //Построить hash-таблицу по входящему statements, чтобы сразу иметь возможность пополнять новознако. словоформы
         Hashtable htZlTransforms = new Hashtable();
-        // This index is always built grammar-sensitive, whatever grammarSensitive is passed to
-        // this method.
-        Hashtable htZlStatements = StatementsHashTable(true, statementProps);
+        // The index is keyed the way CreateStatement keys the statements it adds.
+        Hashtable htZlStatements = StatementsHashTable(grammarSensitive, statementProps);
         using (TableView viewT = Caldezo.Management.Utilites.GetView(m_DomainContext, "ZlTransforms"))
         { using (TableView viewS = Caldezo.Management.Utilites.GetView(m_DomainContext, "ZlStatements"))
           { string currentTransformName = null, currentSpecifier = null, newWordBase = null;
@@ -548,13 +548,14 @@ namespace Caldezo.Vocabulary.Desktop
 
     /// <summary>
     /// Looks up a transform by its sorted "specifier=flexia;" signature and creates a new item only
-    /// if the signature is unseen. Example: pairs A-&gt;"" and B-&gt;"a" give "A=(пусто);B=a;".
+    /// if the signature is unseen. Example: type T and pairs A-&gt;"" and B-&gt;"a" give "T:A=(пусто);B=a;".
     /// isNew tells the caller whether the item still needs its attributes filled.
     /// </summary>
     public  ComponentItemView CheckSpecifierEndings(TableView view, SortedList transPairs, Hashtable htZlTransforms, ObjectHandle TypeHandle, out bool isNew)
     {
       ComponentItemView newItem;
-      string strTransNames = "";
+      // The type leads the signature: a prefix transform is never taken for an ending one.
+      string strTransNames = TypeHandle.ToString() + ":";
       for (int i = 0; i < transPairs.Count; i++)
       { string FirstStr = transPairs.GetKey(i).ToString().Trim();
         string NameForm = transPairs.GetByIndex(i).ToString().Trim();
@@ -756,7 +757,7 @@ namespace Caldezo.Vocabulary.Desktop
         { if (grammarSensitive && m_WMaster is Caldezo.Runtime.HFacade)//1)строки бывают в root-морфах 2)возможно хотим учитывать регистр
             strRootMorph = Utilites.FilterNodeText(((Caldezo.Runtime.HFacade)m_WMaster).ObtainText(statementWordBase));
           else 
-            strRootMorph = Convert.ToString(statementWordBase.Component);
+            strRootMorph = Convert.ToString(statementWordBase.Component).Replace("(", "").Replace(")", "");
         }
         string strPrefix = string.Empty;
         { 

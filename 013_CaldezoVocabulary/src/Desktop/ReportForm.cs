@@ -137,9 +137,7 @@ namespace Caldezo.Vocabulary.Desktop
 			try
 			{
 				string p = System.Windows.Forms.Application.StartupPath;
-				string filename = "Report.rpt";
-				if ( m_ReportFileName != "" )
-					filename = filename + m_ReportFileName;
+				string filename = "Report" + m_ReportFileName + ".rpt";
 				// The file goes to the Export folder beside the executable. FileMode.Create
 				// overwrites an existing report, and a missing folder raises an exception handled
 				// below.

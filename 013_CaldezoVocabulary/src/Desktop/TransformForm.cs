@@ -297,7 +297,9 @@ namespace Caldezo.Vocabulary.Desktop
                             txtResult.Text += EAI.DisplayName + ", ";
                         }
                         // Drops the trailing ", " left by the loop before closing the parenthesis.
-                        txtResult.Text = txtResult.Text.Substring(0, txtResult.Text.Length - 2) + ")" + System.Environment.NewLine;
+                        if (cwfi.AttributesList.Count > 0)
+                            txtResult.Text = txtResult.Text.Substring(0, txtResult.Text.Length - 2);
+                        txtResult.Text += ")" + System.Environment.NewLine;
                     }
                 }
             }
@@ -316,9 +318,9 @@ namespace Caldezo.Vocabulary.Desktop
                 transform = new Transform(DomainContext, m_WMaster);
 
                 WordInfo[] cwi_array = transform.Lemmatize(txtWordForm.Text);
-                // A null result means no lemma was found, and the not-found message is shown
+                // An empty result means no lemma was found, and the not-found message is shown
                 // instead.
-                if (cwi_array != null)
+                if (cwi_array != null && cwi_array.Length > 0)
                 {
                     for (int i = 0; i < cwi_array.Length; i++)
                     {
@@ -370,10 +372,9 @@ namespace Caldezo.Vocabulary.Desktop
 
         private void txtWordForm_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Enter arrives as '\r', which is part of System.Environment.NewLine on Windows. Marking it
-            // handled keeps the key from reaching the single-line box, and only Transform runs on
-            // Enter.
-            if (System.Environment.NewLine.IndexOf(e.KeyChar) >= 0)
+            // Enter arrives as '\r'. Marking it handled keeps the key from reaching the single-line
+            // box, and only Transform runs on Enter.
+            if (e.KeyChar == '\r')
             {
                 e.Handled = true;
                 btnTransform_Click(sender, e);
