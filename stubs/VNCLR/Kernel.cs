@@ -224,7 +224,13 @@ namespace VNPI
 		{
 			KernelGround[] open;
 			lock (s_Open) open = s_Open.ToArray();
-			foreach (KernelGround g in open) g.Save();
+			foreach (KernelGround g in open)
+			{
+				// at the end of the process there is no caller left to tell
+				try { g.Save(); }
+				catch (IOException e) { Console.Error.WriteLine(e.Message); }
+				catch (UnauthorizedAccessException e) { Console.Error.WriteLine(e.Message); }
+			}
 		}
 
 		internal KernelObject Allocate(int kind)
