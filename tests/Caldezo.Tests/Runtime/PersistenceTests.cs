@@ -8,6 +8,9 @@ using Caldezo.Specialized;
 using Caldezo.Tests.Integrator;
 using Xunit;
 
+// The runtime's Environment.Current is one for the process: the tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Caldezo.Tests.Runtime
 {
 	public class PersistenceTests : System.IDisposable
