@@ -41,8 +41,8 @@ namespace Caldezo.Tests.Vocabulary
 			import.Attribute("Pl", "plural", "number");
 			import.Specifier("NSg", "Sg");
 			import.Specifier("NPl", "Pl");
-			import.EndingTransform("N1", "cat", new string[] { "NSg", "" }, new string[] { "NPl", "s" });
-			import.Statement("dog", "N1");
+			import.Transform(false, "N1", "cat", new string[] { "NSg", "" }, new string[] { "NPl", "s" });
+			import.Statement("dog", null, "N1");
 			return app;
 		}
 
@@ -95,6 +95,25 @@ namespace Caldezo.Tests.Vocabulary
 			using (var app = Open())
 			{
 				Assert.Equal("cats:NPl", Reopened(app, t => t.MorphologicalAnalysisOfWord("cats")));
+				app.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void APrefixTransformGatesTheBaseAfterItsPrefix()
+		{
+			using (var app = NewDictionary())
+			{
+				VocabularyImport import = new VocabularyImport(app.MasterContext, app.m_WMaster);
+				import.Transform(true, "P1", "", new string[] { "NSg", "" }, new string[] { "NPl", "ge" });
+				import.Statement("bar", "P1", "N1");
+				Transform t = new Transform(app.MasterContext, app.m_WMaster);
+				WordInfo[] infos = t.MorphologicalAnalysisOfWord("gebars");
+				Assert.Equal("gebars:NPl", Forms(infos));
+				Assert.Equal("P1", infos[0].PrefixTransform);
+				Assert.Equal("bar:NSg gebars:NPl", Forms(t.TransformWord("gebars")));
+				// the plural needs its prefix
+				Assert.Empty(t.MorphologicalAnalysisOfWord("bars"));
 				app.Shutdown();
 			}
 		}

@@ -69,11 +69,12 @@ namespace Caldezo.Tests.Vocabulary
 		}
 
 		/// <summary>
-		/// pairs: specifier and flexia; the first pair is the primary specifier.
+		/// pairs: specifier and flexia; the first pair is the primary specifier. An ending transform
+		/// makes the statement of its example base, a prefix transform links its flexias back to itself.
 		/// </summary>
-		public void EndingTransform(string name, string wordBase, params string[][] pairs)
+		public void Transform(bool prefix, string name, string wordBase, params string[][] pairs)
 		{
-			ObjectHandle type = Utilites.ResolveHandle(m_Context, "Types", "Name", "ZlEndingTransform");
+			ObjectHandle type = Utilites.ResolveHandle(m_Context, "Types", "Name", prefix ? "ZlPrefixTransform" : "ZlEndingTransform");
 			using (TableView view = Utilites.GetView(m_Context, "ZlTransforms"))
 			{
 				ComponentItemView item = view.AddNew(m_Context.NextSequence(), type);
@@ -82,18 +83,30 @@ namespace Caldezo.Tests.Vocabulary
 					Caldezo.Integrator.Utilites.UpdateComponent((IContainer)cis, Caldezo.Specialized.Concepts.NameAttribute, name);
 					Caldezo.Integrator.Utilites.UpdateComponent((IContainer)cis, Attr("PrimarySpecifier"), Attr(pairs[0][0]));
 					foreach (string[] pair in pairs)
-						EngageText(cis, pair[0], pair[1]);
+						using (IComposite cpt = Texts.AttachStringQuoted(m_WMaster, pair[1], false))
+						{
+							((IContainer)cis).EngageConnector(Attr(pair[0]), cpt);
+							if (prefix)
+								((IContainer)cpt).EngageConnector(cis.PlasmaHandle, cis);
+						}
 					EngageText(cis, "WordBase", wordBase);
 				}
 				Utilites.RefreshHandles(m_Context, "ZlTransforms", "Name");
 			}
-			Statement(wordBase, name);
+			if (!prefix)
+				Statement(wordBase, null, name);
 		}
 
-		public void Statement(string wordBase, string endingTransform)
+		IComposite Model(string name)
+		{
+			return name == null ? null : m_Context.AttachConnector(Utilites.ResolveHandle(m_Context, "ZlTransforms", "Name", name));
+		}
+
+		public void Statement(string wordBase, string prefixTransform, string endingTransform)
 		{
 			ZlStatement.DomainProperties props = ZlStatement.GetProperties(m_Context);
-			using (IComposite ending = m_Context.AttachConnector(Utilites.ResolveHandle(m_Context, "ZlTransforms", "Name", endingTransform)))
+			using (IComposite prefix = Model(prefixTransform))
+			using (IComposite ending = Model(endingTransform))
 			using (TableView view = Utilites.GetView(m_Context, "ZlStatements"))
 			{
 				ComponentItemView item = view.AddNew();
@@ -104,6 +117,8 @@ namespace Caldezo.Tests.Vocabulary
 						((IContainer)cis).EngageConnector(props.WordBaseHandle, text);
 						((IContainer)text).EngageConnector(cis.PlasmaHandle, cis);
 					}
+					if (prefix != null)
+						((IContainer)cis).EngageConnector(props.PrefixModelHandle, prefix);
 					((IContainer)cis).EngageConnector(props.EndingModelHandle, ending);
 				}
 			}
