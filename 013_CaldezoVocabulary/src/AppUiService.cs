@@ -11,7 +11,6 @@ using Caldezo.Runtime.Semiotics;
 using Caldezo.Vocabulary;
 using Caldezo.Vocabulary.Library;
 using Caldezo.Windows.Forms;
-using Caldezo.Windows.Forms.Components;
 using Caldezo.Windows.Forms.Reflection;
 using Caldezo.WorkWithFormsOfDatabases;
 using Caldezo.Vocabulary.Desktop;
@@ -104,7 +103,8 @@ namespace Caldezo.Vocabulary
         private static void New()
         {
             Caldezo.Windows.Forms.Application app = Caldezo.Windows.Forms.Application.Instance;
-            DomainContext c = CreateAndOpenDB.CreateDocument(app, "Caldezo.Vocabulary", Path.Combine(Path.GetDirectoryName(typeof(Caldezo.Vocabulary.Library.Transform).Assembly.Location), "Vocabulary.xvnn"));
+            // The template ships beside the program.
+            DomainContext c = CreateAndOpenDB.CreateDocument(app, "Caldezo.Vocabulary", Path.Combine(app.ApplicationDirectory, "Vocabulary.xvnn"));
             if (c != null)
                 Open(c);
         }

@@ -55,6 +55,9 @@ namespace Caldezo.Vocabulary
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+			// The word box takes the focus first: Mono's DataGrid throws when it loses the focus
+			// before it has a data source.
+			this.ActiveControl=this.m_TextBox1;
 			m_TableView=null;
 		}
 		#endregion
