@@ -6,7 +6,9 @@ using Caldezo.Runtime.Extension;
 using Caldezo.Windows.Forms;
 using Caldezo.Specialized;
 using Caldezo.Windows.Forms.Reflection;
+using Caldezo.Windows.Forms.IO;
 using Caldezo.Integrator;
+using Caldezo.Reflection;
 using System.Windows.Forms;
 
 using System.IO;
@@ -21,13 +23,42 @@ namespace Caldezo.Expert
 		/// </summary>
 		static ElexAppUiService()
 		{
-			KernelObjectKindId.Register();
+			Caldezo.Runtime.Extension.KernelObjectKindId.Register();
 		}
 
 		public ElexAppUiService()
 		:
 		base()
 		{
+		}
+
+		/// <summary>
+		/// Open shows a knowledge base (a database of the Elex domain) or a rule source file, New
+		/// starts an empty source; Compile and Calculate reach the active window through the base.
+		/// </summary>
+		public override bool CommandActivated(IConnector message, object sender, object argument)
+		{
+			switch (((MessageDescriptor)message.Component).Name)
+			{
+				case "Open":
+					if (argument is DomainContextEventArgs)
+					{
+						ElexDatabase document = OpenDocument(((DomainContextEventArgs)argument).DomainContext);
+						document.PreInit();
+						document.RefreshQuestions();
+						return true;
+					}
+					if (argument is FileNameEventArgs)
+					{
+						OpenSource(((FileNameEventArgs)argument).FileName);
+						return true;
+					}
+					break;
+				case "New":
+					CreateSource();
+					return true;
+			}
+			return base.CommandActivated(message, sender, argument);
 		}
 
 		/// <summary>
@@ -85,7 +116,7 @@ namespace Caldezo.Expert
 		/// </summary>
 		public static ElexDatabase CreateDocument()
 		{
-			CreateDatabase form = new CreateDatabase(CreateDatabaseOptions.NONE);
+			CreateDatabase form = new CreateDatabase(CreateDatabaseOptions.None);
 			form.DomainName = Elex.Specialized.Concepts.CaldezoExpertElexDomainName;
 			form.ClusterFrameSize = 4;
 			form.Versioning = true;
@@ -94,9 +125,9 @@ namespace Caldezo.Expert
 
 			if (result == DialogResult.OK)
 			{
-				// The import files are looked up under Elex\Import\elexdb, next to this assembly,
+				// The import files are looked up under Elex/Import/elexdb, next to this assembly,
 				// not in the working directory.
-				string filesPath = Path.Combine(Path.GetDirectoryName(typeof(ElexAppUiService).Assembly.Location), "Elex\\Import\\elexdb");
+				string filesPath = Path.Combine(Path.GetDirectoryName(typeof(ElexAppUiService).Assembly.Location), "Elex", "Import", "elexdb");
 
 				IContextFactory factory = new SimpleContextFactory(Caldezo.Windows.Forms.Application.Instance, form.ClusterFileName, null, form.ClusterFrameSize, form.Versioning, filesPath, true);
 				IWorkspace workspace = factory.InitContext(form.ClusterFileName, form.DomainName);

@@ -32,6 +32,7 @@ namespace Caldezo.Expert
 		private System.Windows.Forms.Panel pnlQuestions;
 		private System.Windows.Forms.Panel panel2;
 		private System.Windows.Forms.Splitter splitter1;
+		private System.Windows.Forms.Button btnCalculate;
 		/// <summary>
 		/// Null until Initialize and again after the form closes. Every other member assumes
 		/// Initialize has run.
@@ -94,6 +95,7 @@ namespace Caldezo.Expert
 			this.pnlQuestions = new System.Windows.Forms.Panel();
 			this.panel2 = new System.Windows.Forms.Panel();
 			this.splitter1 = new System.Windows.Forms.Splitter();
+			this.btnCalculate = new System.Windows.Forms.Button();
 			this.panel1.SuspendLayout();
 			this.panel2.SuspendLayout();
 			this.SuspendLayout();
@@ -174,6 +176,7 @@ namespace Caldezo.Expert
 			// panel2
 			// 
 			this.panel2.Controls.Add(this.pnlQuestions);
+			this.panel2.Controls.Add(this.btnCalculate);
 			this.panel2.Controls.Add(this.splitter1);
 			this.panel2.Controls.Add(this.lvResult);
 			this.panel2.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -181,6 +184,13 @@ namespace Caldezo.Expert
 			this.panel2.Name = "panel2";
 			this.panel2.Size = new System.Drawing.Size(768, 437);
 			this.panel2.TabIndex = 7;
+			// 
+			// btnCalculate
+			// 
+			this.btnCalculate.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.btnCalculate.Name = "btnCalculate";
+			this.btnCalculate.Text = "Calculate";
+			this.btnCalculate.Click += new System.EventHandler(this.btnCalculate_Click);
 			// 
 			// splitter1
 			// 
@@ -212,7 +222,7 @@ namespace Caldezo.Expert
 		public void Initialize(DomainContext c)
 		{
 			m_knowledgeBase = new KnowledgeBase();
-			m_knowledgeBase.SetConnector(Caldezo.SerializeDirection.Output, new SurrogateComposite(c.Workspace));
+			((IComponent)m_knowledgeBase).SetConnector(Caldezo.SerializeDirection.Output, new SurrogateComposite(c.Workspace));
 		}
 
 		private void ElexDatabase_Closed(object sender, System.EventArgs e)

@@ -433,7 +433,10 @@ namespace Caldezo.Windows.Forms
 				else
 				{
 					System.Windows.Forms.MessageBoxButtons buttons;
-					switch (style)
+					if ((style & Caldezo.MessageBoxStyle.DefaultIsSecond) != 0)
+						defaultButton = MessageBoxDefaultButton.Button2;
+					// The low byte holds the buttons; the flags above it are read separately.
+					switch ((Caldezo.MessageBoxStyle)((int)style & 0xFF))
 					{
 						case Caldezo.MessageBoxStyle.ShortAbortRetryIgnore:
 							buttons = MessageBoxButtons.AbortRetryIgnore;

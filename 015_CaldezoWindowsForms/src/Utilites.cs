@@ -117,6 +117,10 @@ namespace Caldezo.Windows.Forms
         /// OR-ed in here too, or All will leave it out.
         /// </summary>
         All         = 0x07,
+        /// <summary>
+        /// The new database is made without its template; no field of the dialog depends on it.
+        /// </summary>
+        WithoutImport = 0x08,
     }
 
     public delegate void CreateRepeatedEventHandler(object sender, ControlRepeaterEventArgs re);
@@ -126,7 +130,8 @@ namespace Caldezo.Windows.Forms
         Alone,
         Child,
         Owned,
-        Modal
+        Modal,
+        DesktopWindow
     }
 
 
@@ -145,6 +150,7 @@ namespace Caldezo.Windows.Forms
     {
         IUiCommandsCollection  Commands { get; }
         IUiCommand[]           GetCommands(string messageName);
+        IUiCommand             GetCommand(string name);
         object                 ActiveComponent { get; set; }
         void                   Close();
 

@@ -80,10 +80,10 @@ namespace Caldezo.DesktopEngine {
 				string location = this.ApplicationDirectory;
 				string path = Path.Combine(location,"Caldezo.Database.Master.bin");
 				string logFile = Path.Combine(location,"Caldezo.Database.Master.log");
-				// The number of retries passed to the factory.
-				int	retryCount = 8;
+				// The cluster frame size of the master database, as every other factory uses.
+				int	clusterFrameSize = 4;
 
-				m_MasterContextFactory = new MasterContextFactory(this, location, path, logFile, retryCount, enableMasterDbVersioning);
+				m_MasterContextFactory = new MasterContextFactory(this, location, path, logFile, clusterFrameSize, enableMasterDbVersioning);
 			}
 			return m_MasterContextFactory;
 		} // CreateContextFactory()

@@ -27,7 +27,7 @@ namespace Caldezo.DesktopEngine
         private MenuItem menuShowApplication;
         private MenuItem menuHideApplication;
 
-        private IContainer components;
+        private System.ComponentModel.IContainer components;
 
         internal Application Application;
         private NotifyIcon QuickNotifyIcon;
@@ -43,7 +43,7 @@ namespace Caldezo.DesktopEngine
         private System.Windows.Forms.MouseButtons notifyMouseButton;
 
 
-        public BackgroundListener(IContainer container)
+        public BackgroundListener(System.ComponentModel.IContainer container)
         {
             container.Add(this);
             InitializeComponent();
@@ -230,7 +230,7 @@ namespace Caldezo.DesktopEngine
                 if (Application.PrimaryWindow is IReleasable) cancel = ((IReleasable)Application.PrimaryWindow).Release(cancel);
                 if (!cancel) cancel = Application.Release(cancel);
 
-                ResetReady();
+                ResumeReady();
 
                 if (!cancel) Application.Exit();
             }

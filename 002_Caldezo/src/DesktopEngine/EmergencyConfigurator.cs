@@ -8,6 +8,7 @@ using Caldezo;
 using Caldezo.Data;
 using Caldezo.Management;
 using Caldezo.Windows.Forms;
+using Utilites = Caldezo.Management.Utilites;
 
 namespace Caldezo.DesktopEngine
 {

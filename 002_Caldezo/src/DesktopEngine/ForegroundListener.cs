@@ -27,7 +27,7 @@ namespace Caldezo.DesktopEngine
 		System.Type m_MasterContextType;
 		System.Type m_PrimaryWindowType;
 
-		public ForegroundListener(IContainer container)
+		public ForegroundListener(System.ComponentModel.IContainer container)
 		{
 			container.Add(this);
 			InitializeComponent();
@@ -138,7 +138,7 @@ namespace Caldezo.DesktopEngine
 		public Form CreatePrimaryWindow()
 		{
 			PrimaryWindowForm window = (PrimaryWindowForm)System.Activator.CreateInstance(m_PrimaryWindowType);
-			window.Disposing += new EventHandler(PrimaryWindow_Disposing);
+			((IDisposable)window).Disposing += new EventHandler(PrimaryWindow_Disposing);
 			window.Releasing += new CancelEventHandler(PrimaryWindow_Releasing);
 
 			return window;

@@ -8,6 +8,7 @@ using Caldezo;
 using Caldezo.Integrator;
 using Caldezo.Management;
 using Caldezo.Windows.Forms;
+using Utilites = Caldezo.Management.Utilites;
 
 namespace Caldezo.DesktopEngine
 {
@@ -73,6 +74,7 @@ namespace Caldezo.DesktopEngine
 				writer.Formatting = Formatting.Indented;
 				Utilites.ExportDatabase(workspace, writer, true);
 				writer.Close();
+				context.HasChanges = false;
 			}
 			catch (Exception e)
 			{
@@ -176,6 +178,8 @@ namespace Caldezo.DesktopEngine
 									if (stream != null) stream.Close();
 								}
 							}
+							// The imported components are changes until the export below saves them.
+							context.HasChanges = true;
 							// If the user declines, no file is deleted, and all files are offered
 							// again on the next import.
 							if (Application.MessageBox((Caldezo.Windows.Forms.Application)(object)m_Application,

@@ -14,6 +14,7 @@ using Caldezo.Runtime;
 using Caldezo.Windows.Forms;
 using Caldezo.Windows.Forms.IO;
 using Caldezo.Windows.Forms.Reflection;
+using Utilites = Caldezo.Management.Utilites;
 
 namespace Caldezo.DesktopEngine
 {

@@ -12,6 +12,7 @@ using Caldezo.Runtime;
 using Caldezo.Windows.Forms;
 using Caldezo.Windows.Forms.Reflection;
 using Caldezo.Windows.Forms.IO;
+using Utilites = Caldezo.Management.Utilites;
 
 namespace Caldezo.DesktopEngine
 {

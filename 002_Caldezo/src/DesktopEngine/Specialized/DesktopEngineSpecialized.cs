@@ -1,6 +1,7 @@
 using System.Resources;
 using Caldezo.Integrator;
 using Caldezo.Management;
+using Utilites = Caldezo.Management.Utilites;
 
 namespace Caldezo.DesktopEngine.Specialized {
 	/// <summary>
