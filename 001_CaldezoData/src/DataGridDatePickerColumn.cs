@@ -145,10 +145,10 @@ namespace Caldezo.Data
 			{
 				if (instantText != null) 
 				{
-					// Text typed to start the edit replaces the cell value if it parses as a date
-					// and becomes the baseline for Commit; unparsable text is ignored.
+					// Text typed to start the edit replaces the shown date if it parses as a date;
+					// the cell's value stays the baseline for Commit. Unparsable text is ignored.
 					picker.Value = DateTrunc (System.Convert.ToDateTime (instantText)); 
-					oldValue = picker.Value;
+					picker.Checked = true;
 				}
 			}
 			catch 

@@ -116,20 +116,12 @@ namespace Caldezo.Data
 			
 			this.mTextBox.Text = "";
 			Rectangle origin = bounds;
-			if (instantText == null) 
-			{
-				oldValue = GetColumnValueAtRow(source, rowNum);
-			} 
-			else 
-			{
-				// Typed starting text becomes the baseline, so Commit writes only when the text
-				// changes after that.
-				oldValue = instantText;
-			}
+			// The cell's value stays the baseline, so text typed to start the edit is written.
+			oldValue = GetColumnValueAtRow(source, rowNum);
 			
 			try 
 			{
-				this.mTextBox.Text = GetText(oldValue);
+				this.mTextBox.Text = instantText == null ? GetText(oldValue) : instantText;
 			}
 			catch 
 			{
