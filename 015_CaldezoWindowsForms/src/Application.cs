@@ -9,7 +9,6 @@ using System.Resources;
 
 using Caldezo;
 using Caldezo.Integrator;
-using Caldezo.Typedef;
 
 namespace Caldezo.Windows.Forms
 {

@@ -1,5 +1,4 @@
 using Caldezo.Integrator;
-using Caldezo.Typedef;
 
 namespace Caldezo.Elex.Specialized {
   /// <summary>

@@ -1,0 +1,3 @@
+// namespaces named in using lines
+namespace Caldezo.AttributeGraph { }
+namespace Caldezo.ComponentModel.Design { }

@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Threading;
+using Caldezo.DesktopEngine;
+using Caldezo.Integrator;
+using Caldezo.Windows.Forms;
+using Xunit;
+using WinApplication = Caldezo.Windows.Forms.Application;
+
+namespace Caldezo.Tests.Desktop
+{
+	/// <summary>
+	/// The desktop's windows share the static application and the runtime's current environment:
+	/// their tests run alone, one after another.
+	/// </summary>
+	[CollectionDefinition("Desktop", DisableParallelization = true)]
+	public class DesktopCollection
+	{
+	}
+
+	/// <summary>
+	/// Starts the shell the way Application.Run does, in the test's directory (where Caldezo.dll
+	/// lies, so the master database and Import/ are there), without the message loop.
+	/// </summary>
+	internal static class Shell
+	{
+		public static string Directory
+		{
+			get { return Path.GetDirectoryName(typeof(Caldezo.DesktopEngine.Application).Assembly.Location); }
+		}
+
+		/// <summary>
+		/// Removes the master database and its export, and puts the shipped Import file back.
+		/// </summary>
+		public static void Clean()
+		{
+			foreach (string name in new[] { "Caldezo.Database.Master.bin", "Caldezo.Database.Master.log" })
+				File.Delete(Path.Combine(Directory, name));
+			if (System.IO.Directory.Exists(Path.Combine(Directory, "Export")))
+				System.IO.Directory.Delete(Path.Combine(Directory, "Export"), true);
+			System.IO.Directory.CreateDirectory(Path.Combine(Directory, "Import"));
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Desktop", "Caldezo.Desktop.xvnn"), Path.Combine(Directory, "Import", "Caldezo.Desktop.xvnn"), true);
+		}
+
+		/// <summary>
+		/// Runs one session of the desktop, as one process would, on a thread of its own: the
+		/// shell's exit ends the message loops of its thread.
+		/// </summary>
+		public static void Session(Action session)
+		{
+			Exception failure = null;
+			Thread thread = new Thread(() =>
+			{
+				try { session(); }
+				catch (Exception ex) { failure = ex; }
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			thread.Join();
+			if (failure != null)
+				throw new Exception(failure.Message, failure);
+		}
+
+		public static Caldezo.DesktopEngine.Application Start()
+		{
+			new ForegroundListener(typeof(Caldezo.DesktopEngine.Application), typeof(DomainContext), typeof(PrimaryWindowForm));
+			Caldezo.DesktopEngine.Application application = (Caldezo.DesktopEngine.Application)WinApplication.Instance;
+			Assert.True(application.Show());
+			return application;
+		}
+
+		public static PrimaryWindowForm Window
+		{
+			get { return (PrimaryWindowForm)WinApplication.Instance.PrimaryWindow; }
+		}
+	}
+}
