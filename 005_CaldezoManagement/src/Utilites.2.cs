@@ -21,7 +21,7 @@ namespace Caldezo.Management
 	// empty string, or no value for other types; Caldezo.ObjectHandle values are handles),
 	// <stream> (base64 text) or <object Kind="n">; an optional TypeId="h" names its type. A warden
 	// lists its children as <item PlasmaHandle="h" GroundHandle="g"/>. The object G is the sector:
-	// its items (plain numbers) are the database's named objects (Specialized.Concepts has the
+	// its items (numbers or "#n") are the database's named objects (Specialized.Concepts has the
 	// system ones). A handle h is a number (kept, or renumbered on a merge import when it is at
 	// least Concepts.FirstUserHandle), "#n" (kept) or "?Table.Field='value'" (the row of that
 	// table, looked up once the rest is imported). An item without GroundHandle puts the named
