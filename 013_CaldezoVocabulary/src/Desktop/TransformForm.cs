@@ -4,7 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 using Caldezo.Vocabulary.DataModel;
 using Caldezo.Vocabulary.Library;
-using Caldezo.Typedef;
 using Caldezo.Runtime;
 using Caldezo.Integrator;
 
@@ -240,12 +239,12 @@ namespace Caldezo.Vocabulary.Desktop
 
                 foreach(DictionaryEntry de in hash)
                 {
-                    s2.Append("Statement: " + de.Key.ToString() + Environment.NewLine);
+                    s2.Append("Statement: " + de.Key.ToString() + System.Environment.NewLine);
                     Hashtable hs=(Hashtable)de.Value;
 
                     foreach(DictionaryEntry de_in in hs)
                     {
-                        s2.Append(de_in.Key.ToString()+ Environment.NewLine);
+                        s2.Append(de_in.Key.ToString()+ System.Environment.NewLine);
                         ArrayList al=(ArrayList)de_in.Value;
 
                         for(int i=0; i < al.Count; i++)
@@ -263,7 +262,7 @@ namespace Caldezo.Vocabulary.Desktop
                                     s2.Append(", ");
                                 }
                             }
-                            s2.Append(")" + Environment.NewLine);
+                            s2.Append(")" + System.Environment.NewLine);
                         }
                     }
                 }
@@ -298,7 +297,9 @@ namespace Caldezo.Vocabulary.Desktop
                             txtResult.Text += EAI.DisplayName + ", ";
                         }
                         // Drops the trailing ", " left by the loop before closing the parenthesis.
-                        txtResult.Text = txtResult.Text.Substring(0, txtResult.Text.Length - 2) + ")" + Environment.NewLine;
+                        if (cwfi.AttributesList.Count > 0)
+                            txtResult.Text = txtResult.Text.Substring(0, txtResult.Text.Length - 2);
+                        txtResult.Text += ")" + System.Environment.NewLine;
                     }
                 }
             }
@@ -317,14 +318,14 @@ namespace Caldezo.Vocabulary.Desktop
                 transform = new Transform(DomainContext, m_WMaster);
 
                 WordInfo[] cwi_array = transform.Lemmatize(txtWordForm.Text);
-                // A null result means no lemma was found, and the not-found message is shown
+                // An empty result means no lemma was found, and the not-found message is shown
                 // instead.
-                if (cwi_array != null)
+                if (cwi_array != null && cwi_array.Length > 0)
                 {
                     for (int i = 0; i < cwi_array.Length; i++)
                     {
                         txtResult.Text += "PrefixTransform: " + cwi_array[i].PrefixTransform;
-                        txtResult.Text += "; EndingTransform: " + cwi_array[i].EndingTransform + Environment.NewLine;
+                        txtResult.Text += "; EndingTransform: " + cwi_array[i].EndingTransform + System.Environment.NewLine;
                         // Reset for each WordInfo, so a Statement header is printed again when the
                         // next WordInfo starts.
                         string ts = "";
@@ -336,10 +337,10 @@ namespace Caldezo.Vocabulary.Desktop
                             // forms with the same Statement share one header.
                             if (ts != cwfi.Statement)
                             {
-                                txtResult.Text += "Statement: " + cwfi.Statement + Environment.NewLine;
+                                txtResult.Text += "Statement: " + cwfi.Statement + System.Environment.NewLine;
                                 ts = cwfi.Statement;
                             }
-                            txtResult.Text += cwfi.Word + Environment.NewLine;
+                            txtResult.Text += cwfi.Word + System.Environment.NewLine;
                         }
                     }
                 }
@@ -371,10 +372,9 @@ namespace Caldezo.Vocabulary.Desktop
 
         private void txtWordForm_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Enter arrives as '\r', which is part of Environment.NewLine on Windows. Marking it
-            // handled keeps the key from reaching the single-line box, and only Transform runs on
-            // Enter.
-            if (Environment.NewLine.IndexOf(e.KeyChar) >= 0)
+            // Enter arrives as '\r'. Marking it handled keeps the key from reaching the single-line
+            // box, and only Transform runs on Enter.
+            if (e.KeyChar == '\r')
             {
                 e.Handled = true;
                 btnTransform_Click(sender, e);
