@@ -69,6 +69,35 @@ namespace Caldezo.Tests.Desktop
 			return application;
 		}
 
+		/// <summary>
+		/// A first start on a new master database, the import kept unsaved.
+		/// </summary>
+		public static PrimaryWindowForm StartNew()
+		{
+			using (DialogAnswers answers = new DialogAnswers(DialogAnswers.Click("No")))
+			{
+				Start();
+				Assert.Empty(answers.Unexpected);
+			}
+			return Window;
+		}
+
+		/// <summary>
+		/// Closes the window as its close box does, not saving the master database.
+		/// </summary>
+		public static void Close()
+		{
+			using (new DialogAnswers(DialogAnswers.Click("No")))
+				((System.Windows.Forms.Form)Window).Close();
+		}
+
+		public static string TempDirectory()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "caldezo-desktop-" + Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(dir);
+			return dir;
+		}
+
 		public static PrimaryWindowForm Window
 		{
 			get { return (PrimaryWindowForm)WinApplication.Instance.PrimaryWindow; }

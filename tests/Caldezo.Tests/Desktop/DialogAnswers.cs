@@ -80,6 +80,18 @@ namespace Caldezo.Tests.Desktop
 			};
 		}
 
+		/// <summary>
+		/// Names the file of a new database in the CreateDatabase dialog and confirms.
+		/// </summary>
+		public static Action<Form> NewDatabase(string fileName)
+		{
+			return form =>
+			{
+				((Caldezo.Windows.Forms.CreateDatabase)form).ClusterFileName = fileName;
+				FindButton(form, "OK").PerformClick();
+			};
+		}
+
 		public static Button FindButton(Control form, string text)
 		{
 			foreach (Control c in All(form))

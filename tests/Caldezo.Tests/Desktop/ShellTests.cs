@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Caldezo.DesktopEngine;
+using Caldezo.Expert;
 using Caldezo.Windows.Forms;
 using Xunit;
 using WinApplication = Caldezo.Windows.Forms.Application;
@@ -55,6 +56,38 @@ namespace Caldezo.Tests.Desktop
 				Assert.NotNull(Shell.Window.GetCommand("Elex.Compile"));
 				using (new DialogAnswers())
 					((System.Windows.Forms.Form)Shell.Window).Close();
+			});
+		}
+	
+		/// <summary>
+		/// D2: Open hands a file of a registered type (a rule source) to its service, and a
+		/// database to the service of its domain (a knowledge base to Elex).
+		/// </summary>
+		[Fact]
+		public void OpenRoutesAFileOfARegisteredTypeAndADatabaseToTheirServices()
+		{
+			string dir = Shell.TempDirectory();
+			string rules = Path.Combine(dir, "rules.elex"), knowledgeBase = Path.Combine(dir, "kb.vnn");
+			File.WriteAllText(rules, "out a :- b.");
+			Shell.Clean();
+			Shell.Session(() =>
+			{
+				PrimaryWindowForm window = Shell.StartNew();
+				using (new DialogAnswers(DialogAnswers.OpenFile(rules, null)))
+					window.GetCommand("Open").ActivateCommand(false);
+				Assert.Equal("out a :- b.", Assert.Single(window.MdiChildren.OfType<SourceEditor>()).SourceText);
+
+				using (new DialogAnswers(DialogAnswers.NewDatabase(knowledgeBase)))
+					ElexAppUiService.CreateDocument().Close();
+				Assert.Empty(window.MdiChildren.OfType<ElexDatabase>());
+
+				using (DialogAnswers answers = new DialogAnswers(DialogAnswers.OpenFile(knowledgeBase, "Caldezo Database files (*.vnn)")))
+				{
+					window.GetCommand("Open").ActivateCommand(false);
+					Assert.Empty(answers.Unexpected);
+				}
+				Assert.Single(window.MdiChildren.OfType<ElexDatabase>());
+				Shell.Close();
 			});
 		}
 	}
