@@ -64,6 +64,14 @@ namespace Caldezo.Tests.Desktop
 		public static Caldezo.DesktopEngine.Application Start()
 		{
 			new ForegroundListener(typeof(Caldezo.DesktopEngine.Application), typeof(DomainContext), typeof(PrimaryWindowForm));
+			// A process registers the Elex kernel kinds once, from ElexAppUiService's static
+			// constructor; each session here has a new environment, so it registers them again.
+			Caldezo.Runtime.NativeMother mother = (Caldezo.Runtime.NativeMother)Caldezo.Runtime.Environment.Current.CurrentObjectMother;
+			if (mother.GetTypeOfKernelClass(Caldezo.Runtime.Extension.KernelObjectKindId.ExpertNeuron) != typeof(Caldezo.Runtime.ExpertNeuron))
+				Caldezo.Runtime.Extension.KernelObjectKindId.Register();
+			// Elex's application wrapper is made once a process, for its one application: a
+			// wrapper left by an earlier session goes, and the next use makes it for this one.
+			Caldezo.Expert.ElexApplication.Instance.Dispose();
 			Caldezo.DesktopEngine.Application application = (Caldezo.DesktopEngine.Application)WinApplication.Instance;
 			Assert.True(application.Show());
 			return application;
