@@ -90,5 +90,40 @@ namespace Caldezo.Tests.Desktop
 				Shell.Close();
 			});
 		}
+	
+		/// <summary>
+		/// D1 in tray mode: the icon's menu hides and shows the window, and Exit asks to save the
+		/// master database, exports it and takes the icon away.
+		/// </summary>
+		[Fact]
+		public void TrayMenuShowsHidesAndExits()
+		{
+			Shell.Clean();
+			Shell.Session(() =>
+			{
+				using (new DialogAnswers(DialogAnswers.Click("No")))
+					new BackgroundListener(typeof(Caldezo.DesktopEngine.Application), typeof(Caldezo.Integrator.DomainContext), typeof(PrimaryWindowForm));
+				Caldezo.DesktopEngine.Application application = (Caldezo.DesktopEngine.Application)WinApplication.Instance;
+				Assert.True(application.Show());
+				System.Windows.Forms.NotifyIcon icon = application.NotifyIcon;
+				Assert.Equal("Caldezo", icon.Text);
+				System.Windows.Forms.MenuItem[] menu = icon.ContextMenu.MenuItems.Cast<System.Windows.Forms.MenuItem>().ToArray();
+				Assert.Equal(new[] { "Show", "Hide", "Exit" }, menu.Select(m => m.Text));
+
+				menu[1].PerformClick();
+				Assert.False(application.Visible);
+				menu[0].PerformClick();
+				Assert.True(application.Visible);
+
+				using (DialogAnswers answers = new DialogAnswers(DialogAnswers.Click("Yes")))
+				{
+					menu[2].PerformClick();
+					Assert.Equal(new[] { "Save System Database" }, answers.Captions);
+				}
+				Assert.False(icon.Visible);
+				Assert.Null(application.PrimaryWindow);
+			});
+			Assert.True(File.Exists(Path.Combine(Shell.Directory, "Export", "export.xvnn")));
+		}
 	}
 }
