@@ -1,0 +1,49 @@
+using System.Linq;
+using System.Windows.Forms;
+using Caldezo.Data;
+using Caldezo.Data.Manager;
+using Caldezo.DesktopEngine;
+using Xunit;
+
+namespace Caldezo.Tests.Desktop
+{
+	[Collection("Desktop")]
+	public class DataManagerTests
+	{
+		/// <summary>
+		/// D12: the data manager's command opens the domain list of the master database; a row is
+		/// edited through the text-box column and the look-up (combo box) column.
+		/// </summary>
+		[Fact]
+		public void DomainListEditsARowThroughItsColumnStyles()
+		{
+			Shell.Clean();
+			Shell.Session(() =>
+			{
+				PrimaryWindowForm window = Shell.StartNew();
+				window.GetCommand("DataManager.Domains").ActivateCommand(false);
+				DataGrid grid = Assert.Single(window.MdiChildren.OfType<frmDomainList>()).Grid;
+				TableView domains = (TableView)grid.DataSource;
+				Assert.Equal("Caldezo.Expert.ElexApplication", domains[0]["Name"]);
+				GridColumnStylesCollection columns = grid.TableStyles[0].GridColumnStyles;
+
+				Caldezo.Data.DataGridTextBoxColumn text = (Caldezo.Data.DataGridTextBoxColumn)columns["DisplayName"];
+				grid.CurrentCell = new DataGridCell(0, 1);
+				Assert.True(grid.BeginEdit(text, 0));
+				text.TextBox.Text = "Knowledge bases";
+				Assert.True(grid.EndEdit(text, 0, false));
+				Assert.Equal("Knowledge bases", domains[0]["DisplayName"]);
+
+				DataGridComboBoxColumn lookUp = (DataGridComboBoxColumn)columns["UiServiceId"];
+				grid.CurrentCell = new DataGridCell(0, 2);
+				Assert.True(grid.BeginEdit(lookUp, 0));
+				Assert.Equal("Elex", lookUp.ComboBox.Text);
+				lookUp.ComboBox.SelectedIndex = lookUp.ComboBox.FindStringExact("Data");
+				Assert.True(grid.EndEdit(lookUp, 0, false));
+				Assert.Equal(lookUp.ComboBox.SelectedValue, domains[0]["UiServiceId"]);
+				Assert.NotEqual(ObjectHandle.Null, domains[0]["UiServiceId"]);
+				Shell.Close();
+			});
+		}
+	}
+}
