@@ -219,7 +219,6 @@ namespace Caldezo.DesktopEngine
 			}
 			catch (Exception exception)
 			{
-				m_Application.ProcessException(exception, "LocalContextFactory.ImportIncoming");
 				Application.ProcessException(m_Application, "DataBaseChangesMergingError", exception);
 			}
 		}
