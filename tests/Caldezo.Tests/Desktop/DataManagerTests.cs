@@ -45,5 +45,39 @@ namespace Caldezo.Tests.Desktop
 				Shell.Close();
 			});
 		}
+	
+		/// <summary>
+		/// The grid starts an edit by a typed key with that text: committing it writes the text.
+		/// </summary>
+		class TypedColumn : Caldezo.Data.DataGridTextBoxColumn
+		{
+			public void Type(CurrencyManager source, int row, string text)
+			{
+				Edit(source, row, new System.Drawing.Rectangle(0, 0, 100, 20), false, text, true);
+				Assert.True(Commit(source, row));
+			}
+		}
+
+		[Fact]
+		public void TextTypedIntoACellIsWritten()
+		{
+			System.Data.DataTable table = new System.Data.DataTable("Notes");
+			table.Columns.Add("Name");
+			table.Rows.Add("old");
+			using (Form form = new Form())
+			{
+				DataGrid grid = new DataGrid();
+				form.Controls.Add(grid);
+				DataGridTableStyle style = new DataGridTableStyle();
+				style.MappingName = "Notes";
+				TypedColumn column = new TypedColumn();
+				column.MappingName = "Name";
+				style.GridColumnStyles.Add(column);
+				grid.TableStyles.Add(style);
+				grid.DataSource = table;
+				column.Type((CurrencyManager)form.BindingContext[table], 0, "x");
+				Assert.Equal("x", table.Rows[0]["Name"]);
+			}
+		}
 	}
 }
