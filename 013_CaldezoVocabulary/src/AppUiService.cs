@@ -11,7 +11,6 @@ using Caldezo.Runtime.Semiotics;
 using Caldezo.Vocabulary;
 using Caldezo.Vocabulary.Library;
 using Caldezo.Windows.Forms;
-using Caldezo.Windows.Forms.Components;
 using Caldezo.Windows.Forms.Reflection;
 using Caldezo.WorkWithFormsOfDatabases;
 using Caldezo.Vocabulary.Desktop;

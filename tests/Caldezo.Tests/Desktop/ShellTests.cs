@@ -29,7 +29,7 @@ namespace Caldezo.Tests.Desktop
 				}
 				PrimaryWindowForm window = Shell.Window;
 				Assert.True(window.IsMdiContainer);
-				Assert.Equal(new[] { "File", "Elex", "Data" }, window.Menu.MenuItems.Cast<System.Windows.Forms.MenuItem>().Select(m => m.Text));
+				Assert.Equal(new[] { "File", "Elex", "Vocabulary", "Data" }, window.Menu.MenuItems.Cast<System.Windows.Forms.MenuItem>().Select(m => m.Text));
 				Assert.True(window.GetCommand("Open").Enabled);
 				Assert.False(window.GetCommand("Elex.Compile").Enabled);
 				Assert.Equal(new[] { window.GetCommand("Open"), window.GetCommand("DataManager.Domains") }, window.GetCommands("Open"));
