@@ -59,18 +59,18 @@ namespace Caldezo.WorkWithFormsOfDatabases
         }
 
         /// <summary>
-        /// Opens the database only when FilePath + "\\" + FileName appears exactly in the directory
-        /// listing. The comparison is a case-sensitive string match, so a different letter case or
-        /// a trailing backslash on FilePath gives null.
+        /// Opens the database only when FilePath joined with FileName appears exactly in the directory
+        /// listing. The comparison is a case-sensitive string match, so a different letter case
+        /// gives null.
         /// </summary>
         public static DomainContext OpenDocument(string FileName,string FilePath)
 		{
 			DomainContext M_new = null;
 			string [] fullName = System.IO.Directory.GetFiles(FilePath);
 			ArrayList dashes = new ArrayList(fullName);
-			if(dashes.Contains(FilePath + "\\" + FileName))
+			if(dashes.Contains(Path.Combine(FilePath, FileName)))
 			{
-				M_new = OpenDocument(FilePath + "\\" + FileName);
+				M_new = OpenDocument(Path.Combine(FilePath, FileName));
 			}
 
 			return M_new;
