@@ -136,6 +136,24 @@ namespace Caldezo.Tests.Vocabulary
 		}
 
 		[Fact]
+		public void AStatementImportedAgainIsNotDuplicated()
+		{
+			VocabularyDatabaseForm vdf = NewDictionary(new string[1]);
+			string statements = Write("More.ini", "[N1]", "dog", "wolf");
+			Run("Import", form =>
+			{
+				SetField(form, "textBoxStatements", statements);
+				using (DialogAnswers import = new DialogAnswers(DialogAnswers.Click("OK")))
+				{
+					DialogAnswers.Click("OK")(form);
+					Assert.Empty(import.Unexpected);
+				}
+			});
+			TableView view = (TableView)vdf.m_DataGrid1.DataSource;
+			Assert.Equal(new[] { "cat", "dog", "fox", "wolf" }, Enumerable.Range(0, view.Count).Select(i => Convert.ToString(view[i]["WordBase"])).OrderBy(w => w));
+		}
+
+		[Fact]
 		public void TransformFormTransformsAnalysesAndLemmatizes()
 		{
 			VocabularyDatabaseForm vdf = NewDictionary(new string[1]);
