@@ -552,7 +552,7 @@ namespace Caldezo.Vocabulary
 				// FileMode.Create does not create folders, so the Export folder under the startup
 				// path must already exist. Otherwise the exception goes to the catch below, which
 				// hides the wait window.
-				FileStream fs1=new FileStream(mypath+"\\Export\\ZlWordsList.log",FileMode.Create);
+				FileStream fs1=new FileStream(Path.Combine(mypath,"Export","ZlWordsList.log"),FileMode.Create);
 				// Code page 1251 is the Windows Cyrillic encoding. Both the log and the word list
 				// use it.
 				StreamWriter sw1=new StreamWriter(fs1,Encoding.GetEncoding(1251));
@@ -584,7 +584,7 @@ namespace Caldezo.Vocabulary
 				sw1.Flush();
 				sw1.Close();
 				fs1.Close();
-				FileStream fs=new FileStream(mypath+"\\Export\\ZlWordsList.csv",FileMode.Create);
+				FileStream fs=new FileStream(Path.Combine(mypath,"Export","ZlWordsList.csv"),FileMode.Create);
 				StreamWriter sw=new StreamWriter(fs,Encoding.GetEncoding(1251));
 
 				Utilites.ResolveHandle(base.DomainContext,"Attributes","Name",Concepts.KnownNames.PrefixModel);

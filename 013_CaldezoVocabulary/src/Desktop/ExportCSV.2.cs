@@ -64,7 +64,7 @@ namespace Caldezo.Vocabulary.Desktop
 					}
 				}
 
-				using (FileStream fs = new FileStream(AppPath + "\\Export\\ZlTransforms.csv", FileMode.Create))
+				using (FileStream fs = new FileStream(Path.Combine(AppPath, "Export", "ZlTransforms.csv"), FileMode.Create))
 				using (StreamWriter sr = new StreamWriter(fs, Encoding.GetEncoding("windows-1251")))
 				{
 					sr.WriteLine("Name;Type;Wordform;Specifier;Flexia");

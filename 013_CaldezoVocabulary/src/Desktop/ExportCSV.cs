@@ -58,7 +58,7 @@ namespace Caldezo.Vocabulary.Desktop
 				}
 
 				// export
-				using(FileStream fs = new FileStream(AppPath+"\\Export\\ZlAttributes.csv",FileMode.Create))
+				using(FileStream fs = new FileStream(Path.Combine(AppPath,"Export","ZlAttributes.csv"),FileMode.Create))
 				{
 					using(StreamWriter sr = new StreamWriter(fs,Encoding.GetEncoding("windows-1251")))
 					{
@@ -131,7 +131,7 @@ namespace Caldezo.Vocabulary.Desktop
 				}
 
 				// export
-				using(FileStream fs = new FileStream(AppPath+"\\Export\\ZlSpecifiers.csv",FileMode.Create))
+				using(FileStream fs = new FileStream(Path.Combine(AppPath,"Export","ZlSpecifiers.csv"),FileMode.Create))
 				{
 					using(StreamWriter sr = new StreamWriter(fs,Encoding.GetEncoding("windows-1251")))
 					{
@@ -269,7 +269,7 @@ namespace Caldezo.Vocabulary.Desktop
 				}
 
 				// export
-				FileStream fs = new FileStream(AppPath+"\\Export\\ZlStatements.ini",FileMode.Create);
+				FileStream fs = new FileStream(Path.Combine(AppPath,"Export","ZlStatements.ini"),FileMode.Create);
 				StreamWriter sr = new StreamWriter(fs,Encoding.GetEncoding("windows-1251"));
 				foreach(DictionaryEntry oEntry in SortParadigms)
 				{

@@ -414,7 +414,7 @@ namespace Caldezo.Vocabulary.Desktop
       string strHead = "";
       string ImportDirectory = Caldezo.Windows.Forms.Application.Instance.ApplicationDirectory;
       // FileShare.Read lets the log be read while the import is running.
-      FileStream fslog = new FileStream(Path.Combine(ImportDirectory,"Export\\import.log"),FileMode.Create ,FileAccess.Write,FileShare.Read);
+      FileStream fslog = new FileStream(Path.Combine(ImportDirectory,"Export","import.log"),FileMode.Create ,FileAccess.Write,FileShare.Read);
       try
       { foreach (string nodeTxt in fi.FileText.Split(LineSpliter))
         { string WordForm = nodeTxt.Trim();

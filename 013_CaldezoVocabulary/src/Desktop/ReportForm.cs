@@ -141,7 +141,7 @@ namespace Caldezo.Vocabulary.Desktop
 				// The file goes to the Export folder beside the executable. FileMode.Create
 				// overwrites an existing report, and a missing folder raises an exception handled
 				// below.
-				FileStream fs = new FileStream( p + @"\Export\" + filename, FileMode.Create );
+				FileStream fs = new FileStream( Path.Combine( p, "Export", filename ), FileMode.Create );
 				// windows-1251 stores Cyrillic text as single bytes. Characters outside that code
 				// page are replaced when written.
 				StreamWriter sw = new StreamWriter( fs, System.Text.Encoding.GetEncoding( "windows-1251" ) );
