@@ -20,6 +20,8 @@ namespace Caldezo.Vocabulary.Desktop
     private DomainContext m_DomainContext;
     private ISemiotics m_WMaster;
     private Hashtable htTransformMap;
+    // the main row of the rows read so far (the one with Ordinal 0)
+    private ObjectHandle m_PrimaryRow;
 
     public ImportCSV(DomainContext DomainContext, ISemiotics WMaster)
     { m_DomainContext = DomainContext;
@@ -817,10 +819,12 @@ namespace Caldezo.Vocabulary.Desktop
             int Ordinal = -1;
             if (FieldsNameInCSV[i].Trim() == "Ordinal")
             { Ordinal = Convert.ToInt32(strAttributeValue);
-              // Relies on rows arriving in order. A row with Ordinal 0 stores a Null primary
-              // specifier, and any other Ordinal stores the item's own handle.
-              if (Ordinal != 0)//Предусловие: Строки обрабатываются по порядку. Первая строка (т.е. главная) уже прочитана 
-                compHa = item.ObjectHandle;
+              // Relies on rows arriving in order: the row with Ordinal 0 is the main row, and it and
+              // the rows after it store the main row's handle.
+              if (Ordinal == 0)
+                m_PrimaryRow = item.ObjectHandle;
+              //Предусловие: Строки обрабатываются по порядку. Первая строка (т.е. главная) уже прочитана 
+              compHa = m_PrimaryRow;
               //по крайней мере нужно, чтобы главная строка была с ordinal=0
               item["PrimarySpecifier"]=compHa;
             }
