@@ -290,6 +290,20 @@ namespace Caldezo.Vocabulary.Desktop
         }
         //Построить hash-таблицу по входящему statements, чтобы сразу иметь возможность пополнять новознако. словоформы
         Hashtable htZlTransforms = new Hashtable();
+        // The stored transforms join the signatures, so a transform imported again is found.
+        using (TableView viewStored = Caldezo.Management.Utilites.GetView(m_DomainContext, "ZlTransforms"))
+        { for (int i = 0; i < viewStored.Count; i++)
+          { using (IComposite stored = viewStored[i].GetComposite())
+            { ZlTransform zt = (ZlTransform)stored.Component;
+              SortedList pairs = new SortedList();
+              foreach (ObjectHandle hSpecifier in zt.GetSpecifierHandlesList())
+              { using (IComposite spec = m_DomainContext.AttachConnector(hSpecifier))
+                  pairs[Convert.ToString(Caldezo.Integrator.Utilites.ObtainComponent((IContainer)spec, Caldezo.Specialized.Concepts.NameAttribute))] = Convert.ToString(zt.GetAttributeComponent(hSpecifier));
+              }
+              htZlTransforms[TransformSignature(pairs, stored.TypeIdHandle)] = viewStored[i].ObjectHandle;
+            }
+          }
+        }
         // The index is keyed the way CreateStatement keys the statements it adds.
         Hashtable htZlStatements = StatementsHashTable(grammarSensitive, statementProps);
         using (TableView viewT = Caldezo.Management.Utilites.GetView(m_DomainContext, "ZlTransforms"))
@@ -553,9 +567,8 @@ namespace Caldezo.Vocabulary.Desktop
     /// if the signature is unseen. Example: type T and pairs A-&gt;"" and B-&gt;"a" give "T:A=(пусто);B=a;".
     /// isNew tells the caller whether the item still needs its attributes filled.
     /// </summary>
-    public  ComponentItemView CheckSpecifierEndings(TableView view, SortedList transPairs, Hashtable htZlTransforms, ObjectHandle TypeHandle, out bool isNew)
+    private static string TransformSignature(SortedList transPairs, ObjectHandle TypeHandle)
     {
-      ComponentItemView newItem;
       // The type leads the signature: a prefix transform is never taken for an ending one.
       string strTransNames = TypeHandle.ToString() + ":";
       for (int i = 0; i < transPairs.Count; i++)
@@ -569,6 +582,13 @@ namespace Caldezo.Vocabulary.Desktop
           strTransNames = strTransNames + FirstStr + "=" + NameForm + ";";
         }
       }//for
+      return strTransNames;
+    }
+
+    public  ComponentItemView CheckSpecifierEndings(TableView view, SortedList transPairs, Hashtable htZlTransforms, ObjectHandle TypeHandle, out bool isNew)
+    {
+      ComponentItemView newItem;
+      string strTransNames = TransformSignature(transPairs, TypeHandle);
       if (!htZlTransforms.ContainsKey(strTransNames))//проверка на дублирование виртуальной таблицы htZlTransforms
       { ObjectHandle noteHaNewKey=m_DomainContext.NextSequence();
         newItem = view.AddNew(noteHaNewKey, TypeHandle);//вставляем запись

@@ -136,12 +136,14 @@ namespace Caldezo.Tests.Vocabulary
 		}
 
 		[Fact]
-		public void AStatementImportedAgainIsNotDuplicated()
+		public void TransformsAndStatementsImportedAgainAreNotDuplicated()
 		{
 			VocabularyDatabaseForm vdf = NewDictionary(new string[1]);
+			string transforms = Write("Again.csv", Transforms);
 			string statements = Write("More.ini", "[N1]", "dog", "wolf");
 			Run("Import", form =>
 			{
+				SetField(form, "textBoxTransforms", transforms);
 				SetField(form, "textBoxStatements", statements);
 				using (DialogAnswers import = new DialogAnswers(DialogAnswers.Click("OK")))
 				{
@@ -149,6 +151,8 @@ namespace Caldezo.Tests.Vocabulary
 					Assert.Empty(import.Unexpected);
 				}
 			});
+			using (TableView transformsView = Caldezo.Management.Utilites.GetView(vdf.DomainContext, "ZlTransforms"))
+				Assert.Equal(1, transformsView.Count);
 			TableView view = (TableView)vdf.m_DataGrid1.DataSource;
 			Assert.Equal(new[] { "cat", "dog", "fox", "wolf" }, Enumerable.Range(0, view.Count).Select(i => Convert.ToString(view[i]["WordBase"])).OrderBy(w => w));
 		}
