@@ -34,6 +34,11 @@ namespace Caldezo.DesktopEngine
 			this.Text = "Caldezo";
 			this.ClientSize = new System.Drawing.Size(800, 560);
 			this.MdiChildActivate += new EventHandler(this.PrimaryWindowForm_MdiChildActivate);
+			foreach (Control control in this.Controls)
+			{
+				if (control is MdiClient)
+					control.ControlAdded += new ControlEventHandler(this.MdiClient_ControlAdded);
+			}
 		}
 
 		public event EventHandler Ready;
@@ -116,11 +121,32 @@ namespace Caldezo.DesktopEngine
 
 		private void PrimaryWindowForm_MdiChildActivate(object sender, EventArgs e)
 		{
-			object component = this.ActiveMdiChild;
+			ComponentActivated(this.ActiveMdiChild);
+		}
+
+		private void ComponentActivated(object component)
+		{
 			foreach (UiService service in m_Services.Values)
 			{
 				service.ComponentActivated(component);
 			}
+		}
+
+		/// <summary>
+		/// Mono raises MdiChildActivate only when a child is first shown, and on a close it still
+		/// has the closing child active: each child's own Activated and Closed tell the services too.
+		/// </summary>
+		private void MdiClient_ControlAdded(object sender, ControlEventArgs e)
+		{
+			Form child = (Form)e.Control;
+			child.Activated += new EventHandler(this.PrimaryWindowForm_MdiChildActivate);
+			child.Closed += new EventHandler(this.MdiChild_Closed);
+		}
+
+		private void MdiChild_Closed(object sender, EventArgs e)
+		{
+			Form active = this.ActiveMdiChild;
+			ComponentActivated(active == sender ? null : active);
 		}
 
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)

@@ -173,6 +173,11 @@ namespace Caldezo.Tests.Vocabulary
 			Assert.EndsWith("; (множественное)", results[1].TrimEnd());
 			Assert.Contains("dog", results[2]);
 			Assert.DoesNotContain("dogs", results[2]);
+			// the dictionary's commands are off while a result window is active, and on again once they are closed
+			Assert.False(Shell.Window.GetCommand("Import").Enabled);
+			foreach (TransformForm form in Shell.Window.MdiChildren.OfType<TransformForm>().ToArray())
+				form.Close();
+			Assert.True(Shell.Window.GetCommand("Import").Enabled);
 		}
 
 		[Fact]
