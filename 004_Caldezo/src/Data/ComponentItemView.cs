@@ -5,9 +5,9 @@ namespace Caldezo.Data
 {
   /// <summary>
   /// One row of a SimpleView. Values are read and written by column name through the view's
-  /// property descriptors.
+  /// property descriptors, which are its properties too (a grid paints a parent row by them).
   /// </summary>
-  public abstract class ComponentItemView
+  public abstract class ComponentItemView : ICustomTypeDescriptor
   {
     protected internal SimpleView m_View;
 
@@ -55,5 +55,39 @@ namespace Caldezo.Data
     {
       return this.ObjectHandle.GetHashCode();
     }
+
+    #region ICustomTypeDescriptor
+
+    /// <summary>
+    /// A grid keeps a parent row after it is bound to another list; once that row's view is
+    /// disposed, the row has no columns left.
+    /// </summary>
+    PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties()
+    {
+      if (m_View.m_Components == null) return PropertyDescriptorCollection.Empty;
+      return m_View.GetItemProperties(null);
+    }
+
+    PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[] attributes)
+    {
+      return ((ICustomTypeDescriptor) this).GetProperties();
+    }
+
+    object ICustomTypeDescriptor.GetPropertyOwner(PropertyDescriptor pd)
+    {
+      return this;
+    }
+
+    AttributeCollection ICustomTypeDescriptor.GetAttributes() { return TypeDescriptor.GetAttributes(this, true); }
+    string ICustomTypeDescriptor.GetClassName() { return TypeDescriptor.GetClassName(this, true); }
+    string ICustomTypeDescriptor.GetComponentName() { return TypeDescriptor.GetComponentName(this, true); }
+    TypeConverter ICustomTypeDescriptor.GetConverter() { return TypeDescriptor.GetConverter(this, true); }
+    EventDescriptor ICustomTypeDescriptor.GetDefaultEvent() { return TypeDescriptor.GetDefaultEvent(this, true); }
+    PropertyDescriptor ICustomTypeDescriptor.GetDefaultProperty() { return TypeDescriptor.GetDefaultProperty(this, true); }
+    object ICustomTypeDescriptor.GetEditor(Type editorBaseType) { return TypeDescriptor.GetEditor(this, editorBaseType, true); }
+    EventDescriptorCollection ICustomTypeDescriptor.GetEvents() { return TypeDescriptor.GetEvents(this, true); }
+    EventDescriptorCollection ICustomTypeDescriptor.GetEvents(Attribute[] attributes) { return TypeDescriptor.GetEvents(this, attributes, true); }
+
+    #endregion
   }
 }
