@@ -25,7 +25,6 @@ namespace Caldezo.Data.Manager
 			this.Controls.Add(this.dgDomains);
 			this.ClientSize = new Size(640, 320);
 			this.Text = "Domains";
-			this.Closed += new EventHandler(this.frmDomainList_Closed);
 		}
 
 		public DataGrid Grid
@@ -69,14 +68,21 @@ namespace Caldezo.Data.Manager
 			return column;
 		}
 
-		private void frmDomainList_Closed(object sender, EventArgs e)
+		/// <summary>
+		/// The grid lets go of its source and the views go on dispose, after the grid has lost the focus.
+		/// </summary>
+		protected override void Dispose(bool disposing)
 		{
-			this.dgDomains.DataSource = null;
-			foreach (TableView view in new TableView[] { m_Domains, m_Services, m_Types })
+			if (disposing)
 			{
-				if (view != null)
-					view.Dispose();
+				this.dgDomains.DataSource = null;
+				foreach (TableView view in new TableView[] { m_Domains, m_Services, m_Types })
+				{
+					if (view != null)
+						view.Dispose();
+				}
 			}
+			base.Dispose(disposing);
 		}
 	}
 }

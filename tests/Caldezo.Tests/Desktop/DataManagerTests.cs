@@ -12,7 +12,8 @@ namespace Caldezo.Tests.Desktop
 	{
 		/// <summary>
 		/// D12: the data manager's command opens the domain list of the master database; a row is
-		/// edited through the text-box column and the look-up (combo box) column.
+		/// edited through the text-box column and the look-up (combo box) column; with another
+		/// window open, the list closes.
 		/// </summary>
 		[Fact]
 		public void DomainListEditsARowThroughItsColumnStyles()
@@ -21,6 +22,7 @@ namespace Caldezo.Tests.Desktop
 			Shell.Session(() =>
 			{
 				PrimaryWindowForm window = Shell.StartNew();
+				window.GetCommand("Elex.NewSource").ActivateCommand(false);
 				window.GetCommand("DataManager.Domains").ActivateCommand(false);
 				DataGrid grid = Assert.Single(window.MdiChildren.OfType<frmDomainList>()).Grid;
 				TableView domains = (TableView)grid.DataSource;
@@ -42,6 +44,12 @@ namespace Caldezo.Tests.Desktop
 				Assert.True(grid.EndEdit(lookUp, 0, false));
 				Assert.Equal(lookUp.ComboBox.SelectedValue, domains[0]["UiServiceId"]);
 				Assert.NotEqual(ObjectHandle.Null, domains[0]["UiServiceId"]);
+				using (DialogAnswers answers = new DialogAnswers())
+				{
+					grid.FindForm().Close();
+					System.Windows.Forms.Application.DoEvents();
+					Assert.Empty(answers.Unexpected);
+				}
 				Shell.Close();
 			});
 		}
