@@ -51,6 +51,7 @@ namespace Caldezo.Expert
 			// 
 			// txtSourceText
 			// 
+			this.txtSourceText.AcceptsReturn = true;
 			this.txtSourceText.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.txtSourceText.Location = new System.Drawing.Point(0, 0);
 			this.txtSourceText.Multiline = true;
