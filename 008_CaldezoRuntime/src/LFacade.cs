@@ -150,20 +150,20 @@ namespace Caldezo.Runtime {
 				
 				uint operationStatus;
 				
-				using (NativeObject nativeObject = Reference.AttachNativeObject())
+				try
 				{
-					VNPI._s_root_GenericObject* objectPtr = (VNPI._s_root_GenericObject*)nativeObject.ObjectIntPtr.ToPointer();
-					
-					try
+					using (NativeObject nativeObject = Reference.AttachNativeObject())
 					{
+						VNPI._s_root_GenericObject* objectPtr = (VNPI._s_root_GenericObject*)nativeObject.ObjectIntPtr.ToPointer();
+						
 						operationStatus = Module.M1Facade__LaunchFringe(objectPtr);
 					}
-					finally
-					{
-						// The lock is released here, before the using block disposes the attached
-						// native object.
-						Module.VnpiLeaveOperativeLock();
-					}
+				}
+				finally
+				{
+					// The lock is released here, after the using block has disposed the attached
+					// native object, and also when attaching it throws.
+					Module.VnpiLeaveOperativeLock();
 				}
 				
 				// Status codes at or above 0xC0000000 count as success here; any lower code, zero
@@ -184,20 +184,20 @@ namespace Caldezo.Runtime {
 				
 				uint operationStatus;
 				
-				using (NativeObject nativeObject = Reference.AttachNativeObject())
+				try
 				{
-					VNPI._s_root_GenericObject* objectPtr = (VNPI._s_root_GenericObject*)nativeObject.ObjectIntPtr.ToPointer();
-					
-					try
+					using (NativeObject nativeObject = Reference.AttachNativeObject())
 					{
+						VNPI._s_root_GenericObject* objectPtr = (VNPI._s_root_GenericObject*)nativeObject.ObjectIntPtr.ToPointer();
+						
 						// The read-only flag reaches the engine as 1 or 0, and the handle as a
 						// 32-bit value.
 						operationStatus = Module.M1Facade__CreateSymbol(objectPtr, symbolHandle.ToInt32(), readOnly ? 1 : 0);
 					}
-					finally
-					{
-						Module.VnpiLeaveOperativeLock();
-					}
+				}
+				finally
+				{
+					Module.VnpiLeaveOperativeLock();
 				}
 				
 				// 0xFFFFFFFC lies above 0xC0000000, so this check must run before the range test

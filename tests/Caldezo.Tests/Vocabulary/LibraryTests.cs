@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Caldezo;
 using Caldezo.Data;
 using Caldezo.Integrator;
@@ -131,6 +132,25 @@ namespace Caldezo.Tests.Vocabulary
 			using (var app = Open())
 			{
 				Assert.Equal("cat:NSg", Reopened(app, t => t.Lemmatize("cats")));
+				app.Shutdown();
+			}
+		}
+
+		/// <summary>
+		/// A stroke on a disposed facade fails, and leaves the engine's lock to the other threads.
+		/// </summary>
+		[Fact]
+		public void AFailedStrokeLeavesTheEngineFree()
+		{
+			using (var app = NewDictionary())
+			{
+				LFacade facade = LFacade.CreateInstance(app.MasterContext.Workspace);
+				facade.Dispose();
+				Assert.Throws<NullReferenceException>(() => facade.StrokeRoot());
+				Assert.Throws<NullReferenceException>(() => facade.StrokeNode(new ObjectHandle('d'), true));
+				Task<string> other = Task.Run(() => Forms(new Transform(app.MasterContext, app.m_WMaster).Lemmatize("dogs")));
+				Assert.True(other.Wait(TimeSpan.FromSeconds(30)));
+				Assert.Equal("dog:NSg", other.Result);
 				app.Shutdown();
 			}
 		}
