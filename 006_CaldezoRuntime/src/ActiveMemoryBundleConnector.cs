@@ -26,20 +26,8 @@ namespace Caldezo.Runtime
 
 		protected internal override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-		    // Precedents are disposed before the kernel object is terminated, because the stream
+		    // The kernel object is terminated before the precedents are disposed, because the stream
 		    // built on them must be torn down first.
-		    if (this.m_Precedents != null)
-		    {
-		        for (int i = 0; i < this.m_Precedents.Length; i++)
-		        {
-		            IDisposable idisposable = this.m_Precedents[i];
-		            if (idisposable != null)
-		            {
-		                idisposable.Dispose();
-		            }
-		        }
-		        this.m_Precedents = null;
-		    }
 		    if (m_KernelServer != null)
 		    {
 		        global::Module.VnpiEnterOperativeLock();
@@ -55,6 +43,18 @@ namespace Caldezo.Runtime
 		        {
 		            global::Module.VnpiLeaveOperativeLock();
 		        }
+		    }
+		    if (this.m_Precedents != null)
+		    {
+		        for (int i = 0; i < this.m_Precedents.Length; i++)
+		        {
+		            IDisposable idisposable = this.m_Precedents[i];
+		            if (idisposable != null)
+		            {
+		                idisposable.Dispose();
+		            }
+		        }
+		        this.m_Precedents = null;
 		    }
 		    base.Dispose(disposing);
 		}

@@ -84,24 +84,6 @@ namespace Caldezo.Runtime
 
         protected internal override void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
         {
-            if (m_Precedents != null)
-            {
-                int i = 0;
-                if (0 < (m_Precedents.Length))
-                {
-                    do
-                    {
-                        // A null element throws here, and any exception stops the loop before the
-                        // remaining precedents and the native termination are reached.
-                        m_Precedents[i].Dispose();
-                        i = (i + 1);
-                    }
-                    while (i < (m_Precedents.Length));
-                }
-                // Cleared after the loop so a repeated Dispose does not dispose the precedents
-                // twice.
-                m_Precedents = null;
-            }
             if (m_KernelServer != null)
             {
                 unsafe
@@ -117,6 +99,24 @@ namespace Caldezo.Runtime
                 // Zeroing both fields makes a later Dispose skip the native termination call.
                 m_KernelServer = 0;
                 m_KernelHandle = 0;
+            }
+            if (m_Precedents != null)
+            {
+                int i = 0;
+                if (0 < (m_Precedents.Length))
+                {
+                    do
+                    {
+                        // A null element throws here, and any exception stops the loop before the
+                        // remaining precedents are reached.
+                        m_Precedents[i].Dispose();
+                        i = (i + 1);
+                    }
+                    while (i < (m_Precedents.Length));
+                }
+                // Cleared after the loop so a repeated Dispose does not dispose the precedents
+                // twice.
+                m_Precedents = null;
             }
             base.Dispose(disposing);
         }
