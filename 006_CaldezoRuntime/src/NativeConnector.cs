@@ -118,7 +118,7 @@ namespace Caldezo.Runtime
                     // that map stays null until something is registered.
                     Environment current = Environment.Current;
                     classPtr = new IntPtr((void*)classObject);
-                    if (current.m_MotherClassesMap.ContainsKey(classPtr))
+                    if (current.m_MotherClassesMap != null && current.m_MotherClassesMap.ContainsKey(classPtr))
                     {
                         Type type = current.m_MotherClassesMap[classPtr] as Type;
                         if (type == typeof(NativeWarden))
