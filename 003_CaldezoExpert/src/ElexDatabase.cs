@@ -383,11 +383,12 @@ namespace Caldezo.Expert
 		private void SetQuestionValues()
 		{
 			// Blank boxes are skipped, so those nodes keep their current values. After one
-			// calculation every box holds a value, so later runs write all of them.
+			// calculation every box holds a value, so later runs write all of them, except the
+			// disabled boxes of nodes with precedents, whose values the calculation makes.
 			for (int i = 1; i <= QuestionNum; i++)
 			{
 				ComponentItemView node = (ComponentItemView) QuestionRef[i];
-				if (((TextBox)TextBoxesRef[i]).Text.Trim() == "")
+				if (!((TextBox)TextBoxesRef[i]).Enabled || ((TextBox)TextBoxesRef[i]).Text.Trim() == "")
 					continue;
 
 				int value = int.Parse(((TextBox)TextBoxesRef[i]).Text);

@@ -636,8 +636,9 @@ namespace Caldezo.Expert
 		}
 
 		/// <summary>
-		/// Blank boxes are skipped, so those kernels keep their current values. Text that is not an
-		/// integer throws FormatException from int.Parse.
+		/// Blank boxes are skipped, so those kernels keep their current values, and so are the
+		/// disabled boxes of nodes with precedents, whose values the calculation makes. Text that is
+		/// not an integer throws FormatException from int.Parse.
 		/// </summary>
 		private void SetQuestionValues()
 		{
@@ -647,7 +648,7 @@ namespace Caldezo.Expert
 			{
 				node = (ComponentItemView) this.QuestionRef[i];
 
-				if (((System.Windows.Forms.TextBox)this.TextBoxesRef[i]).Text.Trim() != "")
+				if (((System.Windows.Forms.TextBox)this.TextBoxesRef[i]).Enabled && ((System.Windows.Forms.TextBox)this.TextBoxesRef[i]).Text.Trim() != "")
 				{
 					ObjectHandle kernel = (ObjectHandle) node["RelatedNodeId"];
 					using( NativeNeuron layerContainer = DomainContext.AttachConnector(layerHandle) as NativeNeuron )
