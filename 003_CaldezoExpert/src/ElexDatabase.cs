@@ -243,7 +243,10 @@ namespace Caldezo.Expert
 		public void PreInit()
 		{
 			lvResult.Items.Clear();
+			Control[] questions = new Control[pnlQuestions.Controls.Count];
+			pnlQuestions.Controls.CopyTo(questions, 0);
 			pnlQuestions.Controls.Clear();
+			foreach (Control question in questions) question.Dispose();
 
 			QuestionNum = 0;
 			QuestionRef.Clear();

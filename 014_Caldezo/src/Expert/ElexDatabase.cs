@@ -222,7 +222,10 @@ namespace Caldezo.Expert
 		public void PreInit()
 		{
 			this.lvResult.Items.Clear();
+			System.Windows.Forms.Control[] questions = new System.Windows.Forms.Control[this.pnlQuestions.Controls.Count];
+			this.pnlQuestions.Controls.CopyTo(questions, 0);
 			this.pnlQuestions.Controls.Clear();
+			foreach (System.Windows.Forms.Control question in questions) question.Dispose();
 			this.QuestionNum = 0;
 			this.QuestionRef.Clear();
 
