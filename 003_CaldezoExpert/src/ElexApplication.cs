@@ -38,10 +38,12 @@ namespace Caldezo.Expert
 
 		/// <summary>
 		/// Clearing the field means the next Instance access builds a new wrapper rather than
-		/// handing back the disposed one.
+		/// handing back the disposed one; the disposed one leaves the shared application's event.
 		/// </summary>
 		private static void m_Instance_Disposing(object sender, EventArgs e)
 		{
+			ElexApplication instance = (ElexApplication)sender;
+			instance.m_Application.Releasing -= new System.ComponentModel.CancelEventHandler(instance.m_Application_Releasing);
 			m_Instance = null;
 		}
 

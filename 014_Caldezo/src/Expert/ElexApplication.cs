@@ -55,10 +55,12 @@ namespace Caldezo.Expert
 						
 		/// <summary>
 		/// Runs when the current instance is disposed. Without this, Instance would keep returning
-		/// the disposed object.
+		/// the disposed object, and the application would keep its handler.
 		/// </summary>
 		private static void m_Instance_Disposing(object sender, EventArgs e)
 		{
+			ElexApplication instance = (ElexApplication)sender;
+			instance.m_Application.Releasing -= new CancelEventHandler( instance.m_Application_Releasing );
 			m_Instance = null;
 		}
 
