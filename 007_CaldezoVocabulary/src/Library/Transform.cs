@@ -629,6 +629,10 @@ namespace Caldezo.Vocabulary.Library{
 			ObjectHandle hSPrefix = ObjectHandle.Null;
 			ObjectHandle hSEnding = ObjectHandle.Null;
 
+			// A statement with neither model has no specifiers, so it gives no forms.
+			if(enumerator == null)
+				return;
+
 			//Выводим все трансформации комбинации контекстов
 			enumerator.Reset();
 			while(enumerator.MoveNext())

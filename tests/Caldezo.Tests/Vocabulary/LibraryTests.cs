@@ -68,6 +68,9 @@ namespace Caldezo.Tests.Vocabulary
 				Transform t = new Transform(app.MasterContext, app.m_WMaster);
 				before = Forms(t.TransformWord("dogs"));
 				Assert.Equal("", Forms(t.TransformWord("xyz")));
+				// a statement of no model has no forms
+				new VocabularyImport(app.MasterContext, app.m_WMaster).Statement("owl", null, null);
+				Assert.Equal("", Forms(t.TransformWord("owl")));
 				app.Shutdown();
 			}
 			Assert.Equal("dog:NSg dogs:NPl", before);

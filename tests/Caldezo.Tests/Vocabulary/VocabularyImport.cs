@@ -119,7 +119,8 @@ namespace Caldezo.Tests.Vocabulary
 					}
 					if (prefix != null)
 						((IContainer)cis).EngageConnector(props.PrefixModelHandle, prefix);
-					((IContainer)cis).EngageConnector(props.EndingModelHandle, ending);
+					if (ending != null)
+						((IContainer)cis).EngageConnector(props.EndingModelHandle, ending);
 				}
 			}
 		}
