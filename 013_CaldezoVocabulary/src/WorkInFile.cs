@@ -91,17 +91,19 @@ namespace Caldezo.Vocabulary
 				{
 					for(int i=0; i<fInfo.FileText.Length; i++)
 					{
-						// Lines end at CR, and LF is used only when no CR remains. For CRLF, i =
-						// j+1 plus the loop's i++ skips the LF.
+						// Lines end at CR, and LF is used only when no CR remains; the last line
+						// may have no end. For CRLF, i = j+1 plus the loop's i++ skips the LF.
 						int j = fInfo.FileText.IndexOf(c_ln, i);
 						if (j==-1)
 						{
 							j = fInfo.FileText.IndexOf(c_rn, i);
+							if (j==-1)
+								j = fInfo.FileText.Length;
 						}
 						if (j!=-1)
 						{
 							string s = fInfo.FileText.Substring(i, j-i);
-							i = j+1;
+							i = (j+1<fInfo.FileText.Length && fInfo.FileText[j]==c_ln && fInfo.FileText[j+1]==c_rn) ? j+1 : j;
 
 							Match m = regex.Match(s);
 							if (m.Success)
@@ -115,8 +117,10 @@ namespace Caldezo.Vocabulary
 							}
 							else
 							{
+								// Lines above the first header belong to no section.
 								al = (ArrayList)ht[key];
-								al.Add(s);
+								if (al!=null)
+									al.Add(s);
 							}
 						}
 					}

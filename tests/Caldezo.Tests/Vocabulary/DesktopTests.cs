@@ -115,6 +115,27 @@ namespace Caldezo.Tests.Vocabulary
 			Assert.Equal(2, ((TableView)vdf.m_DataGrid1.DataSource).Count);
 		}
 		/// <summary>
+		/// WorkInFile, the reader of the import's files: an INI file of LF line ends, with a comment
+		/// before its first section and no line end after its last line.
+		/// </summary>
+		[Fact]
+		public void WorkInFileReadsEveryLineOfAnIniFile()
+		{
+			Directory.CreateDirectory(m_Dir);
+			Shell.Clean();
+			using (new DialogAnswers(DialogAnswers.Click("No")))
+				Shell.Start();
+			string ini = Path.Combine(m_Dir, "words.ini");
+			File.WriteAllText(ini, "; words\n[N1]\ndog\nfox", Cp1251);
+			using (DialogAnswers dialogs = new DialogAnswers(DialogAnswers.OpenFile(ini, null)))
+			{
+				System.Collections.Hashtable sections = WorkInFile.LoadINI("ini", "*.*|*.*");
+				Assert.Empty(dialogs.Unexpected);
+				Assert.Equal(new[] { "dog", "fox" }, ((System.Collections.ArrayList)sections["[N1]"]).Cast<string>());
+			}
+		}
+
+		/// <summary>
 		/// The Export folder beside the program, where the vocabulary writes its files, empty.
 		/// </summary>
 		static void CleanExport()
