@@ -159,7 +159,7 @@ namespace Caldezo.Vocabulary
             Caldezo.Vocabulary.Desktop.FileInfo reVal = null;
             try
             {
-                FileStream fs = new FileStream(File,FileMode.Open);
+                FileStream fs = new FileStream(File,FileMode.Open,FileAccess.Read);
                 StreamReader sr = new StreamReader(fs,Encoding.GetEncoding("windows-1251"));
 
                 text = sr.ReadToEnd();

@@ -27,7 +27,7 @@ namespace Caldezo.Vocabulary
 			FileInfo fInfo = null;
 			try
 			{
-				fs = new FileStream(File, FileMode.Open);
+				fs = new FileStream(File, FileMode.Open, FileAccess.Read);
 				sr = new StreamReader(fs, Encoding.GetEncoding("windows-1251"));
 				FileText = sr.ReadToEnd();
 				sr.Close();
@@ -145,7 +145,7 @@ namespace Caldezo.Vocabulary
 
 			if (dlg.ShowDialog() == DialogResult.OK)
 			{
-				using(FileStream fs = new FileStream(dlg.FileName, FileMode.Open))
+				using(FileStream fs = new FileStream(dlg.FileName, FileMode.Open, FileAccess.Read))
 				{
 					using (StreamReader sr = new StreamReader(fs, System.Text.Encoding.Default))
 					{

@@ -116,10 +116,11 @@ namespace Caldezo.Tests.Vocabulary
 		}
 		/// <summary>
 		/// WorkInFile, the reader of the import's files: an INI file of LF line ends, with a comment
-		/// before its first section and no line end after its last line.
+		/// before its first section and no line end after its last line; a file that another
+		/// program holds open for reading.
 		/// </summary>
 		[Fact]
-		public void WorkInFileReadsEveryLineOfAnIniFile()
+		public void WorkInFileReadsIniFilesAndFilesOpenElsewhere()
 		{
 			Directory.CreateDirectory(m_Dir);
 			Shell.Clean();
@@ -132,6 +133,13 @@ namespace Caldezo.Tests.Vocabulary
 				System.Collections.Hashtable sections = WorkInFile.LoadINI("ini", "*.*|*.*");
 				Assert.Empty(dialogs.Unexpected);
 				Assert.Equal(new[] { "dog", "fox" }, ((System.Collections.ArrayList)sections["[N1]"]).Cast<string>());
+			}
+			using (new FileStream(ini, FileMode.Open, FileAccess.Read, FileShare.Read))
+			using (DialogAnswers dialogs = new DialogAnswers(DialogAnswers.OpenFile(ini, null)))
+			{
+				Assert.EndsWith("fox", WorkInFile.LoadFile(ini).FileText);
+				Assert.EndsWith("fox", WorkInFile.LoadFileText("ini", "*.*|*.*"));
+				Assert.Empty(dialogs.Unexpected);
 			}
 		}
 
