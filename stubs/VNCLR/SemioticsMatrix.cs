@@ -74,10 +74,12 @@ namespace VNPI
 
 		/// <summary>
 		/// The text object of the text; made (with its symbols) unless readOnly. Empty when there is none.
+		/// A text in quotation marks is the word between them.
 		/// </summary>
 		internal int[] ParseToken(string text, bool readOnly)
 		{
 			if (text == null) return new int[0];
+			if (text.Length > 1 && text[0] == '"' && text[text.Length - 1] == '"') text = text.Substring(1, text.Length - 2);
 			Symbol s = readOnly ? Find(text, 0) : Insert(text);
 			if (s == null) return new int[0];
 			if (s.Text == 0 && !readOnly)

@@ -44,7 +44,7 @@ namespace Caldezo.Vocabulary.Desktop
         /// <returns>Object identifier of a word.</returns>
         public static IComposite AttachStringQuoted(ISemiotics wmaster, string text, bool readOnly)
         {
-            string quoted_text = text;
+            string quoted_text = "\"" + text + "\"";
             ObjectHandle[] mwords = wmaster.ParseToken(quoted_text, readOnly);
 
             if (mwords != null && mwords.Length > 0)
