@@ -16,6 +16,15 @@ namespace Caldezo.Vocabulary
         protected override void SetConnector(SerializeDirection direction, IConnector connector)
         {
             base.SetConnector(direction, connector);
+
+            switch (direction)
+            {
+                // The vector is created only when the object is first made; on later loads the
+                // existing vector is kept.
+                case SerializeDirection.Init:
+                    CreateVector("ZlCategoryAttributes");
+                    break;
+            }
         }
 
         #endregion
@@ -23,8 +32,7 @@ namespace Caldezo.Vocabulary
         #region methodes
 
         /// <summary>
-        /// The "ZlCategoryAttributes" vector is not created here on Init, so adding or deleting is
-        /// a no-op unless it exists already.
+        /// Relies on the "ZlCategoryAttributes" vector that was created on Init.
         /// </summary>
         public void AddHandleToZlCategoryAttributes(ObjectHandle h)
         {

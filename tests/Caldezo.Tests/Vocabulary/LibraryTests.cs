@@ -123,6 +123,22 @@ namespace Caldezo.Tests.Vocabulary
 		}
 
 		[Fact]
+		public void AnAttributeKeepsItsCategories()
+		{
+			using (var app = NewDictionary())
+			{
+				ObjectHandle pl = Caldezo.Management.Utilites.ResolveHandle(app.MasterContext, "ZlAttributes", "Name", "Pl");
+				using (IComposite sg = app.MasterContext.AttachConnector(Caldezo.Management.Utilites.ResolveHandle(app.MasterContext, "ZlAttributes", "Name", "Sg")))
+				{
+					ZlAttribute attribute = (ZlAttribute)sg.Component;
+					attribute.AddHandleToZlCategoryAttributes(pl);
+					Assert.Equal(new[] { pl }, attribute.ZlCategoryAttributes);
+				}
+				app.Shutdown();
+			}
+		}
+
+		[Fact]
 		public void LemmatizeGivesThePrimaryForm()
 		{
 			using (var app = NewDictionary())
