@@ -135,12 +135,13 @@ namespace Caldezo.Vocabulary.Desktop
 
             res = "";
 
-            // The loop reads txt[i + 1] after a '(', so text ending in '(' throws
-            // IndexOutOfRangeException.
+            // The loop reads txt[i + 1] after a '(', so a '(' that ends the text is dropped first.
             for (int i = 0; i < txt.Length; i++)
             {
                 if (txt[i] == '(')
                 {
+                    if (i + 1 == txt.Length)
+                        break;
                     // For "(x..." keeps x and jumps past the two characters after the bracket, so
                     // "(ab)" yields "a".
                     if ((txt[i + 1] != ' ') && (txt[i + 1] != '('))

@@ -123,6 +123,13 @@ namespace Caldezo.Tests.Vocabulary
 		}
 
 		[Fact]
+		public void NodeTextIsFilteredToItsSymbols()
+		{
+			Assert.Equal("cat", Caldezo.Vocabulary.Desktop.Utilites.FilterNodeText("(c)(a)(t)"));
+			Assert.Equal("cat", Caldezo.Vocabulary.Desktop.Utilites.FilterNodeText("(c)(a)(t)("));
+		}
+
+		[Fact]
 		public void AnAttributeKeepsItsCategories()
 		{
 			using (var app = NewDictionary())
