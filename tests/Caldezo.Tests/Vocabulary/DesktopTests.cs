@@ -169,7 +169,7 @@ namespace Caldezo.Tests.Vocabulary
 		{
 			VocabularyDatabaseForm vdf = NewDictionary(new string[1]);
 			string transforms = Write("Again.csv", Transforms);
-			string statements = Write("More.ini", "[N1]", "dog", "wolf");
+			string statements = Write("More.ini", "[N1]", "dog", "wolf", "ow(l)");
 			Run("Import", form =>
 			{
 				SetField(form, "textBoxTransforms", transforms);
@@ -180,10 +180,19 @@ namespace Caldezo.Tests.Vocabulary
 					Assert.Empty(import.Unexpected);
 				}
 			});
+			// without word structure, a stored base is matched with its brackets left out
+			string again = Write("Again.ini", "[N1]", "ow(l)");
+			Run("Import", form =>
+			{
+				SetField(form, "textBoxStatements", again);
+				Find<CheckBox>(form, "chkWordStructureSensitive").Checked = false;
+				using (new DialogAnswers(DialogAnswers.Click("OK")))
+					DialogAnswers.Click("OK")(form);
+			});
 			using (TableView transformsView = Caldezo.Management.Utilites.GetView(vdf.DomainContext, "ZlTransforms"))
 				Assert.Equal(1, transformsView.Count);
 			TableView view = (TableView)vdf.m_DataGrid1.DataSource;
-			Assert.Equal(new[] { "cat", "dog", "fox", "wolf" }, Enumerable.Range(0, view.Count).Select(i => Convert.ToString(view[i]["WordBase"])).OrderBy(w => w));
+			Assert.Equal(new[] { "cat", "dog", "fox", "ow(l)", "wolf" }, Enumerable.Range(0, view.Count).Select(i => Convert.ToString(view[i]["WordBase"])).OrderBy(w => w, StringComparer.Ordinal));
 		}
 
 		[Fact]
