@@ -178,13 +178,14 @@ namespace VNPI
 		}
 
 		/// <summary>
-		/// A text as the kernel restores it: each symbol in brackets, "cat" as "(c)(a)(t)".
+		/// A text as the kernel restores it: each symbol in brackets, "cat" as "(c)(a)(t)"; an opening
+		/// bracket is "( ", the form FilterNodeText keeps as a bracket.
 		/// </summary>
 		internal static string Track(string text)
 		{
 			if (text == null) return string.Empty;
 			StringBuilder sb = new StringBuilder();
-			foreach (char ch in text) sb.Append('(').Append(ch).Append(')');
+			foreach (char ch in text) if (ch == '(') sb.Append("( "); else sb.Append('(').Append(ch).Append(')');
 			return sb.ToString();
 		}
 

@@ -68,9 +68,12 @@ namespace Caldezo.Tests.Vocabulary
 				Transform t = new Transform(app.MasterContext, app.m_WMaster);
 				before = Forms(t.TransformWord("dogs"));
 				Assert.Equal("", Forms(t.TransformWord("xyz")));
-				// a statement of no model has no forms
-				new VocabularyImport(app.MasterContext, app.m_WMaster).Statement("owl", null, null);
+				// a statement of no model has no forms; a base keeps its brackets
+				VocabularyImport import = new VocabularyImport(app.MasterContext, app.m_WMaster);
+				import.Statement("owl", null, null);
+				import.Statement("ow(l)", null, "N1");
 				Assert.Equal("", Forms(t.TransformWord("owl")));
+				Assert.Equal("ow(l):NSg ow(l)s:NPl", Forms(t.TransformWord("ow(l)s")));
 				app.Shutdown();
 			}
 			Assert.Equal("dog:NSg dogs:NPl", before);
