@@ -128,12 +128,12 @@ namespace Caldezo.Vocabulary
 		}
 
 		/// <summary>
-		/// Creates the window on first use, and later calls only change its text and owner. The
-		/// owner keeps it above PrimaryWindow.
+		/// Creates the window on first use (and again once it is disposed, as with its owner), and
+		/// later calls only change its text and owner. The owner keeps it above PrimaryWindow.
 		/// </summary>
 		public static void ShowWindow(string message, System.Windows.Forms.Form PrimaryWindow)
 		{
-			if (m_dlg == null)
+			if (m_dlg == null || m_dlg.IsDisposed)
 			{
 				m_dlg = new WorkInfo();
 			}
@@ -145,11 +145,12 @@ namespace Caldezo.Vocabulary
 		}
 
 		/// <summary>
-		/// Call only after ShowWindow, since m_dlg is null before that and after each HideWindow.
+		/// Does nothing when no window is shown (before ShowWindow and after each HideWindow).
 		/// </summary>
 		public static void HideWindow()
 		{
-			m_dlg.Close();
+			if (m_dlg != null)
+				m_dlg.Close();
 			m_dlg = null;
 		}
 	}

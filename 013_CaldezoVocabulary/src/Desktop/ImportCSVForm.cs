@@ -410,12 +410,14 @@ namespace Caldezo.Vocabulary.Desktop
 				System.Windows.Forms.MessageBox.Show( "На выполнение импорта потрачено " + t3.ToString() );
 			}catch(Exception ex)
 			{
+				WorkInfo.HideWindow();
 				((Caldezo.Integrator.Application)Wnd.Application.Instance).ProcessException( ex, "" );
 			}
 		}
 
 		private void Validator() // Обработчик изменения значения в каком-либо контроле.
 		{
+			btnOK.Enabled = false;
 			if ( textBoxAttributes.Text != "" && textBoxSpecifiers.Text != "" && textBoxTransforms.Text != "" && textBoxStatements.Text != "" )
 				btnOK.Enabled = true;
 			else
@@ -427,8 +429,7 @@ namespace Caldezo.Vocabulary.Desktop
 					else
 						if ( textBoxAttributes.Text != "" && textBoxSpecifiers.Text != "" )
 							btnOK.Enabled = true;
-			// Any one non-empty path is enough to enable OK. This method only ever sets Enabled to
-			// true.
+			// Any one non-empty path is enough to enable OK; with none, OK stays disabled.
 			if ( textBoxAttributes.Text != "" ) 
 				btnOK.Enabled = true;
 			if ( textBoxSpecifiers.Text != "" ) 
