@@ -269,19 +269,23 @@ namespace Caldezo.Vocabulary.Desktop
 				}
 
 				// export
-				FileStream fs = new FileStream(Path.Combine(AppPath,"Export","ZlStatements.ini"),FileMode.Create);
-				StreamWriter sr = new StreamWriter(fs,Encoding.GetEncoding("windows-1251"));
-				foreach(DictionaryEntry oEntry in SortParadigms)
+				using(FileStream fs = new FileStream(Path.Combine(AppPath,"Export","ZlStatements.ini"),FileMode.Create))
 				{
-					sr.WriteLine("["+oEntry.Key.ToString()+"]");
-					ArrayList ar=(ArrayList)oEntry.Value;
-					ar.Sort();
-					for(int k=0;k<ar.Count;k++)
-						sr.WriteLine(ar[k].ToString());
+					using(StreamWriter sr = new StreamWriter(fs,Encoding.GetEncoding("windows-1251")))
+					{
+						foreach(DictionaryEntry oEntry in SortParadigms)
+						{
+							sr.WriteLine("["+oEntry.Key.ToString()+"]");
+							ArrayList ar=(ArrayList)oEntry.Value;
+							ar.Sort();
+							for(int k=0;k<ar.Count;k++)
+								sr.WriteLine(ar[k].ToString());
+						}
+						sr.Flush();
+						sr.Close();
+					}
+					fs.Close();
 				}
-				sr.Flush();
-				sr.Close();
-				fs.Close();
 			}
 			catch(Exception e)
 			{
