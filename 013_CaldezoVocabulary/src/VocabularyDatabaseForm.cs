@@ -545,6 +545,7 @@ namespace Caldezo.Vocabulary
 			int StatementCount=0;
 			Hashtable htPrefixAndEndingTransforms=new Hashtable(); 
 			DateTime d1=DateTime.Now;
+			FileStream fs1=null, fs=null;
 			try
 			{
 				WorkInfo.ShowWindow("Подождите. Выполняется создание списка слов в текстовом файле.",base.MdiParent);
@@ -552,7 +553,7 @@ namespace Caldezo.Vocabulary
 				// FileMode.Create does not create folders, so the Export folder under the startup
 				// path must already exist. Otherwise the exception goes to the catch below, which
 				// hides the wait window.
-				FileStream fs1=new FileStream(Path.Combine(mypath,"Export","ZlWordsList.log"),FileMode.Create);
+				fs1=new FileStream(Path.Combine(mypath,"Export","ZlWordsList.log"),FileMode.Create);
 				// Code page 1251 is the Windows Cyrillic encoding. Both the log and the word list
 				// use it.
 				StreamWriter sw1=new StreamWriter(fs1,Encoding.GetEncoding(1251));
@@ -584,7 +585,7 @@ namespace Caldezo.Vocabulary
 				sw1.Flush();
 				sw1.Close();
 				fs1.Close();
-				FileStream fs=new FileStream(Path.Combine(mypath,"Export","ZlWordsList.csv"),FileMode.Create);
+				fs=new FileStream(Path.Combine(mypath,"Export","ZlWordsList.csv"),FileMode.Create);
 				StreamWriter sw=new StreamWriter(fs,Encoding.GetEncoding(1251));
 
 				Utilites.ResolveHandle(base.DomainContext,"Attributes","Name",Concepts.KnownNames.PrefixModel);
@@ -744,6 +745,11 @@ namespace Caldezo.Vocabulary
 			}
 			catch (Exception e)
 			{
+				// The files are released on an error too.
+				if (fs1!=null)
+					fs1.Close();
+				if (fs!=null)
+					fs.Close();
 				WorkInfo.HideWindow();
 				Caldezo.Windows.Forms.Application.Instance.ProcessException(e,"");
 			}
