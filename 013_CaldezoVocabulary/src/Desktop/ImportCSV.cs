@@ -225,8 +225,8 @@ namespace Caldezo.Vocabulary.Desktop
             alResult.Add("WordBase = " + FullName + "; TransformHandle = " + trH.ToString());
           }//по конфликтам
         }
-        ReportForm r = new ReportForm(alResult);
-        r.ShowDialog();
+        using (ReportForm r = new ReportForm(alResult))
+          r.ShowDialog();
         // Every colliding FullName is removed completely, including its first occurrence, so
         // htWordforms holds only unambiguous forms.
         foreach (DictionaryEntry de in htDuplicates)

@@ -51,10 +51,11 @@ namespace Caldezo.WorkWithFormsOfDatabases
                 application.AddDomain(m);
                 factory.ImportDatabase(m,true);
 
-                
+                dlg.Dispose();
                 return m;
             }
 
+            dlg.Dispose();
             return null;
         }
 
