@@ -79,9 +79,9 @@ namespace Caldezo.Data
 					}
 				}
 
-				// Compared with the value read in Edit, so an unchanged date does not write to the
-				// row; the same date with a different time of day counts as a change.
-				if (!val.Equals(oldValue)) 
+				// Compared, as both are shown, with the value read in Edit, so an unchanged date does
+				// not write to the row and keeps its time of day.
+				if (!GetText(val).Equals(GetText(oldValue))) 
 				{
 					SetColumnValueAtRow(dataSource, rowNum, val);
 				}

@@ -74,9 +74,9 @@ namespace Caldezo.Data
 					if (val == null || this.NullText.Equals(val)) val = Convert.DBNull;				
 				}
 
-				// The text is compared with the value read in Edit; a non-string value such as the
-				// number 5 never equals the string "5", so it is written back even when unchanged.
-				if (!val.Equals(oldValue)) 
+				// The text is compared with the text of the value read in Edit, so a non-string value
+				// such as the number 5 is not written back as the string "5" when unchanged.
+				if (!GetText(val).Equals(GetText(oldValue))) 
 				{
 					SetColumnValueAtRow(dataSource, rowNum, val);
 				}

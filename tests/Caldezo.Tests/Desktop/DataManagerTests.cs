@@ -87,5 +87,40 @@ namespace Caldezo.Tests.Desktop
 				Assert.Equal("x", table.Rows[0]["Name"]);
 			}
 		}
+
+		/// <summary>
+		/// The grid commits each cell it leaves: a cell left unedited writes nothing, so a number is
+		/// not written back as text and a date keeps its time of day.
+		/// </summary>
+		[Fact]
+		public void CellsLeftUneditedAreNotWritten()
+		{
+			System.DateTime date = new System.DateTime(2024, 5, 6, 14, 35, 0);
+			System.Data.DataTable table = new System.Data.DataTable("Notes");
+			table.Columns.Add("Count", typeof(int));
+			table.Columns.Add("Date", typeof(System.DateTime));
+			table.Rows.Add(5, date);
+			int writes = 0;
+			table.ColumnChanged += delegate { writes++; };
+			using (Form form = new Form())
+			{
+				DataGrid grid = new DataGrid();
+				form.Controls.Add(grid);
+				DataGridTableStyle style = new DataGridTableStyle();
+				style.MappingName = "Notes";
+				style.GridColumnStyles.Add(new Caldezo.Data.DataGridTextBoxColumn() { MappingName = "Count" });
+				style.GridColumnStyles.Add(new DataGridDatePickerColumn() { MappingName = "Date" });
+				grid.TableStyles.Add(style);
+				grid.DataSource = table;
+				form.Show();
+				foreach (System.Windows.Forms.DataGridColumnStyle column in style.GridColumnStyles)
+				{
+					Assert.True(grid.BeginEdit(column, 0));
+					Assert.True(grid.EndEdit(column, 0, false));
+				}
+				Assert.Equal(0, writes);
+				Assert.Equal(date, table.Rows[0]["Date"]);
+			}
+		}
 	}
 }
