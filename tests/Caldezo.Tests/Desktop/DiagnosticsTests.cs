@@ -32,6 +32,21 @@ namespace Caldezo.Tests.Desktop
 				TraceWindowForm trace = Assert.Single(window.MdiChildren.OfType<TraceWindowForm>());
 				System.Diagnostics.Trace.WriteLine("a trace line");
 				Assert.Contains("a trace line", Find<TextBox>(trace, "txtActivity").Text);
+				// A worker thread's line reaches the text box through the window's thread.
+				System.Exception failure = null;
+				bool check = Control.CheckForIllegalCrossThreadCalls;
+				Control.CheckForIllegalCrossThreadCalls = true;
+				System.Threading.Thread worker = new System.Threading.Thread(() =>
+				{
+					try { System.Diagnostics.Trace.WriteLine("a worker's line"); }
+					catch (System.Exception ex) { failure = ex; }
+				});
+				worker.Start();
+				worker.Join();
+				Control.CheckForIllegalCrossThreadCalls = check;
+				Assert.Null(failure);
+				System.Windows.Forms.Application.DoEvents();
+				Assert.Contains("a worker's line", Find<TextBox>(trace, "txtActivity").Text);
 				Find<Button>(trace, "Close").PerformClick();
 				System.Diagnostics.Trace.WriteLine("after closing");
 				Shell.Close();

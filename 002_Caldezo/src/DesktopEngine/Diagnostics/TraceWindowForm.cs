@@ -112,14 +112,23 @@ namespace Caldezo.DesktopEngine.Diagnostics {
 		}
 		/// <summary>
 		/// Rebuilds the whole text box from the log on every write, so the cost of each write grows
-		/// with the amount already logged.
+		/// with the amount already logged. A write from another thread is passed to the window's
+		/// thread, which alone touches the log and the text box.
 		/// </summary>
 		public void Write(string message) {
+			if (this.InvokeRequired) {
+				this.BeginInvoke(new Action<string>(this.Write), message);
+				return;
+			}
 			log.Append(message);
 			this.txtActivity.Text = log.ToString();
 		}
 
 		public void WriteLine(string message) {
+			if (this.InvokeRequired) {
+				this.BeginInvoke(new Action<string>(this.WriteLine), message);
+				return;
+			}
 			log.Append(message);
 			log.Append(Environment.NewLine);
 			this.txtActivity.Text = log.ToString();
