@@ -78,6 +78,9 @@ namespace Caldezo.Data
 			// Paint the text.
 
 			PaintText(g, bounds, GetText(GetColumnValueAtRow(source, rowNum)), rowNum, backBrush, foreBrush, alignToRight, this.DataGridTableStyle.DataGrid.IsSelected(rowNum));
+
+			backBrush.Dispose();
+			foreBrush.Dispose();
 		}
 
 		/// <summary>
@@ -184,6 +187,10 @@ namespace Caldezo.Data
 			// Paint the back rect.
 
 			g.FillRectangle (backBrush, r);
+
+			// The row's brush made above is released here; a brush passed in stays the caller's.
+			if (!selectedRow)
+				backBrush.Dispose();
 
 			// Paint text.
 
