@@ -104,7 +104,7 @@ namespace Caldezo.Desktop.Configuration
     /// </summary>
     public void RemoveAt(int index)
     {
-      base.OnRemove(index, (object)this[index]);
+      ((System.Collections.IList)this).RemoveAt(index);
     }
     
     /// <summary>
