@@ -427,6 +427,7 @@ namespace Caldezo.Windows.Forms
 					{
 						result = errorReport.ShowDialog();
 					}
+					errorReport.Dispose();
 
 				}
 				else
