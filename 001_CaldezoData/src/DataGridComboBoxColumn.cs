@@ -150,8 +150,9 @@ namespace Caldezo.Data
 				}
 
 				// The row is written only when the selection differs from the one captured in
-				// Edit, so opening and closing the list does not dirty the row.
-				if (oldItem == null ||!oldItem.Equals(this.mCombo.SelectedItem))
+				// Edit, so opening and closing the list does not dirty the row, nor does a cell
+				// whose value matches no item lose it.
+				if (!object.Equals(oldItem, this.mCombo.SelectedItem))
 				{
 					SetColumnValueAtRow(dataSource, rowNum, val);
 				}

@@ -90,7 +90,8 @@ namespace Caldezo.Tests.Desktop
 
 		/// <summary>
 		/// The grid commits each cell it leaves: a cell left unedited writes nothing, so a number is
-		/// not written back as text and a date keeps its time of day.
+		/// not written back as text, a date keeps its time of day and a look-up keeps a value that
+		/// is not in its list.
 		/// </summary>
 		[Fact]
 		public void CellsLeftUneditedAreNotWritten()
@@ -99,7 +100,8 @@ namespace Caldezo.Tests.Desktop
 			System.Data.DataTable table = new System.Data.DataTable("Notes");
 			table.Columns.Add("Count", typeof(int));
 			table.Columns.Add("Date", typeof(System.DateTime));
-			table.Rows.Add(5, date);
+			table.Columns.Add("Kind");
+			table.Rows.Add(5, date, "gone");
 			int writes = 0;
 			table.ColumnChanged += delegate { writes++; };
 			using (Form form = new Form())
@@ -110,6 +112,7 @@ namespace Caldezo.Tests.Desktop
 				style.MappingName = "Notes";
 				style.GridColumnStyles.Add(new Caldezo.Data.DataGridTextBoxColumn() { MappingName = "Count" });
 				style.GridColumnStyles.Add(new DataGridDatePickerColumn() { MappingName = "Date" });
+				style.GridColumnStyles.Add(new DataGridComboBoxColumn() { MappingName = "Kind" });
 				grid.TableStyles.Add(style);
 				grid.DataSource = table;
 				form.Show();
@@ -120,6 +123,7 @@ namespace Caldezo.Tests.Desktop
 				}
 				Assert.Equal(0, writes);
 				Assert.Equal(date, table.Rows[0]["Date"]);
+				Assert.Equal("gone", table.Rows[0]["Kind"]);
 			}
 		}
 	}
