@@ -136,8 +136,10 @@ namespace Caldezo.Expert
 				ElexApplication.Instance.AddDomain(domainContext);
 				factory.ImportDatabase(domainContext, true);
 
+				form.Dispose();
 				return OpenDocument(domainContext);
 			}
+			form.Dispose();
 			return null;
 		}
 

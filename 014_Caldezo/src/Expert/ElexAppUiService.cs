@@ -92,8 +92,10 @@ namespace Caldezo.Expert
 				
 				ElexApplication.Instance.AddDomain( c );	
 				ctx.ImportDatabase( c, true);
+				dlg.Dispose();
 				return OpenDocument(c);
 			}
+			dlg.Dispose();
 			return null;
 		}
 
