@@ -31,9 +31,12 @@ namespace Caldezo.Tests.Desktop
 
 		/// <summary>
 		/// Removes the master database and its export, and puts the shipped Import file back.
+		/// Mono's file dialogs fall back to the user's Desktop folder when the folder they last
+		/// showed is gone, and stop on a message box when the Desktop is missing too: it is made.
 		/// </summary>
 		public static void Clean()
 		{
+			System.IO.Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop, System.Environment.SpecialFolderOption.DoNotVerify));
 			foreach (string name in new[] { "Caldezo.Database.Master.bin", "Caldezo.Database.Master.log" })
 				File.Delete(Path.Combine(Directory, name));
 			if (System.IO.Directory.Exists(Path.Combine(Directory, "Export")))
