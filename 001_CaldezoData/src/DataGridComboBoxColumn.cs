@@ -197,7 +197,7 @@ namespace Caldezo.Data
 			this.mCombo.SelectedItem = null;
 			
 			Rectangle origin = bounds;
-			object obj = GetColumnValueAtRow(source, rowNum);
+			object value = GetColumnValueAtRow(source, rowNum);
 
 			// Raised before the value is selected, so handlers can change the data source for this
 			// row first.
@@ -208,9 +208,9 @@ namespace Caldezo.Data
 				// Without a data source the items are matched by display text; with one, the cell
 				// value is matched against ValueMember.
 				if (this.mCombo.DataSource == null)
-					this.mCombo.SelectedItem = GetText(obj);
+					this.mCombo.SelectedItem = GetText(value);
 				else
-					this.mCombo.SelectedValue = obj;
+					this.mCombo.SelectedValue = value;
 			}
 			catch
 			{
