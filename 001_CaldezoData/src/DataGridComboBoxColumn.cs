@@ -290,7 +290,7 @@ namespace Caldezo.Data
 			{
 				value.Controls.Add (this.mCombo);
 
-				this.mCombo.DataGrid = value as DataGrid;
+				this.mCombo.DataGrid = value;
 			}
 		}
 
