@@ -21,8 +21,7 @@ namespace Caldezo
 		/// </summary>
 		void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context)
 		{
-			IntPtr ptr = new IntPtr(m_ObjectHandle);
-			info.AddValue("handle", ptr);
+			info.AddValue("handle", new IntPtr(m_ObjectHandle));
 		}
 
 		public ObjectHandle(IntPtr handle)
@@ -366,8 +365,7 @@ namespace Caldezo
 				// Convert from Int32:
 				else if (typeof(Int32).IsAssignableFrom(value.GetType()))
 				{
-					Int32 n = Convert.ToInt32(value);
-					return new ObjectHandle(n);
+					return new ObjectHandle(Convert.ToInt32(value));
 				}
 				// Set to Null
 				else if (typeof(DBNull).IsAssignableFrom(value.GetType()))
