@@ -43,7 +43,7 @@ namespace Caldezo
 			m_ObjectHandle = handle;
 		}
 
-		private ObjectHandle(SerializationInfo info, StreamingContext c)
+		private ObjectHandle(SerializationInfo info, StreamingContext context)
 		{
 			// The value fits back into an int because GetObjectData built the IntPtr from an int.
 			m_ObjectHandle = ((IntPtr)info.GetValue("handle", typeof(IntPtr))).ToInt32();
@@ -299,10 +299,10 @@ namespace Caldezo
 		///		Determines if this converter can be used to convert from the native type
 		///		of this converter to the destination type.
 		/// </summary>
-		public override bool CanConvertTo(ITypeDescriptorContext context, Type t)
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 		{
 			// We also support conversions to the native string or int types (or any primitive type):
-			if (!base.CanConvertTo(context, t) && !t.IsPrimitive)
+			if (!base.CanConvertTo(context, destinationType) && !destinationType.IsPrimitive)
 			{
 				// Any primitive type is accepted here, on top of what the base allows. ConvertTo
 				// handles primitives through Convert.ChangeType.
