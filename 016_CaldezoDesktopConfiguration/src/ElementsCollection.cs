@@ -80,7 +80,7 @@ namespace Caldezo.Desktop.Configuration
     /// </summary>
     public int IndexOf(IConfigurationElement value)
     {
-      return ((System.Collections.IList)this).IndexOf((object)value);
+      return ((System.Collections.IList)this).IndexOf(value);
     }
         
     /// <summary>
@@ -88,7 +88,7 @@ namespace Caldezo.Desktop.Configuration
     /// </summary>
     public void Insert(int index,IConfigurationElement value)
     {
-      ((System.Collections.IList)this).Insert(index, (object)value);
+      ((System.Collections.IList)this).Insert(index, value);
     }
     
     /// <summary>
@@ -96,7 +96,7 @@ namespace Caldezo.Desktop.Configuration
     /// </summary>
     public void Remove(IConfigurationElement value)
     {
-      ((System.Collections.IList)this).Remove((object)value);
+      ((System.Collections.IList)this).Remove(value);
     }
     
     /// <summary>
@@ -120,7 +120,7 @@ namespace Caldezo.Desktop.Configuration
     /// </summary>
     public bool Contains(IConfigurationElement value)
     {
-      return ((System.Collections.IList)this).Contains((object)value);
+      return ((System.Collections.IList)this).Contains(value);
     }
         
     protected override void OnInsert(int index, object value)
