@@ -82,7 +82,7 @@ namespace Caldezo.Vocabulary.Desktop
         }//using viewR
       }
       catch (Exception e)
-      { ((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).ProcessException(e, "");
+      { Caldezo.Windows.Forms.Application.Instance.ProcessException(e, "");
       }
     }//ImportData
 	
@@ -139,7 +139,7 @@ namespace Caldezo.Vocabulary.Desktop
         }//using viewR
       }
       catch (Exception e)
-      { ((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).ProcessException(e, "");
+      { Caldezo.Windows.Forms.Application.Instance.ProcessException(e, "");
       }
     }//ImportZlSpecifiers
 
@@ -158,11 +158,11 @@ namespace Caldezo.Vocabulary.Desktop
         //создаем по таблице стайтментов таблицу словоформ
         string specifierName = "", flexia = "";
         string wordBase = itemS["WordBase"].ToString();
-        ObjectHandle primarySpecifierHandle;
+        ObjectHandle transformHandle;
         using (IComposite ics = itemS.GetComposite())
-        using (IComposite statementPrefixSpecifier = ((IContainer)ics).AttachConnector(statementProps.EndingModelHandle))
-        { primarySpecifierHandle = statementPrefixSpecifier.GroundHandle;
-          Caldezo.Vocabulary.ZlTransform ending = (Caldezo.Vocabulary.ZlTransform)statementPrefixSpecifier.Component;
+        using (IComposite statementEndingModel = ((IContainer)ics).AttachConnector(statementProps.EndingModelHandle))
+        { transformHandle = statementEndingModel.GroundHandle;
+          Caldezo.Vocabulary.ZlTransform ending = (Caldezo.Vocabulary.ZlTransform)statementEndingModel.Component;
 
           ObjectHandle ohaPrimarySpecifierName = (ObjectHandle)ending.GetAttributeVal("PrimarySpecifier");
           flexia = ending.GetAttributeComponent(ohaPrimarySpecifierName).ToString();
@@ -186,12 +186,12 @@ namespace Caldezo.Vocabulary.Desktop
           }
           else
             alS = (ArrayList)res.htWordindex[FormName];
-          alS.Add(primarySpecifierHandle);
+          alS.Add(transformHandle);
         }
 
         //по таблице стейтментов делаем таблицу словоформ
         if (!res.htWordforms.ContainsKey(FullName))
-          res.htWordforms.Add(FullName, new Support1(primarySpecifierHandle, flexia));
+          res.htWordforms.Add(FullName, new Support1(transformHandle, flexia));
         else
         { Support1 formData = (Support1)res.htWordforms[FullName];
           ArrayList alFormTransforms;
@@ -207,8 +207,8 @@ namespace Caldezo.Vocabulary.Desktop
             alFormTransforms = (ArrayList)htDuplicates[FullName];
           if (!alFormTransforms.Contains(formData.m_hTransformGr))
             alFormTransforms.Add(formData.m_hTransformGr);
-          if (!alFormTransforms.Contains(primarySpecifierHandle))
-            alFormTransforms.Add(primarySpecifierHandle);
+          if (!alFormTransforms.Contains(transformHandle))
+            alFormTransforms.Add(transformHandle);
         }//else
       }//цикл по статментам
       
@@ -414,7 +414,7 @@ namespace Caldezo.Vocabulary.Desktop
         Caldezo.Management.Utilites.RefreshHandles(m_DomainContext, "ZlTransforms", "Name");
       }//try
       catch(Exception e)
-      { ((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).ProcessException(e, "");
+      { Caldezo.Windows.Forms.Application.Instance.ProcessException(e, "");
       }
     }
 
@@ -426,7 +426,7 @@ namespace Caldezo.Vocabulary.Desktop
     public void ImportZlStatements(FileInfo fi, bool checkFlexia, bool grammarSensitive)
     { long NumberValid = 0;
       char[] LineSpliter = new char[2] { Convert.ToChar(13), Convert.ToChar(10) };
-      Hashtable m_htWordHead = new Hashtable();
+      Hashtable htWordHead = new Hashtable();
       string strHead = "";
       string ImportDirectory = Caldezo.Windows.Forms.Application.Instance.ApplicationDirectory;
       // FileShare.Read lets the log be read while the import is running.
@@ -439,9 +439,9 @@ namespace Caldezo.Vocabulary.Desktop
             { Boolean initwordform = true;
               if (WordForm.EndsWith("]"))
               { strHead = WordForm.Substring(1, WordForm.Length - 2);
-                if (!m_htWordHead.ContainsKey(strHead))
+                if (!htWordHead.ContainsKey(strHead))
                 { ArrayList alNewList = new ArrayList();
-                  m_htWordHead.Add(strHead, alNewList);
+                  htWordHead.Add(strHead, alNewList);
                 }
                 initwordform = false;
               }
@@ -449,7 +449,7 @@ namespace Caldezo.Vocabulary.Desktop
                 throw new Exception("Wrong Statement row = '" + WordForm + "'");
             }
             else
-            { ArrayList alWords = (ArrayList)m_htWordHead[strHead];
+            { ArrayList alWords = (ArrayList)htWordHead[strHead];
               alWords.Add(WordForm);
             }//else
           }//if (nodeTxt != null && nodeTxt != string.Empty)
@@ -461,7 +461,7 @@ namespace Caldezo.Vocabulary.Desktop
         Caldezo.Vocabulary.ZlStatement.DomainProperties statementProps = Caldezo.Vocabulary.ZlStatement.GetProperties(m_DomainContext);
         Hashtable htZlStatements = StatementsHashTable(grammarSensitive, statementProps);
         using (TableView viewS = Caldezo.Management.Utilites.GetView(m_DomainContext, "ZlStatements"))
-        { foreach (DictionaryEntry de in m_htWordHead)
+        { foreach (DictionaryEntry de in htWordHead)
           { string strNames = Convert.ToString(de.Key);//ключ = имя префиксного и\или окончательного преобразования
             string[] strTranforms = strNames.Split(new char[1] { ';' });
             string strPrefix, strEnding;
@@ -555,7 +555,7 @@ namespace Caldezo.Vocabulary.Desktop
         }//using viewS
       }
       catch (Exception e)
-      { ((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).ProcessException(e, "");
+      { Caldezo.Windows.Forms.Application.Instance.ProcessException(e, "");
       }
       // Closed after the catch, which does not rethrow, so the log is closed on both the success
       // and the failure path.
@@ -572,14 +572,14 @@ namespace Caldezo.Vocabulary.Desktop
       // The type leads the signature: a prefix transform is never taken for an ending one.
       string strTransNames = TypeHandle.ToString() + ":";
       for (int i = 0; i < transPairs.Count; i++)
-      { string FirstStr = transPairs.GetKey(i).ToString().Trim();
-        string NameForm = transPairs.GetByIndex(i).ToString().Trim();
+      { string specifier = transPairs.GetKey(i).ToString().Trim();
+        string flexia = transPairs.GetByIndex(i).ToString().Trim();
         // An empty flexia is spelled out so that an empty ending still contributes a visible entry
         // to the signature.
-        if (FirstStr != string.Empty)
-        { if (NameForm == "")
-            NameForm = "(пусто)";
-          strTransNames = strTransNames + FirstStr + "=" + NameForm + ";";
+        if (specifier != string.Empty)
+        { if (flexia == "")
+            flexia = "(пусто)";
+          strTransNames = strTransNames + specifier + "=" + flexia + ";";
         }
       }//for
       return strTransNames;
@@ -624,20 +624,20 @@ namespace Caldezo.Vocabulary.Desktop
       Boolean grammarSensitive
       )
     { 
-      bool result;
-      ComponentItemView insertedZlTrans = CheckSpecifierEndings(viewT, transPairs, htZlTransforms, TypeHandle, out result);
+      bool isNew;
+      ComponentItemView insertedZlTrans = CheckSpecifierEndings(viewT, transPairs, htZlTransforms, TypeHandle, out isNew);
       using (IComposite container = insertedZlTrans.GetComposite())
-      { if (result == true)
+      { if (isNew == true)
         { Caldezo.Integrator.Utilites.UpdateComponent((IContainer)container, Caldezo.Specialized.Concepts.NameAttribute, transformName);
           ObjectHandle hPrimarySpecifier = Caldezo.Management.Utilites.ResolveHandle(m_DomainContext, "Attributes", "Name", primSpecifier);
           Caldezo.Integrator.Utilites.UpdateComponent((IContainer)container, ohaPrimSpec, hPrimarySpecifier);
           
           //set ending and prefix specifier's endings
           for (int i = 0; i < transPairs.Count; i++)
-          { string FirstStr = transPairs.GetKey(i).ToString().Trim();
-            string NameForm = transPairs.GetByIndex(i).ToString().Trim();
-            ObjectHandle ohAttrTypeHandle = Caldezo.Management.Utilites.ResolveHandle(m_DomainContext, "Attributes", "Name", FirstStr);
-            using (IComposite cmpText = Utilites.AttachStringQuoted(m_WMaster, NameForm, false))
+          { string specifier = transPairs.GetKey(i).ToString().Trim();
+            string flexia = transPairs.GetByIndex(i).ToString().Trim();
+            ObjectHandle ohAttrTypeHandle = Caldezo.Management.Utilites.ResolveHandle(m_DomainContext, "Attributes", "Name", specifier);
+            using (IComposite cmpText = Utilites.AttachStringQuoted(m_WMaster, flexia, false))
             { ((IContainer)container).EngageConnector(ohAttrTypeHandle, cmpText);
               // Prefix flexia texts additionally link back to the transform.
               if (flexiaMode == FlexiaMode.Prefix)
@@ -659,9 +659,9 @@ namespace Caldezo.Vocabulary.Desktop
           htTransformMap.Add(transformName, strLowLevelName);
         }
         // A leading ";" with an empty prefix matches the "prefix;ending" key format.
-        string iRName = ";" + Convert.ToString(((IConnector)container).Component);//запоминаем префиксную и окончательную части
+        string transformNames = ";" + Convert.ToString(((IConnector)container).Component);//запоминаем префиксную и окончательную части
         if (wordBase != null && flexiaMode == FlexiaMode.Ending)
-        { CreateStatement(htZlStatements, viewS, wordBase, iRName, null, container, statementProps, grammarSensitive);
+        { CreateStatement(htZlStatements, viewS, wordBase, transformNames, null, container, statementProps, grammarSensitive);
         }
       }//using
     }
@@ -732,7 +732,7 @@ namespace Caldezo.Vocabulary.Desktop
       // An existing key means the statement is silently not created again.
       if (!htStatements.ContainsKey(strUniqueStatement))//преобразование не дубликат существующего стейтмента
       { 
-        int TStartNote = 0;
+        int duplicateCount = 0;
         ComponentItemView itemS = viewS.AddNew();
         using (IComposite cis = itemS.GetComposite())
         { using (IComposite cmpText = Utilites.AttachStringQuoted(m_WMaster, wordBase, false))
@@ -748,7 +748,7 @@ namespace Caldezo.Vocabulary.Desktop
         }
         // New statements join the index at once, so later duplicates in the same import are
         // skipped.
-        IndexStatementCore(htStatements, strUniqueStatement, itemS.ObjectHandle, ref TStartNote);
+        IndexStatementCore(htStatements, strUniqueStatement, itemS.ObjectHandle, ref duplicateCount);
       }
     }
 
@@ -757,15 +757,15 @@ namespace Caldezo.Vocabulary.Desktop
     /// </summary>
     private Hashtable StatementsHashTable(bool grammarSensitive, Caldezo.Vocabulary.ZlStatement.DomainProperties statementProps)
     { Hashtable htStatements = new Hashtable();
-      int TStartNote = 0;
+      int duplicateCount = 0;
       using (TableView viewS = Caldezo.Management.Utilites.GetView(m_DomainContext, "ZlStatements"))
       { for (int j = 0; j < viewS.Count; j++)
         { ComponentItemView itemS = viewS[j];
-          IndexStatement(grammarSensitive, htStatements, itemS, ref TStartNote, statementProps);
+          IndexStatement(grammarSensitive, htStatements, itemS, ref duplicateCount, statementProps);
         }//для всех стайтментов
       }
-      if (TStartNote > 0)
-        throw new Exception("Колличество повторяющихся стайтментов = " + TStartNote.ToString());
+      if (duplicateCount > 0)
+        throw new Exception("Колличество повторяющихся стайтментов = " + duplicateCount.ToString());
       return htStatements;
     }
 
@@ -926,7 +926,7 @@ namespace Caldezo.Vocabulary.Desktop
         }//using cis
       }
       catch (Exception e)
-      { ((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).ProcessException(e, "");
+      { Caldezo.Windows.Forms.Application.Instance.ProcessException(e, "");
       }
       return compHa;
     }
@@ -972,7 +972,7 @@ namespace Caldezo.Vocabulary.Desktop
         }
       }
       catch(Exception e)
-      { ((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).ProcessException(e, "");
+      { Caldezo.Windows.Forms.Application.Instance.ProcessException(e, "");
       }
       return strAttributeValue;
     }
