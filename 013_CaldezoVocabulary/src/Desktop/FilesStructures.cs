@@ -9,12 +9,12 @@ namespace Caldezo.Vocabulary.Desktop
 	/// <summary>
 	/// Pairs a transform handle with an ending string given at construction.
 	/// </summary>
-	public class Support1
+	public class TransformEnding
 	{
 		public Caldezo.ObjectHandle m_hTransformGr;
 		public string m_EndWord = "";
 		
-		public Support1( Caldezo.ObjectHandle hTransform, string EndWord )
+		public TransformEnding( Caldezo.ObjectHandle hTransform, string EndWord )
 		{
 			m_hTransformGr = hTransform;
 			m_EndWord = EndWord;
@@ -37,7 +37,7 @@ namespace Caldezo.Vocabulary.Desktop
 	/// <summary>
 	/// Three separate lookup tables, each created empty with the instance.
 	/// </summary>
-	public class Support2
+	public class StatementIndex
 	{
 		public System.Collections.Hashtable htStatements = new Hashtable();
 		public System.Collections.Hashtable htWordforms = new Hashtable();

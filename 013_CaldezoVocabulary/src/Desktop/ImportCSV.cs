@@ -144,9 +144,9 @@ namespace Caldezo.Vocabulary.Desktop
     }//ImportZlSpecifiers
 
     //индексация существующих стайтментов, заполнение h-таблиц, двумевой (таблицы ZlStatements)- wordbase, transform и тремерной (по txt-файлу) - wordbase, specifier, flexia
-    public Support2 IndexStatements(Boolean grammarSensitive, TableView viewS, Caldezo.Vocabulary.ZlStatement.DomainProperties statementProps, Boolean makeWordindex)
+    public StatementIndex IndexStatements(Boolean grammarSensitive, TableView viewS, Caldezo.Vocabulary.ZlStatement.DomainProperties statementProps, Boolean makeWordindex)
     {
-      Support2 res = new Support2();
+      StatementIndex res = new StatementIndex();
       Hashtable htDuplicates = new Hashtable();
       int DuplicateCount = 0;
       for (int j = 0; j < viewS.Count; j++)
@@ -191,9 +191,9 @@ namespace Caldezo.Vocabulary.Desktop
 
         //по таблице стейтментов делаем таблицу словоформ
         if (!res.htWordforms.ContainsKey(FullName))
-          res.htWordforms.Add(FullName, new Support1(transformHandle, flexia));
+          res.htWordforms.Add(FullName, new TransformEnding(transformHandle, flexia));
         else
-        { Support1 formData = (Support1)res.htWordforms[FullName];
+        { TransformEnding formData = (TransformEnding)res.htWordforms[FullName];
           ArrayList alFormTransforms;
           // The first time a collision is seen, the handle already stored for the earlier
           // statement goes into the list before the current one. The Contains checks keep each
