@@ -206,11 +206,11 @@ namespace Caldezo.Vocabulary.Desktop
 									// The PrimarySpecifier attribute holds a handle. That handle
 									// is then resolved on the same container to get the affix
 									// text.
-									ObjectHandle currentStHandle = (ObjectHandle)Integrator.Utilites.ObtainComponent(
+									ObjectHandle primarySpecifier = (ObjectHandle)Integrator.Utilites.ObtainComponent(
 										PrefixModelSpecifierNameCT as IContainer,PrimarySpecifierHandle);
 								
 									PrefixModelSpecifier = Convert.ToString(Integrator.Utilites.ObtainComponent(
-										PrefixModelSpecifierNameCT as IContainer,currentStHandle));
+										PrefixModelSpecifierNameCT as IContainer,primarySpecifier));
 								
 								}
 							}
@@ -224,11 +224,11 @@ namespace Caldezo.Vocabulary.Desktop
 							
 									EndingModelSpecifierName = EndingModelSpecifierNameObj.GetAttributeVal("Name").ToString();
 
-									ObjectHandle currentStHandle = (ObjectHandle)Integrator.Utilites.ObtainComponent(
+									ObjectHandle primarySpecifier = (ObjectHandle)Integrator.Utilites.ObtainComponent(
 										EndingModelSpecifierNameCT as IContainer,PrimarySpecifierHandle);
 								
 									EndingModelSpecifier = Convert.ToString(Integrator.Utilites.ObtainComponent(
-										EndingModelSpecifierNameCT as IContainer,currentStHandle));
+										EndingModelSpecifierNameCT as IContainer,primarySpecifier));
 								}
 							}
 
