@@ -42,7 +42,7 @@ namespace Caldezo.Vocabulary
 			}
 			catch(Exception e)
 			{
-				((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).ProcessException(e, "");
+				Caldezo.Windows.Forms.Application.Instance.ProcessException(e, "");
 			}
 			return fInfo;
 		}
@@ -65,7 +65,7 @@ namespace Caldezo.Vocabulary
 			}
 			catch(Exception e)
 			{
-				((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).ProcessException(e, "");
+				Caldezo.Windows.Forms.Application.Instance.ProcessException(e, "");
 			}
 			return fInfo;
 		}
@@ -128,7 +128,7 @@ namespace Caldezo.Vocabulary
 			}
 			catch(Exception e)
 			{
-				((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).ProcessException(e, "");
+				Caldezo.Windows.Forms.Application.Instance.ProcessException(e, "");
 			}
 			return ht;
 		}
