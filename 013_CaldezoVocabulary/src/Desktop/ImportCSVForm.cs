@@ -411,7 +411,7 @@ namespace Caldezo.Vocabulary.Desktop
 			}catch(Exception ex)
 			{
 				WorkInfo.HideWindow();
-				((Caldezo.Integrator.Application)Wnd.Application.Instance).ProcessException( ex, "" );
+				Wnd.Application.Instance.ProcessException( ex, "" );
 			}
 		}
 
