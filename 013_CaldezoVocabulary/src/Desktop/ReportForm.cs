@@ -153,7 +153,7 @@ namespace Caldezo.Vocabulary.Desktop
 				MessageBox.Show( "Ok" );
 			}catch(Exception ex)
 			{
-				((Caldezo.Integrator.Application)Wnd.Application.Instance).ProcessException( ex, "" );
+				Wnd.Application.Instance.ProcessException( ex, "" );
 			}
 		}	
 	}
