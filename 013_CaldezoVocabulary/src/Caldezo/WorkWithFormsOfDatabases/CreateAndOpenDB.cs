@@ -36,7 +36,7 @@ namespace Caldezo.WorkWithFormsOfDatabases
 				string path = TemplateFileForCreateDB;
 
 				IContextFactory factory = new SimpleContextFactory(
-					(Caldezo.Integrator.Application)application,
+					application,
 					dlg.ClusterFileName,
 					null,
 					dlg.ClusterFrameSize,
@@ -86,7 +86,7 @@ namespace Caldezo.WorkWithFormsOfDatabases
 			Caldezo.Windows.Forms.Application app = Caldezo.Windows.Forms.Application.Instance;
 			IContextFactory Factory = new SimpleContextFactory
 				(
-				(Caldezo.Integrator.Application)app,DBPath,null,4,true,"",false);
+				app,DBPath,null,4,true,"",false);
 
 			IWorkspace IConn = Factory.LoadContext(DBPath, false);
 			Reval = ((IConnector)IConn).Component as DomainContext;
