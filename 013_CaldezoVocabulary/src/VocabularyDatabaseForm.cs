@@ -29,13 +29,13 @@ namespace Caldezo.Vocabulary
 		public System.Windows.Forms.DataGrid m_DataGrid1;
 		private System.Windows.Forms.Panel panel1;
 		private System.Windows.Forms.Label label1;
-		private System.Windows.Forms.TextBox m_TextBox1;
+		private System.Windows.Forms.TextBox m_txtWordForm;
 		private System.Windows.Forms.Button m_btnTransform;
 		private System.Windows.Forms.GroupBox groupBox1;
 		private System.Windows.Forms.GroupBox groupBox2;
 		private System.Windows.Forms.Button btnMorphAnalysis;
 		private System.Windows.Forms.Button btnLemmatize;
-		private System.Windows.Forms.ListBox m_ListBox1;
+		private System.Windows.Forms.ListBox m_lstTables;
 		public ISemiotics m_WMaster=null;
 		Caldezo.Integrator.DomainContext m_SecondDomain=null;
 
@@ -57,7 +57,7 @@ namespace Caldezo.Vocabulary
 			InitializeComponent();
 			// The word box takes the focus first: Mono's DataGrid throws when it loses the focus
 			// before it has a data source.
-			this.ActiveControl=this.m_TextBox1;
+			this.ActiveControl=this.m_txtWordForm;
 			m_TableView=null;
 		}
 		#endregion
@@ -128,12 +128,12 @@ namespace Caldezo.Vocabulary
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
 			this.m_DataGrid1 = new System.Windows.Forms.DataGrid();
-			this.m_ListBox1 = new System.Windows.Forms.ListBox();
+			this.m_lstTables = new System.Windows.Forms.ListBox();
 			this.panel1 = new System.Windows.Forms.Panel();
 			this.groupBox2 = new System.Windows.Forms.GroupBox();
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
 			this.m_btnTransform = new System.Windows.Forms.Button();
-			this.m_TextBox1 = new System.Windows.Forms.TextBox();
+			this.m_txtWordForm = new System.Windows.Forms.TextBox();
 			this.label1 = new System.Windows.Forms.Label();
 			this.btnMorphAnalysis = new System.Windows.Forms.Button();
 			this.btnLemmatize = new System.Windows.Forms.Button();
@@ -162,19 +162,19 @@ namespace Caldezo.Vocabulary
 			this.m_DataGrid1.Size = new System.Drawing.Size(720, 453);
 			this.m_DataGrid1.TabIndex = 8;
 			// 
-			// m_ListBox1
+			// m_lstTables
 			// 
-			this.m_ListBox1.IntegralHeight = false;
-			this.m_ListBox1.Items.AddRange(new object[] {
+			this.m_lstTables.IntegralHeight = false;
+			this.m_lstTables.Items.AddRange(new object[] {
 															"ZlAttributes",
 															"ZlSpecifiers",
 															"ZlTransforms",
 															"ZlStatements"});
-			this.m_ListBox1.Location = new System.Drawing.Point(8, 16);
-			this.m_ListBox1.Name = "m_ListBox1";
-			this.m_ListBox1.Size = new System.Drawing.Size(168, 80);
-			this.m_ListBox1.TabIndex = 9;
-			this.m_ListBox1.SelectedIndexChanged += new System.EventHandler(this.m_ListBox1_SelectedIndexChanged);
+			this.m_lstTables.Location = new System.Drawing.Point(8, 16);
+			this.m_lstTables.Name = "m_lstTables";
+			this.m_lstTables.Size = new System.Drawing.Size(168, 80);
+			this.m_lstTables.TabIndex = 9;
+			this.m_lstTables.SelectedIndexChanged += new System.EventHandler(this.m_lstTables_SelectedIndexChanged);
 			// 
 			// panel1
 			// 
@@ -188,7 +188,7 @@ namespace Caldezo.Vocabulary
 			// 
 			// groupBox2
 			// 
-			this.groupBox2.Controls.Add(this.m_ListBox1);
+			this.groupBox2.Controls.Add(this.m_lstTables);
 			this.groupBox2.Location = new System.Drawing.Point(8, 336);
 			this.groupBox2.Name = "groupBox2";
 			this.groupBox2.Size = new System.Drawing.Size(184, 104);
@@ -201,7 +201,7 @@ namespace Caldezo.Vocabulary
 			this.groupBox1.Controls.Add(this.btnLemmatize);
 			this.groupBox1.Controls.Add(this.btnMorphAnalysis);
 			this.groupBox1.Controls.Add(this.m_btnTransform);
-			this.groupBox1.Controls.Add(this.m_TextBox1);
+			this.groupBox1.Controls.Add(this.m_txtWordForm);
 			this.groupBox1.Controls.Add(this.label1);
 			this.groupBox1.Location = new System.Drawing.Point(8, 8);
 			this.groupBox1.Name = "groupBox1";
@@ -219,14 +219,14 @@ namespace Caldezo.Vocabulary
 			this.m_btnTransform.Text = "Transform";
 			this.m_btnTransform.Click += new System.EventHandler(this.m_btnTransform_Click);
 			// 
-			// m_TextBox1
+			// m_txtWordForm
 			// 
-			this.m_TextBox1.Location = new System.Drawing.Point(8, 40);
-			this.m_TextBox1.Name = "m_TextBox1";
-			this.m_TextBox1.Size = new System.Drawing.Size(168, 20);
-			this.m_TextBox1.TabIndex = 1;
-			this.m_TextBox1.Text = "";
-			this.m_TextBox1.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.m_TextBox1_KeyPress);
+			this.m_txtWordForm.Location = new System.Drawing.Point(8, 40);
+			this.m_txtWordForm.Name = "m_txtWordForm";
+			this.m_txtWordForm.Size = new System.Drawing.Size(168, 20);
+			this.m_txtWordForm.TabIndex = 1;
+			this.m_txtWordForm.Text = "";
+			this.m_txtWordForm.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.m_txtWordForm_KeyPress);
 			// 
 			// label1
 			// 
@@ -282,7 +282,7 @@ namespace Caldezo.Vocabulary
 			{
 				// The view is only needed for its count and is disposed right away. Any failure
 				// leaves the window title unchanged.
-				using(TableView tv=(TableView)Utilites.GetView(DomainContext,"ZlStatements" ))
+				using(TableView tv=Utilites.GetView(DomainContext,"ZlStatements" ))
 				{
 					Count=tv.Count;
 				}
@@ -310,15 +310,11 @@ namespace Caldezo.Vocabulary
 				{
 					k.Component=mh;
 				}
-				string s=string.Empty;
-				s=s+"MH = "+mh.ToString()+System.Environment.NewLine;
 			}
 		}
 
 		public void PreOpen()
 		{
-			string s=string.Empty;
-
 			ObjectHandle ml=ObjectHandle.Null;
 			ObjectHandle mh=ObjectHandle.Null;
 			using(IConnector ck=m_Connector.Workspace.AttachConnector(new ObjectHandle(60001)))
@@ -337,13 +333,11 @@ namespace Caldezo.Vocabulary
 			{
 				m_WMaster=LFacade.CreateInstance(m_Connector.Workspace);
 				m_WMaster.ReviveSector(ml);
-				s=s+"ML = "+ml.ToString();
 			}
 			else if (mh!=ObjectHandle.Null)
 			{
 				m_WMaster=HFacade.CreateInstance(m_Connector.Workspace);
 				m_WMaster.ReviveSector(mh);
-				s=s+"MH = "+mh.ToString();
 			}
 		}
 
@@ -445,7 +439,7 @@ namespace Caldezo.Vocabulary
 				SetStatusBarMessage("Импорт ZlSpecifiers.csv отменён.");
 			}
 			// The grid is rebound whether the import ran or was cancelled.
-			TableView tCoAt=(TableView)Utilites.GetView(base.DomainContext,"ZlSpecifiers");
+			TableView tCoAt=Utilites.GetView(base.DomainContext,"ZlSpecifiers");
 			m_DataGrid1.DataSource=tCoAt;
 		}
 
@@ -468,19 +462,19 @@ namespace Caldezo.Vocabulary
 			{
 				SetStatusBarMessage("Импорт ZlTAttributes.csv отменён.");
 			}
-			TableView tCoAt=(TableView)Utilites.GetView(base.DomainContext,"ZlAttributes");
+			TableView tCoAt=Utilites.GetView(base.DomainContext,"ZlAttributes");
 			m_DataGrid1.DataSource=tCoAt;
 		}
 
 
-		private void m_ListBox1_SelectedIndexChanged(object sender, System.EventArgs e)
+		private void m_lstTables_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			string tableName=m_ListBox1.SelectedItem.ToString();
+			string tableName=m_lstTables.SelectedItem.ToString();
 			// The previous view is disposed before the grid is bound to the new one.
 			if (m_TableView !=null)
 				m_TableView.Dispose();
             
-			m_TableView=(TableView)Utilites.GetView(base.DomainContext,tableName);
+			m_TableView=Utilites.GetView(base.DomainContext,tableName);
 			m_DataGrid1.DataSource=m_TableView;
 			SetStatusBarMessage("Выбрана таблица: "+tableName);
 		}
@@ -488,7 +482,7 @@ namespace Caldezo.Vocabulary
 
 		private void m_btnTransform_Click(object sender, System.EventArgs e)
 		{
-			Caldezo.Vocabulary.Desktop.TransformForm f=new Caldezo.Vocabulary.Desktop.TransformForm(m_TextBox1.Text);
+			Caldezo.Vocabulary.Desktop.TransformForm f=new Caldezo.Vocabulary.Desktop.TransformForm(m_txtWordForm.Text);
 			f.DomainContext=base.DomainContext;
 			f.m_WMaster=this.m_WMaster;
 			f.MdiParent=base.MdiParent;
@@ -498,7 +492,7 @@ namespace Caldezo.Vocabulary
 
 		private void btnMorphAnalysis_Click(object sender, System.EventArgs e)
 		{
-			Caldezo.Vocabulary.Desktop.TransformForm f=new Caldezo.Vocabulary.Desktop.TransformForm(m_TextBox1.Text);
+			Caldezo.Vocabulary.Desktop.TransformForm f=new Caldezo.Vocabulary.Desktop.TransformForm(m_txtWordForm.Text);
 			f.DomainContext=base.DomainContext;
 			f.m_WMaster=this.m_WMaster;
 			f.MdiParent=base.MdiParent;
@@ -508,7 +502,7 @@ namespace Caldezo.Vocabulary
 
 		private void btnLemmatize_Click(object sender, System.EventArgs e)
 		{
-			Caldezo.Vocabulary.Desktop.TransformForm f=new Caldezo.Vocabulary.Desktop.TransformForm(m_TextBox1.Text);
+			Caldezo.Vocabulary.Desktop.TransformForm f=new Caldezo.Vocabulary.Desktop.TransformForm(m_txtWordForm.Text);
 			f.DomainContext=base.DomainContext;
 			f.m_WMaster=this.m_WMaster;
 			f.MdiParent=base.MdiParent;
@@ -558,7 +552,7 @@ namespace Caldezo.Vocabulary
 				// use it.
 				StreamWriter sw1=new StreamWriter(fs1,Encoding.GetEncoding(1251));
 				sw1.WriteLine("TransformHandle; TransformName; PrimSpecHandle; PrimarySpecEnding");
-				using(TableView tv=(TableView)Utilites.GetView(base.DomainContext,"ZlTransforms" ))
+				using(TableView tv=Utilites.GetView(base.DomainContext,"ZlTransforms" ))
 				{
 					for (int i=0; i<tv.Count; i++)
 					{
@@ -594,7 +588,7 @@ namespace Caldezo.Vocabulary
 				SortedList prefixAndEndingTransforms=new SortedList();
 				SortedList TempSL=null;
 				ArrayList ar=new ArrayList();
-				using(TableView tv3=(TableView)Utilites.GetView(base.DomainContext,"ZlStatements"))
+				using(TableView tv3=Utilites.GetView(base.DomainContext,"ZlStatements"))
 				{
 					StatementCount=tv3.Count;
 					for (int i=0; i<tv3.Count; i++)
@@ -604,8 +598,8 @@ namespace Caldezo.Vocabulary
 						{
 							ZlStatement zs=(ZlStatement)IC.Component;
 
-							ObjectHandle PMG=((ZlStatement)IC.Component).PrefixModelGround;
-							ObjectHandle EMG=((ZlStatement)IC.Component).EndingModelGround;
+							ObjectHandle PMG=zs.PrefixModelGround;
+							ObjectHandle EMG=zs.EndingModelGround;
 
 							// Hashtable returns null for a missing key, so a statement whose model
 							// ground is not among the transforms contributes an empty name and no
@@ -809,7 +803,7 @@ namespace Caldezo.Vocabulary
 			}
 		}
 
-		private void m_TextBox1_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
+		private void m_txtWordForm_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
 			// Enter sends '\r'. Marking it handled keeps it out of the single-line box, and Enter
 			// runs Transform.

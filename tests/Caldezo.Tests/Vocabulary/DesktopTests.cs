@@ -107,7 +107,7 @@ namespace Caldezo.Tests.Vocabulary
 			Assert.Contains("Failure in row 4: 'X;3;x;NSg;'", messages[0]);
 
 			// D5: the tables of the dictionary in its grid
-			ListBox tables = Find<ListBox>(vdf, "m_ListBox1");
+			ListBox tables = Find<ListBox>(vdf, "m_lstTables");
 			tables.SelectedItem = "ZlStatements";
 			TableView statements = (TableView)vdf.m_DataGrid1.DataSource;
 			Assert.Equal(new[] { "cat", "dog", "fox" }, Enumerable.Range(0, statements.Count).Select(i => Convert.ToString(statements[i]["WordBase"])).OrderBy(s => s));
@@ -199,7 +199,7 @@ namespace Caldezo.Tests.Vocabulary
 		public void TransformFormTransformsAnalysesAndLemmatizes()
 		{
 			VocabularyDatabaseForm vdf = NewDictionary(new string[1]);
-			Find<TextBox>(vdf, "m_TextBox1").Text = "dogs";
+			Find<TextBox>(vdf, "m_txtWordForm").Text = "dogs";
 			Find<Button>(vdf, "m_btnTransform").PerformClick();
 			Find<Button>(vdf, "btnMorphAnalysis").PerformClick();
 			Find<Button>(vdf, "btnLemmatize").PerformClick();
@@ -245,7 +245,7 @@ namespace Caldezo.Tests.Vocabulary
 			vdf.Close();
 			Run("Open", DialogAnswers.OpenFile(file, "Caldezo Database files (*.vnn)"));
 			vdf = Shell.Window.MdiChildren.OfType<VocabularyDatabaseForm>().Single();
-			Find<TextBox>(vdf, "m_TextBox1").Text = "foxs";
+			Find<TextBox>(vdf, "m_txtWordForm").Text = "foxs";
 			Find<Button>(vdf, "btnLemmatize").PerformClick();
 			Assert.Contains("fox", Find<TextBox>(Shell.Window.MdiChildren.OfType<TransformForm>().Single(), "txtResult").Text);
 		}
