@@ -19,7 +19,7 @@ namespace Caldezo.Vocabulary.Desktop
 		private System.Windows.Forms.ListView listView1;
 		private System.Collections.ArrayList m_alReport;
 		private System.Windows.Forms.ColumnHeader columnHeader1;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button btnSave;
 
 		/// <summary>
 		/// Required designer variable.
@@ -79,7 +79,7 @@ namespace Caldezo.Vocabulary.Desktop
 		{
 			this.listView1 = new System.Windows.Forms.ListView();
 			this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
-			this.button1 = new System.Windows.Forms.Button();
+			this.btnSave = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			// 
 			// listView1
@@ -100,20 +100,20 @@ namespace Caldezo.Vocabulary.Desktop
 			// 
 			this.columnHeader1.Width = 633;
 			// 
-			// button1
+			// btnSave
 			// 
-			this.button1.Location = new System.Drawing.Point(8, 8);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(656, 23);
-			this.button1.TabIndex = 1;
-			this.button1.Text = "Сохранить отчёт в файле ";
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.btnSave.Location = new System.Drawing.Point(8, 8);
+			this.btnSave.Name = "btnSave";
+			this.btnSave.Size = new System.Drawing.Size(656, 23);
+			this.btnSave.TabIndex = 1;
+			this.btnSave.Text = "Сохранить отчёт в файле ";
+			this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
 			// 
 			// ReportForm
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(672, 437);
-			this.Controls.Add(this.button1);
+			this.Controls.Add(this.btnSave);
 			this.Controls.Add(this.listView1);
 			this.Name = "ReportForm";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
@@ -127,12 +127,12 @@ namespace Caldezo.Vocabulary.Desktop
 		private void ReportForm_Load(object sender, System.EventArgs e)
 		{
 			// An empty name still adds a pair of quotes to the caption.
-			button1.Text += @"""" + m_ReportFileName + @"""";
+			btnSave.Text += @"""" + m_ReportFileName + @"""";
 			for( int i = 0; i < m_alReport.Count; ++i )
 				listView1.Items.Add( m_alReport[i].ToString() );
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void btnSave_Click(object sender, System.EventArgs e)
 		{
 			try
 			{

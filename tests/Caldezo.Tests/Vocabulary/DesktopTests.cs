@@ -259,7 +259,7 @@ namespace Caldezo.Tests.Vocabulary
 			{
 				report.Show();
 				using (new DialogAnswers(DialogAnswers.Click("OK")))
-					Find<Button>(report, "button1").PerformClick();
+					Find<Button>(report, "btnSave").PerformClick();
 			}
 			Assert.Equal(new[] { "WordBase = a", "WordBase = b" }, Lines(Export("Report.dup.rpt")));
 		}
