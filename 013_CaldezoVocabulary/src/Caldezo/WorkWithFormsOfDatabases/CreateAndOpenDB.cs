@@ -68,8 +68,8 @@ namespace Caldezo.WorkWithFormsOfDatabases
 		{
 			DomainContext M_new = null;
 			string [] fullName = System.IO.Directory.GetFiles(FilePath);
-			ArrayList dashes = new ArrayList(fullName);
-			if(dashes.Contains(Path.Combine(FilePath, FileName)))
+			ArrayList files = new ArrayList(fullName);
+			if(files.Contains(Path.Combine(FilePath, FileName)))
 			{
 				M_new = OpenDocument(Path.Combine(FilePath, FileName));
 			}
