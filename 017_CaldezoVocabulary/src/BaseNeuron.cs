@@ -179,9 +179,9 @@ namespace Caldezo.Vocabulary
                         // refers to the existing object rather than to a new one.
                         using (NativeSector secItems = DomainContext.GetSector())
                         {
-                            using (IComposite cchild = ((NativeWarden)secItems).AttachConnector(h))
+                            using (IComposite cchild = secItems.AttachConnector(h))
                             {
-                                items.EngageConnector(h, (IConnector)cchild);
+                                items.EngageConnector(h, cchild);
                             }
                         }
                     }
