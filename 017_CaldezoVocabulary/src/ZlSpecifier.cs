@@ -170,9 +170,9 @@ namespace Caldezo.Vocabulary
 
                         using (NativeSector secItems = DomainContext.GetSector())
                         {
-                            using (IComposite cchild = ((NativeWarden)secItems).AttachConnector(h))
+                            using (IComposite cchild = secItems.AttachConnector(h))
                             {
-                                items.EngageConnector(h, (IConnector)cchild);
+                                items.EngageConnector(h, cchild);
                             }
                         }
                     }
