@@ -348,7 +348,7 @@ namespace Caldezo.Vocabulary.Library{
 								{
 									using(IComposite SMComp = DC.AttachConnector(habSM))
 									{
-										if((SMComp as IConnector).Component is ZlStatement)
+										if(SMComp.Component is ZlStatement)
 										{
 											if(hCheckModels == null)
 											{
@@ -362,7 +362,7 @@ namespace Caldezo.Vocabulary.Library{
 												Hashtable htPrefixes = null;
 												Hashtable htEndings = null;
 
-												ObjectHandle hPrefixModel =	((SMComp as IConnector).Component as ZlStatement).PrefixModelGround;
+												ObjectHandle hPrefixModel =	(SMComp.Component as ZlStatement).PrefixModelGround;
 												// On a line other than the root, endings are allowed
 												// only if an earlier root-line transform recorded
 												// them for this line and prefix model.
@@ -416,7 +416,7 @@ namespace Caldezo.Vocabulary.Library{
 												}
 											}
 										}
-										else if((SMComp as IConnector).Component is ZlTransform && hFWaveLine == hAlignedList[0]) 
+										else if(SMComp.Component is ZlTransform && hFWaveLine == hAlignedList[0]) 
 										{
 											ObjectHandle[] priks = (SMComp as NativeWarden).KeysOf(alWaves[j]);
 											if(priks.Length > 0)
@@ -546,12 +546,12 @@ namespace Caldezo.Vocabulary.Library{
 			string strSpecifierPrefix = "";  
 
 			if(compP != null)
-				strSpecifierPrefix = Convert.ToString(((IConnector)compP).Component);
+				strSpecifierPrefix = Convert.ToString(compP.Component);
 
 			string strSpecifierEnding = "";
 
 			if(compE != null)
-				strSpecifierEnding = Convert.ToString(((IConnector)compE).Component);
+				strSpecifierEnding = Convert.ToString(compE.Component);
 
 			System.Collections.IDictionaryEnumerator enumerator = null;
             bool isBoth = false;
@@ -570,8 +570,8 @@ namespace Caldezo.Vocabulary.Library{
 
 				if(compE != null)
 				{
-					ZlTransform dbnE = (ZlTransform)((IConnector)compE).Component;
-					objval = ((BaseNeuron)dbnE).GetAttributeVal("PrimarySpecifier");
+					ZlTransform dbnE = (ZlTransform)compE.Component;
+					objval = dbnE.GetAttributeVal("PrimarySpecifier");
 					if(objval != null)
 					{
 						hEndingSpecifier = (ObjectHandle)objval;
@@ -580,8 +580,8 @@ namespace Caldezo.Vocabulary.Library{
 				}
 				if(compP != null)
 				{
-					ZlTransform dbnP = (ZlTransform)((IConnector)compP).Component;
-					objval = ((BaseNeuron)dbnP).GetAttributeVal("PrimarySpecifier");
+					ZlTransform dbnP = (ZlTransform)compP.Component;
+					objval = dbnP.GetAttributeVal("PrimarySpecifier");
 					if(objval != null)
 					{
 						hPrefixSpecifier = (ObjectHandle)objval;
@@ -663,25 +663,25 @@ namespace Caldezo.Vocabulary.Library{
 
 				using(IComposite comp = DC.AttachConnector(hSpecifier))
 				{
-					if((comp as IConnector).Component is ZlSpecifier)
+					if(comp.Component is ZlSpecifier)
 					{
 						strBase = Convert.ToString(Caldezo.Integrator.Utilites.ObtainComponent((IContainer)comp, Caldezo.Specialized.Concepts.NameAttribute));
-						spec = (comp as IConnector).Component as ZlSpecifier;
+						spec = comp.Component as ZlSpecifier;
 
 						foreach(ObjectHandle eHabAttr in spec.GetChildrenNodes("ZlAttributes"))
 						{
 							IComposite attr = DC.AttachConnector(eHabAttr);
 							using(attr)
 							{
-								ZlAttribute from = (ZlAttribute)(attr as IConnector).Component;
+								ZlAttribute from = (ZlAttribute)attr.Component;
 
 								AttributeInfo ai = new AttributeInfo();
 
 								// Each attribute must carry Name, DisplayName and Description, or
 								// ToString throws on null.
-								ai.Name = ((BaseNeuron)from).GetAttributeVal("Name").ToString();
-								ai.DisplayName = ((BaseNeuron)from).GetAttributeVal("DisplayName").ToString();
-								ai.Description = ((BaseNeuron)from).GetAttributeVal("Description").ToString();
+								ai.Name = from.GetAttributeVal("Name").ToString();
+								ai.DisplayName = from.GetAttributeVal("DisplayName").ToString();
+								ai.Description = from.GetAttributeVal("Description").ToString();
 								alAttrs.Add(ai);
 							}
 						}
@@ -700,7 +700,7 @@ namespace Caldezo.Vocabulary.Library{
 							if(this.m_WMaster is HFacade)
 								strPrefixText = Caldezo.Vocabulary.Desktop.Utilites.FilterNodeText((this.m_WMaster as HFacade).ObtainText(spcomp));
 							else
-								strPrefixText = Convert.ToString((spcomp as IConnector).Component);
+								strPrefixText = Convert.ToString(spcomp.Component);
 						}
 					}
 					if(hSEnding == hSpecifier)
@@ -712,7 +712,7 @@ namespace Caldezo.Vocabulary.Library{
 							if(this.m_WMaster is HFacade)
 								strEndingText = Caldezo.Vocabulary.Desktop.Utilites.FilterNodeText((this.m_WMaster as HFacade).ObtainText(secomp));
 							else
-								strEndingText = Convert.ToString((secomp as IConnector).Component);
+								strEndingText = Convert.ToString(secomp.Component);
 						}
 					}
 
