@@ -570,8 +570,8 @@ namespace Caldezo.Vocabulary.Library{
 
 				if(compE != null)
 				{
-					ZlTransform dbnE = (ZlTransform)compE.Component;
-					objval = dbnE.GetAttributeVal("PrimarySpecifier");
+					ZlTransform endingTransform = (ZlTransform)compE.Component;
+					objval = endingTransform.GetAttributeVal("PrimarySpecifier");
 					if(objval != null)
 					{
 						hEndingSpecifier = (ObjectHandle)objval;
@@ -580,8 +580,8 @@ namespace Caldezo.Vocabulary.Library{
 				}
 				if(compP != null)
 				{
-					ZlTransform dbnP = (ZlTransform)compP.Component;
-					objval = dbnP.GetAttributeVal("PrimarySpecifier");
+					ZlTransform prefixTransform = (ZlTransform)compP.Component;
+					objval = prefixTransform.GetAttributeVal("PrimarySpecifier");
 					if(objval != null)
 					{
 						hPrefixSpecifier = (ObjectHandle)objval;
