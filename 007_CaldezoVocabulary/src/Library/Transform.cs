@@ -673,15 +673,15 @@ namespace Caldezo.Vocabulary.Library{
 							IComposite attr = DC.AttachConnector(eHabAttr);
 							using(attr)
 							{
-								ZlAttribute from = (ZlAttribute)attr.Component;
+								ZlAttribute attribute = (ZlAttribute)attr.Component;
 
 								AttributeInfo ai = new AttributeInfo();
 
 								// Each attribute must carry Name, DisplayName and Description, or
 								// ToString throws on null.
-								ai.Name = from.GetAttributeVal("Name").ToString();
-								ai.DisplayName = from.GetAttributeVal("DisplayName").ToString();
-								ai.Description = from.GetAttributeVal("Description").ToString();
+								ai.Name = attribute.GetAttributeVal("Name").ToString();
+								ai.DisplayName = attribute.GetAttributeVal("DisplayName").ToString();
+								ai.Description = attribute.GetAttributeVal("Description").ToString();
 								alAttrs.Add(ai);
 							}
 						}
