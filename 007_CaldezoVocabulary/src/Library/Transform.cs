@@ -653,7 +653,7 @@ namespace Caldezo.Vocabulary.Library{
 					hSEnding = hSpecifier;
 				}
 
-				string strBase = null;
+				string strSpecifierName = null;
 				string strPrefixText = string.Empty;
 				string strEndingText = string.Empty;
 
@@ -665,7 +665,7 @@ namespace Caldezo.Vocabulary.Library{
 				{
 					if(comp.Component is ZlSpecifier)
 					{
-						strBase = Convert.ToString(Caldezo.Integrator.Utilites.ObtainComponent((IContainer)comp, Caldezo.Specialized.Concepts.NameAttribute));
+						strSpecifierName = Convert.ToString(Caldezo.Integrator.Utilites.ObtainComponent((IContainer)comp, Caldezo.Specialized.Concepts.NameAttribute));
 						spec = comp.Component as ZlSpecifier;
 
 						foreach(ObjectHandle eHabAttr in spec.GetChildrenNodes("ZlAttributes"))
@@ -689,7 +689,7 @@ namespace Caldezo.Vocabulary.Library{
 				}
 
 				// Specifiers that aren't ZlSpecifier or have no name produce no form.
-				if(strBase != null && strBase != string.Empty)
+				if(strSpecifierName != null && strSpecifierName != string.Empty)
 				{
 					if(hSPrefix == hSpecifier)
 					{
@@ -733,7 +733,7 @@ namespace Caldezo.Vocabulary.Library{
 						// The form is assembled as prefix + base + ending; e.g. "", "cat", "s"
 						// gives "cats".
 						wfInfo.Word = strPrefixText + wordbase + strEndingText;
-						wfInfo.SpecifierName = strBase;
+						wfInfo.SpecifierName = strSpecifierName;
 
 						WordInfo wiT = null;
 
