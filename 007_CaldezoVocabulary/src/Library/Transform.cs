@@ -418,8 +418,8 @@ namespace Caldezo.Vocabulary.Library{
 										}
 										else if(SMComp.Component is ZlTransform && hFWaveLine == hAlignedList[0]) 
 										{
-											ObjectHandle[] priks = (SMComp as NativeWarden).KeysOf(alWaves[j]);
-											if(priks.Length > 0)
+											ObjectHandle[] prefixSpecifiers = (SMComp as NativeWarden).KeysOf(alWaves[j]);
+											if(prefixSpecifiers.Length > 0)
 											{
 												Hashtable htWaveLines = (Hashtable)htMains[hAlignedList[i]];
 												if(htWaveLines == null)
@@ -433,7 +433,7 @@ namespace Caldezo.Vocabulary.Library{
 													htPrimarySpecifiers = new Hashtable();
 													htWaveLines[SMComp.GroundHandle] = htPrimarySpecifiers;
 												}
-												foreach(ObjectHandle hPrimarySpecifier in priks)
+												foreach(ObjectHandle hPrimarySpecifier in prefixSpecifiers)
 												{
 													if(htPrimarySpecifiers.ContainsKey(hPrimarySpecifier) == false)
 														htPrimarySpecifiers.Add(hPrimarySpecifier, string.Empty);
