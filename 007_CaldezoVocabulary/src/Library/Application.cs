@@ -200,7 +200,7 @@ namespace Caldezo.Vocabulary.Library
 			// Disposed before base shutdown, while the workspace it was created on is still open.
 			if(m_WMaster != null)
 			{
-				((System.IDisposable)m_WMaster).Dispose();
+				m_WMaster.Dispose();
 				m_WMaster = null;
 			}
 
