@@ -31,7 +31,7 @@ namespace Caldezo.Vocabulary.Library
         /// Shared by every instance: once the kernel object kinds are registered, later
         /// constructors skip initialization and reuse the first instance's state.
         /// </summary>
-        private static KernelObjectKindIdState KOKIS = KernelObjectKindIdState.Unregister;
+        private static KernelObjectKindIdState m_KernelObjectKindIdState = KernelObjectKindIdState.Unregister;
 		private string DatabaseFileName;
 		private string ActivityFileName;
 		private string MergeFileName;
@@ -48,7 +48,7 @@ namespace Caldezo.Vocabulary.Library
 
 			// Only the first constructed instance initializes the kernel and becomes the
 			// singleton; later ones keep a null m_WMaster.
-			if(KOKIS == KernelObjectKindIdState.Unregister)
+			if(m_KernelObjectKindIdState == KernelObjectKindIdState.Unregister)
 			{
 				m_Instance = this;
 				// Kernel initialization
@@ -71,7 +71,7 @@ namespace Caldezo.Vocabulary.Library
             //до обработки
             m_WMaster = null;
 
-            if (KOKIS == KernelObjectKindIdState.Unregister)
+            if (m_KernelObjectKindIdState == KernelObjectKindIdState.Unregister)
             {
                 m_Instance = this;
                 // Kernel initialization
@@ -146,11 +146,11 @@ namespace Caldezo.Vocabulary.Library
 
 			// Registration happens once per process; the flag also stops later constructors from
 			// initializing again.
-			if(KOKIS == KernelObjectKindIdState.Unregister)
+			if(m_KernelObjectKindIdState == KernelObjectKindIdState.Unregister)
 			{
 				Caldezo.Runtime.Semiotics.KernelObjectKindId.Register();
 
-				KOKIS = KernelObjectKindIdState.Register;
+				m_KernelObjectKindIdState = KernelObjectKindIdState.Register;
 			}
 			return factory;
 		}
@@ -208,7 +208,7 @@ namespace Caldezo.Vocabulary.Library
 			if(m_Instance == this)
 			{
 				m_Instance = null;
-				KOKIS = KernelObjectKindIdState.Unregister;
+				m_KernelObjectKindIdState = KernelObjectKindIdState.Unregister;
 			}
 
 			base.Shutdown ();
