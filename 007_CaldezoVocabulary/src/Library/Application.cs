@@ -104,13 +104,9 @@ namespace Caldezo.Vocabulary.Library
 
 		public override Caldezo.Integrator.DomainContext CreateMasterContext(String domainName, bool creating)
 		{
-			DomainContext context = null;
-
-				// domainName and creating are ignored; every call returns a fresh context bound to
-				// this application.
-				context = new DomainContext(this);
-
-			return context;
+			// domainName and creating are ignored; every call returns a fresh context bound to
+			// this application.
+			return new DomainContext(this);
 		}
 
 		protected override IContextFactory CreateContextFactory()
