@@ -257,13 +257,13 @@ namespace Caldezo.Expert {
 						// Cuts one character before the '-', which drops the ':' of ":-". For "r
 						// :- a" the head is "r".
 						string outNodePhrase = formula.Substring(0, equalCharIndex -1).Trim();
-						bool isInput = false;
+						bool isOutput = false;
 						// An "out " prefix marks the head; it is stored as CustomProperties "out"
 						// once the rule is built.
 						if (outNodePhrase.Length > 3 && outNodePhrase.Substring(0,4) == "out ")
 						{
 							outNodePhrase = outNodePhrase.Substring(4).Trim();
-							isInput = true;
+							isOutput = true;
 						}
 						string cnfPhrase = formula.Substring(equalCharIndex + 1);
 						ComponentItemView node = GetNode(outNodePhrase);
@@ -309,7 +309,7 @@ namespace Caldezo.Expert {
 								LinkNN(krInAnd, krCurrentTmp);
 							}
 						}
-						if (isInput)
+						if (isOutput)
 						{
 							node["CustomProperties"]="out";
 						}
