@@ -42,9 +42,9 @@ namespace Caldezo.Expert.Console
     }
 
 		/// <summary>
-		/// Database and trace log resolve against the current directory, while the backup folder
+		/// Database and trace log resolve against the current directory, while the template file
 		/// resolves against the executable's directory, so running from another folder moves the
-		/// database but not the backups.
+		/// database but not the template.
 		/// </summary>
 		protected override IContextFactory CreateContextFactory()
 		{
@@ -53,9 +53,9 @@ namespace Caldezo.Expert.Console
 
       string databaseFilePath = Path.Combine(current, this.DatabaseFileName);
       string traceFilePath = Path.Combine(current, "Caldezo.Expert.Console.log");
-      string backupDirectory = Path.Combine(appDir, "Elex", "Import", "elexdb");
+      string templateFilePath = Path.Combine(appDir, "Elex", "Import", "elexdb");
 
-      return new SimpleContextFactory(this, databaseFilePath, traceFilePath, 4, true, backupDirectory, true);
+      return new SimpleContextFactory(this, databaseFilePath, traceFilePath, 4, true, templateFilePath, true);
     }
 
     /// <summary>
