@@ -379,7 +379,7 @@ namespace Caldezo.Expert
 			// The text must parse as an int, otherwise this throws. An item must be selected in
 			// the combo.
 			int value = int.Parse(txtValue.Text);
-			ComponentItemView node = (cmbQuestions.SelectedItem as DropDownStringItem).Value as ComponentItemView; ;
+			ComponentItemView node = (cmbQuestions.SelectedItem as DropDownStringItem).Value as ComponentItemView;
 			m_knowledgeBase.SetNodeValue(node, value);
 		}
 
@@ -427,7 +427,7 @@ namespace Caldezo.Expert
 
 		private void cmbQuestions_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			ComponentItemView node = (cmbQuestions.SelectedItem as DropDownStringItem).Value as ComponentItemView; ;
+			ComponentItemView node = (cmbQuestions.SelectedItem as DropDownStringItem).Value as ComponentItemView;
 			this.txtValue.Text = m_knowledgeBase.GetNodeValue(node).ToString();
 		}
 
