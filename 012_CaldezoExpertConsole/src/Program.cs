@@ -249,10 +249,10 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
     }
 
     /// <summary>
-    /// With enabled true this writes nodes without precedents (inputs); with false, nodes that have
+    /// With inputs true this writes nodes without precedents (inputs); with false, nodes that have
     /// precedents (hiddens). Nodes marked "layer" or "out" are always skipped.
     /// </summary>
-    public static void SaveInputs(KnowledgeBase kb, StringBuilder sb, bool enabled)
+    public static void SaveInputs(KnowledgeBase kb, StringBuilder sb, bool inputs)
     {
       sb.Append("Description;Value" + System.Environment.NewLine);
 
@@ -268,7 +268,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
         using (VectorView preList = nodeView["Precedents"] as VectorView)
         {
           // An empty or missing precedent list counts as an input node.
-          if ((preList == null || 0 == preList.Count) != enabled)
+          if ((preList == null || 0 == preList.Count) != inputs)
             continue;
 
           string description = Convert.ToString(nodeView[KnownNames.Description]);
