@@ -197,8 +197,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
             {
               using (StreamReader reader = new StreamReader(target_file, Encoding.Default))
               {
-                string line = reader.ReadToEnd();
-                kb.Compile(line);
+                string text = reader.ReadToEnd();
+                kb.Compile(text);
               }
 
               break;
