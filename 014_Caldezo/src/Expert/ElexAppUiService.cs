@@ -50,23 +50,23 @@ namespace Caldezo.Expert
 		{
 			base.ComponentActivated(component);
 			IPrimaryWindow w = Application.Instance.PrimaryWindow;
-			IUiControl cmd1   = w.GetCommand("Compile");
-			IUiControl cmd2   = w.GetCommand("Calculate");
+			IUiControl compile   = w.GetCommand("Compile");
+			IUiControl calculate = w.GetCommand("Calculate");
 
 			if (component is SourceEditor )
 			{
-				cmd1.Enabled = true;
-				cmd2.Enabled = false;
+				compile.Enabled = true;
+				calculate.Enabled = false;
 			}
 			else if (component is ElexDatabase)
 			{
-				cmd1.Enabled = false;
-				cmd2.Enabled = true;
+				compile.Enabled = false;
+				calculate.Enabled = true;
 			}
 			else 
 			{
-				cmd1.Enabled = false;
-				cmd2.Enabled = false;
+				compile.Enabled = false;
+				calculate.Enabled = false;
 			}
 		}
 
