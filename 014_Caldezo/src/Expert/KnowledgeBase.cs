@@ -88,14 +88,14 @@ namespace Caldezo.Expert {
 		/// </summary>
 		private void LinkNN(ObjectHandle precedent, ObjectHandle dependent)
 		{
-			using (NativeWarden dr = DomainContext.AttachConnector(precedent) as NativeWarden)
+			using (NativeWarden preWarden = DomainContext.AttachConnector(precedent) as NativeWarden)
 			{
-				using (NativeWarden dd = DomainContext.AttachConnector(dependent) as NativeWarden)
+				using (NativeWarden depWarden = DomainContext.AttachConnector(dependent) as NativeWarden)
 				{
-					long oid = dr.Length(Elex.Specialized.Concepts.ElexDependentStreamHandle);
-					dr.Update(Elex.Specialized.Concepts.ElexDependentStreamHandle,oid, dependent);
-					oid = dd.Length(Elex.Specialized.Concepts.ElexPrecedentStreamHandle);
-					dd.Update(Elex.Specialized.Concepts.ElexPrecedentStreamHandle,oid, precedent);
+					long length = preWarden.Length(Elex.Specialized.Concepts.ElexDependentStreamHandle);
+					preWarden.Update(Elex.Specialized.Concepts.ElexDependentStreamHandle,length, dependent);
+					length = depWarden.Length(Elex.Specialized.Concepts.ElexPrecedentStreamHandle);
+					depWarden.Update(Elex.Specialized.Concepts.ElexPrecedentStreamHandle,length, precedent);
 				}
 			}
 		}
