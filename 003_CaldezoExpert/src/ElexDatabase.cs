@@ -323,12 +323,12 @@ namespace Caldezo.Expert
 		{
 			// Each row takes 44 px. Row n starts at y = (n-1)*44, so the third question starts at
 			// 88.
-			int Height = 40;
-			int VerticalSpace = 4;
+			int rowHeight = 40;
+			int verticalSpace = 4;
 
 			pnlQuestions.SuspendLayout();
 
-			int Width = pnlQuestions.ClientSize.Width;
+			int pnlWidth = pnlQuestions.ClientSize.Width;
 
 			QuestionNum++;
 			QuestionRef[QuestionNum] = node;
@@ -340,8 +340,8 @@ namespace Caldezo.Expert
 			tb.ReadOnly = true;
 			tb.BackColor = pnlQuestions.BackColor;
 			tb.ScrollBars = ScrollBars.None;
-			tb.Location = new Point(5, (QuestionNum - 1) * (Height + VerticalSpace));
-			tb.Height = Height;
+			tb.Location = new Point(5, (QuestionNum - 1) * (rowHeight + verticalSpace));
+			tb.Height = rowHeight;
 			tb.TabStop = false;
 			tb.Multiline = true;
 			tb.WordWrap = true;
@@ -352,9 +352,9 @@ namespace Caldezo.Expert
 			// The answer box sits 10 px from the right edge, and the label leaves 20 px. With a
 			// panel 349 wide and a box of width w, the box starts at 339-w and the label is 329-w
 			// wide.
-			tbv.Location = new Point(Width - tbv.Width - 10, (QuestionNum - 1) * (Height + VerticalSpace));
+			tbv.Location = new Point(pnlWidth - tbv.Width - 10, (QuestionNum - 1) * (rowHeight + verticalSpace));
 
-			tb.Width = Width - tbv.Width - 20;
+			tb.Width = pnlWidth - tbv.Width - 20;
 			tb.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 			tbv.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 
