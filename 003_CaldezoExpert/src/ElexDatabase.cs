@@ -22,7 +22,7 @@ namespace Caldezo.Expert
 	/// </summary>
 	public class ElexDatabase : System.Windows.Forms.Form
 	{
-		private System.Windows.Forms.Panel panel1;
+		private System.Windows.Forms.Panel pnlSetValue;
 		private System.Windows.Forms.ComboBox cmbQuestions;
 		private System.Windows.Forms.TextBox txtValue;
 		private System.Windows.Forms.Button btnSetValue;
@@ -30,7 +30,7 @@ namespace Caldezo.Expert
 		private System.Windows.Forms.ColumnHeader chDefinition;
 		private System.Windows.Forms.ColumnHeader chValue;
 		private System.Windows.Forms.Panel pnlQuestions;
-		private System.Windows.Forms.Panel panel2;
+		private System.Windows.Forms.Panel pnlMain;
 		private System.Windows.Forms.Splitter splitter1;
 		private System.Windows.Forms.Button btnCalculate;
 		/// <summary>
@@ -85,7 +85,7 @@ namespace Caldezo.Expert
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.panel1 = new System.Windows.Forms.Panel();
+			this.pnlSetValue = new System.Windows.Forms.Panel();
 			this.btnSetValue = new System.Windows.Forms.Button();
 			this.txtValue = new System.Windows.Forms.TextBox();
 			this.cmbQuestions = new System.Windows.Forms.ComboBox();
@@ -93,24 +93,24 @@ namespace Caldezo.Expert
 			this.chDefinition = new System.Windows.Forms.ColumnHeader();
 			this.chValue = new System.Windows.Forms.ColumnHeader();
 			this.pnlQuestions = new System.Windows.Forms.Panel();
-			this.panel2 = new System.Windows.Forms.Panel();
+			this.pnlMain = new System.Windows.Forms.Panel();
 			this.splitter1 = new System.Windows.Forms.Splitter();
 			this.btnCalculate = new System.Windows.Forms.Button();
-			this.panel1.SuspendLayout();
-			this.panel2.SuspendLayout();
+			this.pnlSetValue.SuspendLayout();
+			this.pnlMain.SuspendLayout();
 			this.SuspendLayout();
 			// 
-			// panel1
+			// pnlSetValue
 			// 
-			this.panel1.Controls.Add(this.btnSetValue);
-			this.panel1.Controls.Add(this.txtValue);
-			this.panel1.Controls.Add(this.cmbQuestions);
-			this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
-			this.panel1.Location = new System.Drawing.Point(0, 0);
-			this.panel1.Name = "panel1";
-			this.panel1.Size = new System.Drawing.Size(768, 40);
-			this.panel1.TabIndex = 1;
-			this.panel1.Visible = false;
+			this.pnlSetValue.Controls.Add(this.btnSetValue);
+			this.pnlSetValue.Controls.Add(this.txtValue);
+			this.pnlSetValue.Controls.Add(this.cmbQuestions);
+			this.pnlSetValue.Dock = System.Windows.Forms.DockStyle.Top;
+			this.pnlSetValue.Location = new System.Drawing.Point(0, 0);
+			this.pnlSetValue.Name = "pnlSetValue";
+			this.pnlSetValue.Size = new System.Drawing.Size(768, 40);
+			this.pnlSetValue.TabIndex = 1;
+			this.pnlSetValue.Visible = false;
 			// 
 			// btnSetValue
 			// 
@@ -173,17 +173,17 @@ namespace Caldezo.Expert
 			this.pnlQuestions.Size = new System.Drawing.Size(349, 437);
 			this.pnlQuestions.TabIndex = 5;
 			// 
-			// panel2
+			// pnlMain
 			// 
-			this.panel2.Controls.Add(this.pnlQuestions);
-			this.panel2.Controls.Add(this.btnCalculate);
-			this.panel2.Controls.Add(this.splitter1);
-			this.panel2.Controls.Add(this.lvResult);
-			this.panel2.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.panel2.Location = new System.Drawing.Point(0, 40);
-			this.panel2.Name = "panel2";
-			this.panel2.Size = new System.Drawing.Size(768, 437);
-			this.panel2.TabIndex = 7;
+			this.pnlMain.Controls.Add(this.pnlQuestions);
+			this.pnlMain.Controls.Add(this.btnCalculate);
+			this.pnlMain.Controls.Add(this.splitter1);
+			this.pnlMain.Controls.Add(this.lvResult);
+			this.pnlMain.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.pnlMain.Location = new System.Drawing.Point(0, 40);
+			this.pnlMain.Name = "pnlMain";
+			this.pnlMain.Size = new System.Drawing.Size(768, 437);
+			this.pnlMain.TabIndex = 7;
 			// 
 			// btnCalculate
 			// 
@@ -205,13 +205,13 @@ namespace Caldezo.Expert
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(768, 477);
-			this.Controls.Add(this.panel2);
-			this.Controls.Add(this.panel1);
+			this.Controls.Add(this.pnlMain);
+			this.Controls.Add(this.pnlSetValue);
 			this.Name = "ElexDatabase";
 			this.Text = "ElexDatabase";
 			this.Closed += new System.EventHandler(this.ElexDatabase_Closed);
-			this.panel1.ResumeLayout(false);
-			this.panel2.ResumeLayout(false);
+			this.pnlSetValue.ResumeLayout(false);
+			this.pnlMain.ResumeLayout(false);
 			this.ResumeLayout(false);
 
 		}
