@@ -222,18 +222,18 @@ namespace Caldezo.Expert {
 			string textClear = string.Empty;
 
 			int startIndex = 0;
-			int startIndexWarden= text.IndexOf("/*",startIndex);
-			if (startIndexWarden >= 0)
+			int startIndexComment= text.IndexOf("/*",startIndex);
+			if (startIndexComment >= 0)
 			{
-				while (startIndex >= 0 && startIndexWarden >= 0)
+				while (startIndex >= 0 && startIndexComment >= 0)
 				{
-					textClear += text.Substring(startIndex,startIndexWarden - startIndex );
-					startIndexWarden += 2;
-					startIndex = text.IndexOf("*/",startIndexWarden);
+					textClear += text.Substring(startIndex,startIndexComment - startIndex );
+					startIndexComment += 2;
+					startIndex = text.IndexOf("*/",startIndexComment);
 					if (startIndex >=0)
 					{
 						startIndex += 2;
-						startIndexWarden = text.IndexOf("/*",startIndex);
+						startIndexComment = text.IndexOf("/*",startIndex);
 					}
 				}
 			}
