@@ -328,7 +328,7 @@ namespace Caldezo.Expert
 
 								// A name that appears only after '-' still gets a kernel. It
 								// therefore shows up as an input question.
-								ObjectHandle precendentObj = CreateKernel( 
+								ObjectHandle precedentKernel = CreateKernel( 
 									precedent,
 									layerContainer,
 									Concepts.ElexAMAXPacketType
@@ -348,7 +348,7 @@ namespace Caldezo.Expert
 									LinkNN(lastObj, outObj);
 								}
 
-								LinkNN(precendentObj, lastObj);
+								LinkNN(precedentKernel, lastObj);
 							}
 						}
 						if (outVariable)
