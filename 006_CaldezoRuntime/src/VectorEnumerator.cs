@@ -29,15 +29,7 @@ namespace Caldezo.Runtime
                 }
                 else
                 {
-                    IntPtr handle = default(IntPtr);
-                    IntPtr target = default(IntPtr);
-                    target = new IntPtr(m_Target);
-                    global::Caldezo.ObjectHandle h2 = new global::Caldezo.ObjectHandle(target);
-                    global::Caldezo.ObjectHandle h1 = default(global::Caldezo.ObjectHandle);
-                    handle = new IntPtr(m_Handle);
-                    h1 = new global::Caldezo.ObjectHandle(handle);
-                    System.Collections.DictionaryEntry entry = new System.Collections.DictionaryEntry(h1, h2);
-                    return entry;
+                    return new DictionaryEntry(new ObjectHandle(new IntPtr(m_Handle)), new ObjectHandle(new IntPtr(m_Target)));
                 }
             }
 		}
@@ -48,21 +40,11 @@ namespace Caldezo.Runtime
 		    {
 		        if (m_Handle == null)
 		        {
-                    System.Collections.DictionaryEntry entry;
-                    entry = new System.Collections.DictionaryEntry(null, null);
-		            return entry;
+                    return new DictionaryEntry(null, null);
 		        }
                 else
                 {
-                    IntPtr handle = default(IntPtr);
-                    IntPtr target = default(IntPtr);
-                    target = new IntPtr(m_Target);
-                    global::Caldezo.ObjectHandle h2 = new global::Caldezo.ObjectHandle(target);
-                    global::Caldezo.ObjectHandle h1 = default(global::Caldezo.ObjectHandle);
-                    handle = new IntPtr(m_Handle);
-                    h1 = new global::Caldezo.ObjectHandle(handle);
-                    System.Collections.DictionaryEntry entry = new System.Collections.DictionaryEntry(h1, h2);
-                    return entry;
+                    return new DictionaryEntry(new ObjectHandle(new IntPtr(m_Handle)), new ObjectHandle(new IntPtr(m_Target)));
                 }
 			}
 		}
@@ -75,10 +57,7 @@ namespace Caldezo.Runtime
 		{
 		    get
 		    {
-                IntPtr handle = default(IntPtr);
-                handle = new IntPtr(m_Handle);
-                ObjectHandle h1 = new ObjectHandle(handle);
-                return h1;
+                return new ObjectHandle(new IntPtr(m_Handle));
 			}
 		}
 		
@@ -86,10 +65,7 @@ namespace Caldezo.Runtime
 		{
 		    get
 		    {
-                IntPtr target = default(IntPtr);
-                target = new IntPtr(m_Target);
-                ObjectHandle h1 = new ObjectHandle(target);
-                return h1;
+                return new ObjectHandle(new IntPtr(m_Target));
 			}
 		}
 
