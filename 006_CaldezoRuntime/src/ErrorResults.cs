@@ -16,11 +16,7 @@ namespace Caldezo.Runtime
         /// </summary>
         static unsafe ErrorResults()
         {
-            IntPtr handle = default(IntPtr);
-            ObjectHandle h = default(ObjectHandle);
-            handle = new IntPtr(-2147483638);
-            h = new ObjectHandle(handle);
-            ErrorResults.FileVersion = h;
+            ErrorResults.FileVersion = new ObjectHandle(new IntPtr(-2147483638));
         }
     }
 }
