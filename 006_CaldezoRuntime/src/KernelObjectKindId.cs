@@ -14,15 +14,9 @@ namespace Caldezo.Runtime
         }
         static KernelObjectKindId()
         {
-            ObjectHandle h = default(ObjectHandle);
-            h = new ObjectHandle(11);
-            KernelObjectKindId.Stream = h;
-            ObjectHandle h2 = default(ObjectHandle);
-            h2 = new ObjectHandle(9);
-            KernelObjectKindId.Warden = h2;
-            ObjectHandle h3 = default(ObjectHandle);
-            h3 = new ObjectHandle(8);
-            KernelObjectKindId.Scalar = h3;
+            KernelObjectKindId.Stream = new ObjectHandle(11);
+            KernelObjectKindId.Warden = new ObjectHandle(9);
+            KernelObjectKindId.Scalar = new ObjectHandle(8);
         }
     }
 }
