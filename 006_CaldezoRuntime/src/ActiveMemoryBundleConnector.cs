@@ -35,7 +35,7 @@ namespace Caldezo.Runtime
 		        {
                     // Termination runs under the operative lock, and the pointers are cleared so
                     // the base dispose sees this reference as already released.
-                    global::Module.VnpiTerminateObject(this.m_KernelServer, 16777216u, this.m_KernelHandle, ((LiquidReference)this).AttachObject());
+                    global::Module.VnpiTerminateObject(this.m_KernelServer, 16777216u, this.m_KernelHandle, this.AttachObject());
 		            this.m_KernelServer = ((_s_root_GenericObject*)0);
 		            this.m_KernelHandle = (void*)0;
 		        }
