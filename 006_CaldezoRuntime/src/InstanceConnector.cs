@@ -26,7 +26,7 @@ namespace Caldezo.Runtime
 		    {
                 // Each access attaches the object, calls the kernel under the operative lock, then
                 // releases the lock and the object in reverse order.
-                _s_root_GenericObject* kernelObject = ((INativeReference)m_Reference).AttachObject();
+                _s_root_GenericObject* kernelObject = m_Reference.AttachObject();
                 object result;
                 try
                 {
@@ -42,13 +42,13 @@ namespace Caldezo.Runtime
                 }
                 finally
                 {
-                    ((INativeReference)m_Reference).DetachObject(kernelObject);
+                    m_Reference.DetachObject(kernelObject);
                 }
                 return result;
 		    }
 		    set
 		    {
-                _s_root_GenericObject* kernelObject = ((INativeReference)m_Reference).AttachObject();
+                _s_root_GenericObject* kernelObject = m_Reference.AttachObject();
                 try
                 {
                     global::Module.VnpiEnterOperativeLock();
@@ -65,7 +65,7 @@ namespace Caldezo.Runtime
                 }
                 finally
                 {
-                    ((INativeReference)m_Reference).DetachObject(kernelObject);
+                    m_Reference.DetachObject(kernelObject);
                 }
                 return;
 		    }
@@ -75,7 +75,7 @@ namespace Caldezo.Runtime
 		{
 		    get
 		    {
-                _s_root_GenericObject* kernelObject = ((INativeReference)m_Reference).AttachObject();
+                _s_root_GenericObject* kernelObject = m_Reference.AttachObject();
                 IWorkspace result;
                 try
                 {
@@ -91,7 +91,7 @@ namespace Caldezo.Runtime
                 }
                 finally
                 {
-                    ((INativeReference)m_Reference).DetachObject(kernelObject);
+                    m_Reference.DetachObject(kernelObject);
                 }
                 return result;
 		    }
