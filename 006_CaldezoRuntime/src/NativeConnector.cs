@@ -26,22 +26,19 @@ namespace Caldezo.Runtime
 		/// </summary>
 		protected internal static object GetContainer(INativeReferenceEx reference, [MarshalAs(UnmanagedType.U1)] bool exclusive, Type type)
 		{
-            ObjectHandle initPlasma;
-            ObjectHandle fuzzyPlasma = global::Caldezo.ObjectHandle.Null;
-            initPlasma = global::Caldezo.ObjectHandle.Null;
-            return GetComposite(reference, exclusive, initPlasma, fuzzyPlasma);
+            return GetComposite(reference, exclusive, ObjectHandle.Null, ObjectHandle.Null);
 		}
         
         public override object GetContainer()
         {            
-            return NativeConnector.GetContainer((INativeReferenceEx)this, false, null);
+            return NativeConnector.GetContainer(this, false, null);
         }
 		
 		public override unsafe IWorkspace Workspace
 		{
 		    get
 		    {
-                _s_root_GenericObject* kernelObject = ((LiquidReference)this).AttachObject();
+                _s_root_GenericObject* kernelObject = AttachObject();
                 IWorkspace result;
                 try
                 {
@@ -57,7 +54,7 @@ namespace Caldezo.Runtime
                 }
                 finally
                 {
-                    ((LiquidReference)this).DetachObject(kernelObject);
+                    DetachObject(kernelObject);
                 }
                 return result;
 		    }
@@ -76,7 +73,7 @@ namespace Caldezo.Runtime
 		protected internal static unsafe System.IDisposable GetComposite(INativeReferenceEx reference, [MarshalAs(UnmanagedType.U1)] bool exclusive, ObjectHandle objectPlasma, ObjectHandle parentGround)
 		{
 		    System.IDisposable idisposable = null;
-            _s_root_GenericObject* kernelObject = ((INativeReference)reference).AttachObject();
+            _s_root_GenericObject* kernelObject = reference.AttachObject();
 		    try
 		    {
                 // The first pointer-sized field of a kernel object is its class table, which is
@@ -146,7 +143,7 @@ namespace Caldezo.Runtime
 		    }
 		    finally
 		    {
-		        ((INativeReference)reference).DetachObject(kernelObject);
+		        reference.DetachObject(kernelObject);
 		    }
 		    return idisposable;
 		}
