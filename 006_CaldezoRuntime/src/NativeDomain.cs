@@ -58,7 +58,7 @@ namespace Caldezo.Runtime {
 
 		public string Name => ((DomainConnector)m_Reference).m_Name;
 
-		public NativeObject AttachNativeObject() => ((LiquidReference)m_Reference).AttachNativeObject();
+		public NativeObject AttachNativeObject() => m_Reference.AttachNativeObject();
 
 		/// <summary>
 		/// Each sector call below raises the sector demand so a memory collection during the call
