@@ -20,7 +20,7 @@ namespace Caldezo.Runtime
         /// </summary>
         public unsafe void RegisterKernelClass(ObjectHandle kernelClass, Type type, IntPtr classPtr)
         {
-            _s_root_GenericObject* kernelObject = ((INativeReference)m_Reference).AttachObject();
+            _s_root_GenericObject* kernelObject = m_Reference.AttachObject();
             try
             {
                 // Registration and the map update share one operative lock, so readers never see
@@ -45,7 +45,7 @@ namespace Caldezo.Runtime
             }
             finally
             {
-                ((INativeReference)m_Reference).DetachObject(kernelObject);
+                m_Reference.DetachObject(kernelObject);
             }
             return;
         }
