@@ -26,13 +26,13 @@ namespace Caldezo.Runtime
         {
             using (var instance = Reference.AttachNativeObject())
             {
-                var ____srg = (VNPI._s_root_GenericObject*)instance.ObjectIntPtr.ToPointer();
+                var objectPtr = (VNPI._s_root_GenericObject*)instance.ObjectIntPtr.ToPointer();
                 // The lock is released in finally, so a native failure cannot leave other callers
                 // blocked.
                 Module.VnpiEnterOperativeLock();
                 try
                 {
-                    Module.M3Facade__ReviveSector(____srg, plasma.ToInt32());
+                    Module.M3Facade__ReviveSector(objectPtr, plasma.ToInt32());
                 }
                 finally
                 {
@@ -51,7 +51,7 @@ namespace Caldezo.Runtime
                 {
                     if (instance != null)
                     {
-                        var ____srg = (VNPI._s_root_GenericObject*)instance.ObjectIntPtr.ToPointer();
+                        var objectPtr = (VNPI._s_root_GenericObject*)instance.ObjectIntPtr.ToPointer();
                         Module.VnpiEnterOperativeLock();
                         try
                         {
@@ -60,7 +60,7 @@ namespace Caldezo.Runtime
                             if (m_RegionCreated)
                             {
                                 m_RegionCreated = false;
-                                Module.M3Facade__DeposeRegion(____srg);
+                                Module.M3Facade__DeposeRegion(objectPtr);
                             }
                         }
                         finally
