@@ -34,20 +34,20 @@ public sealed unsafe class KernelObjectKindId
     {
       // The explicit cast throws InvalidCastException when the current object mother is not a
       // NativeMother, so registration needs the native factory installed first.
-      NativeMother h = (NativeMother) ((Environment.Current.CurrentObjectMother));
+      NativeMother mother = (NativeMother)Environment.Current.CurrentObjectMother;
       unsafe
       {
         
-        IntPtr iptr_c1bb = new IntPtr((void*) Module.get_itbl_M1Neuron());
+        IntPtr neuronClass = new IntPtr((void*) Module.get_itbl_M1Neuron());
         // All three kinds share the InstanceComposite wrapper and differ only in handle and type
         // table.
-        h.RegisterKernelClass(M1Neuron, typeof(InstanceComposite), iptr_c1bb);
+        mother.RegisterKernelClass(M1Neuron, typeof(InstanceComposite), neuronClass);
 
-        IntPtr iptr_c1bb2 = new IntPtr((void*) Module.get_itbl_M1Symbol());
-        h.RegisterKernelClass(M1Symbol, typeof(InstanceComposite), iptr_c1bb2);
+        IntPtr symbolClass = new IntPtr((void*) Module.get_itbl_M1Symbol());
+        mother.RegisterKernelClass(M1Symbol, typeof(InstanceComposite), symbolClass);
 
-        IntPtr iptr_c1bb3 = new IntPtr((void*) Module.get_itbl_M1Sector());
-        h.RegisterKernelClass(M1Master, typeof(InstanceComposite), iptr_c1bb3);
+        IntPtr sectorClass = new IntPtr((void*) Module.get_itbl_M1Sector());
+        mother.RegisterKernelClass(M1Master, typeof(InstanceComposite), sectorClass);
       }
     }
 
