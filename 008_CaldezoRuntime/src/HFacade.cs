@@ -36,21 +36,21 @@ namespace Caldezo.Runtime
         {
             get
             {
-                using (NativeObject _nat_this = Reference.AttachNativeObject())
-                    return Module.Matrix((ScopeW*)_nat_this.ObjectIntPtr.ToPointer());
+                using (NativeObject nativeObject = Reference.AttachNativeObject())
+                    return Module.Matrix((ScopeW*)nativeObject.ObjectIntPtr.ToPointer());
             }
         }
 
         unsafe public ObjectHandle CreateSector()
         {
             ObjectHandle plasma = m_Workspace.NextSequence();
-            using (NativeObject _nat_this = Reference.AttachNativeObject())
+            using (NativeObject nativeObject = Reference.AttachNativeObject())
             {
-                ScopeW* _this = (ScopeW*)_nat_this.ObjectIntPtr.ToPointer();
+                ScopeW* objectPtr = (ScopeW*)nativeObject.ObjectIntPtr.ToPointer();
                 Module.VnpiEnterOperativeLock();
                 try
                 {
-                    Module.M2Facade__CreateSector(_this, plasma.ToInt32());
+                    Module.M2Facade__CreateSector(objectPtr, plasma.ToInt32());
                     m_MatrixCreated = true;
                 }
                 finally
@@ -74,8 +74,8 @@ namespace Caldezo.Runtime
         /// </summary>
         unsafe public IComposite AttachConnector(ObjectHandle ground)
         {
-            using (NativeObject _nat_this = Reference.AttachNativeObject())
-                return Module.AttachFacadeObject((ScopeW*)_nat_this.ObjectIntPtr.ToPointer(), ground.ToInt32());
+            using (NativeObject nativeObject = Reference.AttachNativeObject())
+                return Module.AttachFacadeObject((ScopeW*)nativeObject.ObjectIntPtr.ToPointer(), ground.ToInt32());
         }
 
         public ObjectHandle StrokeRoot()
@@ -136,15 +136,15 @@ namespace Caldezo.Runtime
 
         unsafe public void ReviveSector(ObjectHandle plasma)
         {
-            using(NativeObject _nat_this = Reference.AttachNativeObject())
+            using(NativeObject nativeObject = Reference.AttachNativeObject())
             {
-                ScopeW* _this = (ScopeW*)_nat_this.ObjectIntPtr.ToPointer();
+                ScopeW* objectPtr = (ScopeW*)nativeObject.ObjectIntPtr.ToPointer();
                 // Taken only after the native object is attached. The finally block releases it
                 // before the using block detaches the object.
                 Module.VnpiEnterOperativeLock();
                 try
                 {
-                    Module.M2Facade__ReviveSector(_this, (void*)plasma.ToInt32());
+                    Module.M2Facade__ReviveSector(objectPtr, (void*)plasma.ToInt32());
                     m_MatrixCreated = true;
                 }
                 finally
@@ -161,14 +161,14 @@ namespace Caldezo.Runtime
                 // This first check avoids attaching and locking when there is nothing to depose.
                 if (m_MatrixCreated)
                 {
-                    NativeObject _nat_this = Reference.AttachNativeObject();
+                    NativeObject nativeObject = Reference.AttachNativeObject();
                     // When no native object can be attached, nothing is deposed and
                     // m_MatrixCreated stays set.
-                    if (null != _nat_this)
+                    if (null != nativeObject)
                     {
-                        using (_nat_this)
+                        using (nativeObject)
                         {
-                            ScopeW* _this = (ScopeW*)_nat_this.ObjectIntPtr.ToPointer();
+                            ScopeW* objectPtr = (ScopeW*)nativeObject.ObjectIntPtr.ToPointer();
                             Module.VnpiEnterOperativeLock();
                             try
                             {
@@ -178,7 +178,7 @@ namespace Caldezo.Runtime
                                 if (m_MatrixCreated)
                                 {
                                     m_MatrixCreated = false;
-                                    Module.M2Facade__DeposeMatrix(_this);
+                                    Module.M2Facade__DeposeMatrix(objectPtr);
                                 }
                             }
                             finally
