@@ -25,12 +25,12 @@ namespace Caldezo.Runtime {
 				dc.m_Activator = value;
 
 				// An activator that also implements IFormatter serves as the formatter itself.
-				var vIFormatter = value as IFormatter;
-				if(vIFormatter == null) {
+				var formatter = value as IFormatter;
+				if(formatter == null) {
 					// Create pair as BinaryFormat if Activator not implement IFormat in itself
 					dc.m_Formatter = new BinaryFormatter();
 				}
-				else dc.m_Formatter = vIFormatter;
+				else dc.m_Formatter = formatter;
 			}
 		}
 
