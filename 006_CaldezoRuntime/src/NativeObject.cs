@@ -25,9 +25,7 @@ namespace Caldezo.Runtime
         {
             get
             {
-                IntPtr kernelObject = default(IntPtr);
-                kernelObject = new IntPtr((void*)this.m_KernelObject);
-                return kernelObject;
+                return new IntPtr(this.m_KernelObject);
             }
         }
 
