@@ -13,19 +13,19 @@ public class WMaster: InstanceDiaphragm {
 
 	public void ReviveSector(Caldezo.ObjectHandle plasma) {
 		unsafe {
-			var reference_strong = Reference.AttachNativeObject();
-			VNPI._s_root_GenericObject* _caldezo_type_this;
-			uint _caldezo_var_returnValue;
-			IntPtr _caldezo_ptr_this = reference_strong.ObjectIntPtr;
-			// This pointer stays valid only until reference_strong is disposed below.
-			_caldezo_type_this = (VNPI._s_root_GenericObject*)_caldezo_ptr_this.ToPointer();
+			var nativeObject = Reference.AttachNativeObject();
+			VNPI._s_root_GenericObject* objectPtr;
+			uint operationStatus;
+			IntPtr objectIntPtr = nativeObject.ObjectIntPtr;
+			// This pointer stays valid only until nativeObject is disposed below.
+			objectPtr = (VNPI._s_root_GenericObject*)objectIntPtr.ToPointer();
 {
 	// Disposing in finally releases the native attachment even if the native call throws.
 	try {
 
-_caldezo_var_returnValue = Module.M1Master__ReviveSector(_caldezo_type_this, plasma.ToInt32());
+operationStatus = Module.M1Master__ReviveSector(objectPtr, plasma.ToInt32());
 	} finally {
-	reference_strong.Dispose();
+	nativeObject.Dispose();
 	}
 }
 		}
