@@ -14,21 +14,21 @@ namespace Caldezo.Runtime
         /// <summary>
         /// Dumps a _vnmf_rv_char block to the string field
         /// </summary>
-        public unsafe void DumpToken(VNPI._s_vnmf_rv_char *temp)
+        public unsafe void DumpToken(VNPI._s_vnmf_rv_char *token)
         {
-            uint lo;
-            uint hi;
+            uint previous;
+            uint character;
 
             // The first 4 bytes hold a reference to a preceding token; zero ends the chain, so
             // earlier characters are appended first.
-            lo = (uint)(*(int*)temp);
-            if (lo != 0)
-                DumpToken(lo);
+            previous = (uint)(*(int*)token);
+            if (previous != 0)
+                DumpToken(previous);
 
             // Offset 8 holds this token's character; zero appends nothing.
-            hi = (uint)(*(int *)((byte*)temp + 8));
-            if (hi != 0)
-                m_sb.Append((char)hi);
+            character = (uint)(*(int *)((byte*)token + 8));
+            if (character != 0)
+                m_sb.Append((char)character);
         }
     }
 }
