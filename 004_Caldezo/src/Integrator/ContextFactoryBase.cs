@@ -33,26 +33,24 @@ namespace Caldezo.Integrator
       // Opens an existing database file. The workspace is revived from the ground stream with
       // handle 1 as its root. The component behind it is assumed to be a DomainContext and is used
       // without a null check.
-      string fileName= (string) databaseFileName; 
       Caldezo.Runtime.Environment rt= Caldezo.Runtime.Environment.Current;
       IConnector vendor= rt.CurrentStreamVendor;
       NativeWarden env= vendor as NativeWarden;
-      ObjectHandle groundHandle= env.Remote(string.Empty, fileName, readOnly);
+      ObjectHandle groundHandle= env.Remote(string.Empty, databaseFileName, readOnly);
       IConnector ground= rt.ReviveGroundStream(vendor, groundHandle, readOnly);
       IWorkspace workspace= rt.ReviveDomain(ground, new ObjectHandle(1), this);
-      DomainContext context = ((IConnector) workspace).Component as DomainContext;
+      DomainContext context = workspace.Component as DomainContext;
 
       // Records where the context came from, so later export and save steps can find the file and
       // ground handle.
       context.m_GroundHandle= groundHandle;
-      context.m_FileName= fileName;
+      context.m_FileName= databaseFileName;
 
       return workspace;
     }
 
     public virtual IWorkspace InitContext(string databaseFileName, string domainName)
     {
-      string fileName= (string) databaseFileName; 
       Caldezo.Runtime.Environment rt= Caldezo.Runtime.Environment.Current;
 
       IConnector vendor0= rt.CurrentStreamVendor;
@@ -60,15 +58,15 @@ namespace Caldezo.Integrator
 
       // A new database file is always opened writable. The ground stream uses the factory's
       // cluster frame size, and the domain root is created with size 8.
-      ObjectHandle groundHandle= env0.Remote(string.Empty, fileName, false);
+      ObjectHandle groundHandle= env0.Remote(string.Empty, databaseFileName, false);
       IConnector vendor= rt.CreateGroundStream(vendor0, groundHandle, m_ClusterFrameSize, 16);
       NativeWarden env= vendor as NativeWarden;
       ObjectHandle contextHandle= env.Create(8, 0);
       IWorkspace workspace= rt.CreateDomain(domainName, vendor, contextHandle, this, m_Versions);
-      DomainContext context = ((IConnector) workspace).Component as DomainContext;
+      DomainContext context = workspace.Component as DomainContext;
 
       context.m_GroundHandle= groundHandle; 
-      context.m_FileName= fileName;
+      context.m_FileName= databaseFileName;
 
       return workspace;
     }
@@ -86,7 +84,7 @@ namespace Caldezo.Integrator
       NativeWarden env= vendor as NativeWarden;
       ObjectHandle contextHandle= env.Create(8, 0);
       IWorkspace workspace= rt.CreateDomain(domainName, vendor, contextHandle, this, false);
-      DomainContext context = ((IConnector) workspace).Component as DomainContext;
+      DomainContext context = workspace.Component as DomainContext;
 
       context.m_GroundHandle= groundHandle; 
       context.m_FileName= string.Empty;
