@@ -39,22 +39,22 @@ namespace Caldezo.Integrator
         IContextFactory factory= this.CreateContextFactory();
         String dbFileName= factory.DatabaseFileName;
 
-        IWorkspace intf;
+        IWorkspace workspace;
         bool isNew;
 
         // An existing file is opened, honouring the read-only flag. Otherwise a new master domain
         // is created, and isNew tells ImportDatabase which case applies.
         if ( File.Exists(dbFileName) == true)
         {
-          intf= factory.LoadContext(dbFileName, m_IsMasterDomainReadOnly);
+          workspace= factory.LoadContext(dbFileName, m_IsMasterDomainReadOnly);
           isNew= false;
         }
         else {
-          intf= factory.InitContext(dbFileName, m_MasterContextDomainName);
+          workspace= factory.InitContext(dbFileName, m_MasterContextDomainName);
           isNew= true;
         }
 
-        this.m_MasterContext= ((IConnector) intf).Component as DomainContext;
+        this.m_MasterContext= workspace.Component as DomainContext;
         // Subscribes before import and initialize, so a context disposed during setup clears
         // m_MasterContext. A failure in those steps leaves the master context assigned.
         this.m_MasterContext.Disposing += new EventHandler(this.m_MasterContext_Disposing);
