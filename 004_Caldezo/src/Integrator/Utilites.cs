@@ -85,7 +85,7 @@ namespace Caldezo.Integrator
         /// </summary>
         public static object CreateInstance(IWorkspace workspace, ObjectHandle typeId, object[] args)
         {
-            object obj = null;
+            object instance = null;
             if (((IComparable)typeId).CompareTo(ObjectHandle.Null) > 0)
             {
                 using (IConnector typeAttach = workspace.AttachConnector(typeId))
@@ -94,22 +94,22 @@ namespace Caldezo.Integrator
                     Type cls = typeDesc.ComponentType;
                     if (cls.IsAbstract)
                     {
-                        obj = null;
+                        instance = null;
                     }
                     else
                     {
                         if (args == null)
                         {
-                            obj = System.Activator.CreateInstance(cls);
+                            instance = System.Activator.CreateInstance(cls);
                         }
                         else
                         {
-                            obj = System.Activator.CreateInstance(cls, args);
+                            instance = System.Activator.CreateInstance(cls, args);
                         }
                     }
                 }
             }
-            return obj;
+            return instance;
         }
     }
 }
