@@ -20,10 +20,10 @@ public class AttributeDescriptor : MemberDescriptor, IAttributeDescriptor
     public ObjectHandle AttributeTypeIdHandle {
         get {
             // An attribute without a DefaultTypeId child reads as the null handle.
-            object var = GetAttributeComponent(Specialized.Concepts.DefaultTypeIdAttribute);
-            if (var == null)
+            object contents = GetAttributeComponent(Specialized.Concepts.DefaultTypeIdAttribute);
+            if (contents == null)
                 return ObjectHandle.Null;
-            return (ObjectHandle) var;
+            return (ObjectHandle) contents;
         }
         set {
             SetAttributeComponent(Specialized.Concepts.DefaultTypeIdAttribute, value);
@@ -41,12 +41,11 @@ public class AttributeDescriptor : MemberDescriptor, IAttributeDescriptor
             // The resolved type is cached on first read. Setting AttributeTypeIdHandle afterwards
             // does not refresh it. Without a type descriptor the type is object.
             if (m_AttributeType == null) {
-                using (IConnector nameDesc = GetTypeDescriptor()) {
-                    if (nameDesc == null) {
+                using (IConnector typeDesc = GetTypeDescriptor()) {
+                    if (typeDesc == null) {
                         m_AttributeType = typeof(object);
                     } else {
-                        object t = nameDesc.Component;
-                        m_AttributeType = (t as TypeDescriptor).ComponentType;
+                        m_AttributeType = (typeDesc.Component as TypeDescriptor).ComponentType;
                     }
                 }
             }
@@ -59,9 +58,7 @@ public class AttributeDescriptor : MemberDescriptor, IAttributeDescriptor
     /// that.
     /// </summary>
     public IConnector GetTypeDescriptor() {
-        ObjectHandle typeId = this.AttributeTypeIdHandle;
-        IConnector nameDesc = ((IContainer) m_Connector.Workspace).AttachConnector(typeId);
-        return nameDesc;
+        return m_Connector.Workspace.AttachConnector(this.AttributeTypeIdHandle);
     }
 
     protected override void SetConnector(
