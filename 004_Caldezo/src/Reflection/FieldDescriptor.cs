@@ -59,9 +59,9 @@ public class FieldDescriptor : Caldezo.Integrator.GenericComponent, IAttributeDe
     public bool Derived {
         get {
             // A missing derived flag means not derived.
-            object var = GetAttributeComponent(Specialized.Concepts.DerivedFlagAttribute);
-            if (var == null) return false;
-            return (bool) var;
+            object contents = GetAttributeComponent(Specialized.Concepts.DerivedFlagAttribute);
+            if (contents == null) return false;
+            return (bool) contents;
         }
     }
 
@@ -70,15 +70,13 @@ public class FieldDescriptor : Caldezo.Integrator.GenericComponent, IAttributeDe
     /// handle is attached.
     /// </summary>
     public IConnector GetRelatedAttribute() {
-        ObjectHandle dependent = this.DependentFieldId;
-        IConnector relatedAttribute = ((IContainer) m_Connector.Workspace).AttachConnector(dependent);
-        return relatedAttribute;
+        return m_Connector.Workspace.AttachConnector(this.DependentFieldId);
     }
     public ObjectHandle DependentFieldId {
         get {
-            object var = GetAttributeComponent(Specialized.Concepts.DependentFieldIdAttribute);
-            if (var == null) return ObjectHandle.Null;
-            return (ObjectHandle) var;
+            object contents = GetAttributeComponent(Specialized.Concepts.DependentFieldIdAttribute);
+            if (contents == null) return ObjectHandle.Null;
+            return (ObjectHandle) contents;
         }
     }
     public ObjectHandle PrecedentTableId {
@@ -91,7 +89,7 @@ public class FieldDescriptor : Caldezo.Integrator.GenericComponent, IAttributeDe
         }
     }
     public IConnector GetRelatedTable() {
-        return ((IContainer) m_Connector.Workspace).AttachConnector(this.PrecedentTableId);
+        return m_Connector.Workspace.AttachConnector(this.PrecedentTableId);
     }
 
     protected override void SetConnector(
