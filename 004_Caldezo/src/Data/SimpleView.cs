@@ -85,8 +85,8 @@ public abstract class SimpleView :
           if (attr != null) {
             // Without a type descriptor the column falls back to Scalar.
             ObjectHandle            designClass = KernelObjectKindId.Scalar;
-            using (IConnector   nameDesc = attr.GetTypeDescriptor()) {
-              if (nameDesc != null) designClass = ((Caldezo.Reflection.TypeDescriptor) nameDesc.Component).KernelObjectKindId;
+            using (IConnector   typeDesc = attr.GetTypeDescriptor()) {
+              if (typeDesc != null) designClass = ((Caldezo.Reflection.TypeDescriptor) typeDesc.Component).KernelObjectKindId;
             }
 
             if (designClass == KernelObjectKindId.Warden) {
@@ -117,9 +117,8 @@ public abstract class SimpleView :
       }
     } // foreach entry
 
-    PropertyDescriptorCollection card = new PropertyDescriptorCollection(
+    return new PropertyDescriptorCollection(
       (PropertyDescriptor[]) properties.ToArray(typeof(PropertyDescriptor)));
-    return card;
   }
 
   protected override void Dispose(bool disposing) {
