@@ -77,10 +77,9 @@ namespace Caldezo.Reflection
                     // not the descriptor component.
                     using (IConnector descConnector = m_Connector.Workspace.AttachConnector(componentId))
                     {
-                        object temp = descConnector.Component;
                         // Throws NullReferenceException if the handle does not lead to a
                         // TypeDescriptor.
-                        this.m_ComponentType = (temp as TypeDescriptor).ComponentType;
+                        this.m_ComponentType = (descConnector.Component as TypeDescriptor).ComponentType;
                     }
                 }
                 return m_ComponentType;
