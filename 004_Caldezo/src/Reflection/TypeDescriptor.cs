@@ -121,8 +121,7 @@ namespace Caldezo.Reflection
 
         public static IConnector Create(NativeSector sector, ObjectHandle handle)
         {
-            NativeWarden warden = (NativeWarden)sector;
-            return warden.CreateConnector(handle, Concepts.TypeDescriptorTypeId);
+            return sector.CreateConnector(handle, Concepts.TypeDescriptorTypeId);
         }
     }
 }
