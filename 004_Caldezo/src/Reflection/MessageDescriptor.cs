@@ -14,8 +14,7 @@ namespace Caldezo.Reflection
         /// </summary>
         public static IConnector Create(NativeSector sector, ObjectHandle attrHandle)
         {
-            NativeWarden warden = (NativeWarden)sector;
-            return warden.CreateConnector(attrHandle, Concepts.MessageDescriptorTypeId);
+            return sector.CreateConnector(attrHandle, Concepts.MessageDescriptorTypeId);
         }
     }
 }
