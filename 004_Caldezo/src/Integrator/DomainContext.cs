@@ -198,9 +198,7 @@ public class DomainContext : GenericComponent, IContainer
                 ComponentItemView tableView = 
                     tables[index] as ComponentItemView;
                 
-                IConnector tableDesc =  
-                    tableView.GetComposite();
-                return tableDesc;
+                return tableView.GetComposite();
             }
         } finally {
             if (tables != null) tables.Dispose();
@@ -209,8 +207,7 @@ public class DomainContext : GenericComponent, IContainer
     }
     // component management
     public object ObtainComponent(ObjectHandle plasma) {
-        IConnector connector = m_Connector as IConnector;
-        INativeDomain domain = connector as INativeDomain;
+        INativeDomain domain = m_Connector as INativeDomain;
         // The sector is released once the component has been read.
         using (IContainer sector = domain.GetSector()) {
             return Utilites.ObtainComponent(sector, plasma);
