@@ -57,7 +57,7 @@ public class TableView : SimpleView
     
   public override ComponentItemView AddNew() {
     // Requires m_Container to be a NativeSector. The new row's handle is taken from its sequence.
-    return AddNew(((object) m_Container as NativeSector).NextSequence());
+    return AddNew((m_Container as NativeSector).NextSequence());
   }
 
     public ComponentItemView AddNew(ObjectHandle h) 
