@@ -38,9 +38,9 @@ namespace Caldezo.Data
     /// name, and the other values are copied once at construction.
     /// </summary>
     public AttributePropertyDescriptor(IComposite connector) 
-        : base(((IAttributeDescriptor)((IConnector)connector).Component).Name, null)
+        : base(((IAttributeDescriptor)connector.Component).Name, null)
     {
-      IAttributeDescriptor descriptor= (IAttributeDescriptor)((IConnector)connector).Component;
+      IAttributeDescriptor descriptor= (IAttributeDescriptor)connector.Component;
 
       this.m_PropertyType= descriptor.AttributeType;
       this.m_AttributePlasmaHandle= connector.PlasmaHandle;
