@@ -89,11 +89,11 @@ namespace Caldezo.Collections.Specialized
 
     public void Remove(ObjectHandle ObjectHandle)
     {
-      int ObjectHandle_ = ObjectHandle.ToInt32();
+      int hld= ObjectHandle.ToInt32();
 
-      int i1= (ObjectHandle_ >>  0)  & (2048 - 1);
-      int i2= (ObjectHandle_ >> 11)  & (2048 - 1);
-      int i3= (ObjectHandle_ >> 22)  & (1024 - 1);
+      int i1= (hld >>  0)  & (2048 - 1);
+      int i2= (hld >> 11)  & (2048 - 1);
+      int i3= (hld >> 22)  & (1024 - 1);
 
       object[] chunk;
       if ((chunk= ((object[])this.m_Array[i3])) == null) {
