@@ -290,15 +290,15 @@ namespace Caldezo.Management
 			xw.WriteDocType("vnpidb", null, null, null);
 
 
-			using (NativeSector __sector = workspace.GetSector() as NativeSector)
+			using (NativeSector sector = workspace.GetSector() as NativeSector)
 			{
 				xw.WriteStartElement("workspace");
-					xw.WriteAttributeString("sequence", __sector.CurrSequence.ToInt64().ToString());
-					xw.WriteAttributeString("SectorGround", __sector.GroundHandle.ToInt64().ToString());
+					xw.WriteAttributeString("sequence", sector.CurrSequence.ToInt64().ToString());
+					xw.WriteAttributeString("SectorGround", sector.GroundHandle.ToInt64().ToString());
 
 					HandleObjectDictionary souls = new HandleObjectDictionary();
 
-					ExportComposite(__sector, xw, souls);
+					ExportComposite(sector, xw, souls);
 
 				xw.WriteEndElement();
 			}
@@ -340,13 +340,13 @@ namespace Caldezo.Management
 				map[plasmaHandle] = ground;
 			}
 
-			using (NativeSector __sector = workspace.GetSector() as NativeSector)
+			using (NativeSector sector = workspace.GetSector() as NativeSector)
 			{
 				// Only raised: handles already given out in this database must not come again.
 				ObjectHandle sequence = new ObjectHandle(Convert.ToInt64(root.Attributes["sequence"].Value));
-				if (plasmaMap == null && ((IComparable)__sector.CurrSequence).CompareTo(sequence) < 0)
-					__sector.CurrSequence = sequence;
-				objectMap[sectorHandle] = __sector.GroundHandle;
+				if (plasmaMap == null && ((IComparable)sector.CurrSequence).CompareTo(sequence) < 0)
+					sector.CurrSequence = sequence;
+				objectMap[sectorHandle] = sector.GroundHandle;
 			}
 
 			ImportComposite(workspace, sectorHandle, souls, plasmaMap, objectMap, map);
