@@ -83,9 +83,9 @@ namespace Caldezo.Management
 		}
 
 
-		public static void InitTableDescriptor(NativeSector sector,  ObjectHandle nativeHandleAttributeId,  string Name, string DisplayName, ObjectHandle nativeHandleComponentTypeId, ObjectHandle[] attributes)
+		public static void InitTableDescriptor(NativeSector sector,  ObjectHandle nativeHandleTableId,  string Name, string DisplayName, ObjectHandle nativeHandleComponentTypeId, ObjectHandle[] attributes)
 		{
-			using (IConnector connector = TableDescriptor.CreateTable(sector, nativeHandleAttributeId, attributes))
+			using (IConnector connector = TableDescriptor.CreateTable(sector, nativeHandleTableId, attributes))
 			{
 				TableDescriptor table = (TableDescriptor)connector.Component;
 				table.Name = Name;
