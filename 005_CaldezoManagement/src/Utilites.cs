@@ -74,7 +74,7 @@ namespace Caldezo.Management
 
 		public static void PrepAttributeDescriptor(NativeSector sector,  ObjectHandle nativeHandleAttributeId,  string Name, string DisplayName)
 		{
-			using (IConnector connector = ((NativeWarden)sector).AttachConnector(nativeHandleAttributeId))
+			using (IConnector connector = sector.AttachConnector(nativeHandleAttributeId))
 			{
 				AttributeDescriptor attributeDescriptor = (AttributeDescriptor)connector.Component;
 				attributeDescriptor.Name = Name;
@@ -251,7 +251,7 @@ namespace Caldezo.Management
 
 
 
-				using (IConnector connector = ((NativeWarden)sector).AttachConnector(Concepts.TablesTableId))
+				using (IConnector connector = sector.AttachConnector(Concepts.TablesTableId))
 				{
 					TableDescriptor table = connector.Component as TableDescriptor;
 
@@ -267,10 +267,10 @@ namespace Caldezo.Management
 
 
 
-				((NativeWarden)sector).Newobj(Concepts.SingleObjectHandleVectorId, KernelObjectKindId.Warden);
-				using (IContainer singleObjectHandle = ((NativeWarden)sector).AttachConnector(Concepts.SingleObjectHandleVectorId) as IContainer)
+				sector.Newobj(Concepts.SingleObjectHandleVectorId, KernelObjectKindId.Warden);
+				using (IContainer singleObjectHandle = sector.AttachConnector(Concepts.SingleObjectHandleVectorId) as IContainer)
 				{
-					using (IComposite item = ((NativeWarden)sector).AttachConnector(Concepts.PlasmaHandleAttribute))
+					using (IComposite item = sector.AttachConnector(Concepts.PlasmaHandleAttribute))
 						singleObjectHandle.EngageConnector(Concepts.PlasmaHandleAttribute, item);
 				}
 
@@ -382,7 +382,7 @@ namespace Caldezo.Management
 				string propertyName = str.Substring(index1+1, index2-index1-1);
 				string value = str.Substring(index3+1, index4-index3-1);
 
-				using (IConnector connector = DomainContext.FromConnector((IConnector)workspace).GetTable(tableName))
+				using (IConnector connector = DomainContext.FromConnector(workspace).GetTable(tableName))
 					using (TableView view = (connector.Component as TableDescriptor).GetTableView())
 				{
 					PropertyDescriptor pd = view.GetItemProperties(null)[propertyName];
