@@ -156,9 +156,9 @@ namespace Caldezo.Reflection
                 // warden nodes until changed.
                 vector.Newobj(Concepts.DefaultTypeIdAttribute,
                     KernelObjectKindId.Scalar);
-                using (IComposite impl = vector.AttachConnector(Concepts.DefaultTypeIdAttribute))
+                using (IComposite attr = vector.AttachConnector(Concepts.DefaultTypeIdAttribute))
                 {
-                    impl.Component = Concepts.WardenNodeTypeId;
+                    attr.Component = Concepts.WardenNodeTypeId;
                 }
                 vector.Newobj(Concepts.SelectedAttributesAttribute,
                     KernelObjectKindId.Warden);
