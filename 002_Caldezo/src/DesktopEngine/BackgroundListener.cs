@@ -93,8 +93,8 @@ namespace Caldezo.DesktopEngine
             this.QuickNotifyIcon.Icon = ((System.Drawing.Icon)(resources.GetObject("QuickNotifyIcon.Icon")));
             this.QuickNotifyIcon.Text = ((string)(configurationAppSettings.GetValue("QuickNotifyIcon.Text", typeof(string))));
             this.QuickNotifyIcon.Visible = true;
-            this.QuickNotifyIcon.MouseDown += new System.Windows.Forms.MouseEventHandler(this.notifyIcon1_MouseDown);
-            this.QuickNotifyIcon.Click += new System.EventHandler(this.notifyIcon1_Click);
+            this.QuickNotifyIcon.MouseDown += new System.Windows.Forms.MouseEventHandler(this.QuickNotifyIcon_MouseDown);
+            this.QuickNotifyIcon.Click += new System.EventHandler(this.QuickNotifyIcon_Click);
             // 
             // QuickNotifyMenu
             // 
@@ -258,9 +258,8 @@ namespace Caldezo.DesktopEngine
         /// Only the left button toggles the window, because the right button opens the context
         /// menu.
         /// </summary>
-        private void notifyIcon1_Click(object sender, EventArgs e)
+        private void QuickNotifyIcon_Click(object sender, EventArgs e)
         {
-            bool show = true;
             if (m_ApplicationReady < 1 && m_ApplicationEnabled)
             {
                 SuspendReady();
@@ -270,13 +269,13 @@ namespace Caldezo.DesktopEngine
                     if (Application == null)
                         ShowApplication();
                     else
-                        Application.Visible ^= show;
+                        Application.Visible ^= true;
                 }
                 ResumeReady();
             }
         }
 
-        private void notifyIcon1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+        private void QuickNotifyIcon_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             notifyMouseButton = e.Button;
         }
