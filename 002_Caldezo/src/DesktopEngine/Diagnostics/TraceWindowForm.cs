@@ -97,17 +97,17 @@ namespace Caldezo.DesktopEngine.Diagnostics {
 			this.Controls.Add(this.panel1);
 			this.Name = "TraceWindowForm";
 			this.Text = "Trace Window";
-			this.Load += new System.EventHandler(this.DebugTraceForm_Load);
-			this.Closed += new System.EventHandler(this.DebugTraceForm_Closed);
+			this.Load += new System.EventHandler(this.TraceWindowForm_Load);
+			this.Closed += new System.EventHandler(this.TraceWindowForm_Closed);
 			this.panel1.ResumeLayout(false);
 			this.ResumeLayout(false);
 
 		}
-		private void DebugTraceForm_Load(object sender, EventArgs e) {
+		private void TraceWindowForm_Load(object sender, EventArgs e) {
 			Trace.Listeners.Add(this.listener);
 		}
 
-		private void DebugTraceForm_Closed(object sender, EventArgs e) {
+		private void TraceWindowForm_Closed(object sender, EventArgs e) {
 			Trace.Listeners.Remove(this.listener);
 		}
 		/// <summary>
