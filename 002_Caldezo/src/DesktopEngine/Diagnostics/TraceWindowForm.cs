@@ -14,7 +14,7 @@ namespace Caldezo.DesktopEngine.Diagnostics {
 		private StringBuilder log;
 		private TraceWindowListener listener;
 		private System.Windows.Forms.TextBox txtActivity;
-		private System.Windows.Forms.Panel panel1;
+		private System.Windows.Forms.Panel pnlButtons;
 		private System.Windows.Forms.Button btnClose;
 		private System.Windows.Forms.Button btnClear;
 		private System.ComponentModel.Container components = null;
@@ -37,10 +37,10 @@ namespace Caldezo.DesktopEngine.Diagnostics {
 
 		private void InitializeComponent () {
 			this.txtActivity = new System.Windows.Forms.TextBox();
-			this.panel1 = new System.Windows.Forms.Panel();
+			this.pnlButtons = new System.Windows.Forms.Panel();
 			this.btnClose = new System.Windows.Forms.Button();
 			this.btnClear = new System.Windows.Forms.Button();
-			this.panel1.SuspendLayout();
+			this.pnlButtons.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// txtActivity
@@ -56,16 +56,16 @@ namespace Caldezo.DesktopEngine.Diagnostics {
 			this.txtActivity.TabIndex = 0;
 			this.txtActivity.Text = "";
 			// 
-			// panel1
+			// pnlButtons
 			// 
-			this.panel1.BackColor = System.Drawing.Color.AntiqueWhite;
-			this.panel1.Controls.Add(this.btnClear);
-			this.panel1.Controls.Add(this.btnClose);
-			this.panel1.Dock = System.Windows.Forms.DockStyle.Bottom;
-			this.panel1.Location = new System.Drawing.Point(0, 233);
-			this.panel1.Name = "panel1";
-			this.panel1.Size = new System.Drawing.Size(328, 40);
-			this.panel1.TabIndex = 1;
+			this.pnlButtons.BackColor = System.Drawing.Color.AntiqueWhite;
+			this.pnlButtons.Controls.Add(this.btnClear);
+			this.pnlButtons.Controls.Add(this.btnClose);
+			this.pnlButtons.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.pnlButtons.Location = new System.Drawing.Point(0, 233);
+			this.pnlButtons.Name = "pnlButtons";
+			this.pnlButtons.Size = new System.Drawing.Size(328, 40);
+			this.pnlButtons.TabIndex = 1;
 			// 
 			// btnClose
 			// 
@@ -94,12 +94,12 @@ namespace Caldezo.DesktopEngine.Diagnostics {
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(328, 273);
 			this.Controls.Add(this.txtActivity);
-			this.Controls.Add(this.panel1);
+			this.Controls.Add(this.pnlButtons);
 			this.Name = "TraceWindowForm";
 			this.Text = "Trace Window";
 			this.Load += new System.EventHandler(this.TraceWindowForm_Load);
 			this.Closed += new System.EventHandler(this.TraceWindowForm_Closed);
-			this.panel1.ResumeLayout(false);
+			this.pnlButtons.ResumeLayout(false);
 			this.ResumeLayout(false);
 
 		}
