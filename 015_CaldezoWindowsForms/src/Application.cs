@@ -526,130 +526,130 @@ namespace Caldezo.Windows.Forms
 						{
 							productVersion = productVersion.Substring(0, n);
 						}
-						RegistryKey userRegistryKey = null;
-						RegistryKey computerRegistryKey = null;
-						RegistryKey softwareRegistryKey =
+						RegistryKey childKey = null;
+						RegistryKey parentKey = null;
+						RegistryKey grandparentKey =
 							Registry.CurrentUser;
 
-						computerRegistryKey =
-							softwareRegistryKey.OpenSubKey("Software");
+						parentKey =
+							grandparentKey.OpenSubKey("Software");
 
-						bool keyCreated = false;
+						bool parentWritable = false;
 
-						userRegistryKey =
-							computerRegistryKey.OpenSubKey
+						childKey =
+							parentKey.OpenSubKey
 							(
 								System.Windows.Forms.Application.CompanyName
 							);
 
-						bool subKeyCreated = false;
+						bool childCreated = false;
 
-						if (userRegistryKey == null)
+						if (childKey == null)
 						{
-							if (!keyCreated)
+							if (!parentWritable)
 							{
-								keyCreated = true;
-								computerRegistryKey.Close();
-								computerRegistryKey =
+								parentWritable = true;
+								parentKey.Close();
+								parentKey =
 									Registry.CurrentUser.OpenSubKey
 									(
 										"Software", true
 									);
 							}
 
-							userRegistryKey =
-								computerRegistryKey.CreateSubKey
+							childKey =
+								parentKey.CreateSubKey
 								(
 									System.Windows.Forms.Application.CompanyName
 								);
 
-							subKeyCreated = true;
+							childCreated = true;
 						}
 
 						// Shifts the three keys down one level: the old parent becomes the
 						// grandparent and the opened or created child becomes the parent.
-						softwareRegistryKey = computerRegistryKey;
-						computerRegistryKey = userRegistryKey;
-						userRegistryKey = null;
+						grandparentKey = parentKey;
+						parentKey = childKey;
+						childKey = null;
 
 						// Records whether the key now held as parent came from CreateSubKey, which
 						// opens it writable, so the next level need not reopen it.
-						keyCreated = subKeyCreated;
+						parentWritable = childCreated;
 
-						userRegistryKey =
-							computerRegistryKey.OpenSubKey
+						childKey =
+							parentKey.OpenSubKey
 							(
 								System.Windows.Forms.Application.ProductName
 							);
 
-						subKeyCreated = false;
+						childCreated = false;
 
-						if (userRegistryKey == null)
+						if (childKey == null)
 						{
 							// The parent was opened read-only, so it is reopened writable through
 							// its own parent before a child can be created under it.
-							if (!keyCreated)
+							if (!parentWritable)
 							{
-								keyCreated = true;
-								computerRegistryKey.Close();
-								computerRegistryKey =
-									softwareRegistryKey.OpenSubKey
+								parentWritable = true;
+								parentKey.Close();
+								parentKey =
+									grandparentKey.OpenSubKey
 									(
 										System.Windows.Forms.Application.CompanyName,
 										true
 									);
 							}
 
-							userRegistryKey =
-								computerRegistryKey.CreateSubKey
+							childKey =
+								parentKey.CreateSubKey
 								(
 									System.Windows.Forms.Application.ProductName
 								);
 
-							subKeyCreated = true;
+							childCreated = true;
 						}
 
-						softwareRegistryKey.Close();
-						softwareRegistryKey = computerRegistryKey;
-						computerRegistryKey = userRegistryKey;
-						userRegistryKey = null;
+						grandparentKey.Close();
+						grandparentKey = parentKey;
+						parentKey = childKey;
+						childKey = null;
 
-						keyCreated = subKeyCreated;
+						parentWritable = childCreated;
 
 						// The version key itself is opened writable because callers receive it and
 						// may store values in it.
-						userRegistryKey =
-							computerRegistryKey.OpenSubKey
+						childKey =
+							parentKey.OpenSubKey
 							(
 								productVersion,
 								true
 							);
 
-						if (userRegistryKey == null)
+						if (childKey == null)
 						{
-							if (!keyCreated)
+							if (!parentWritable)
 							{
-								keyCreated = true;
-								computerRegistryKey.Close();
-								computerRegistryKey =
-									softwareRegistryKey.OpenSubKey
+								parentWritable = true;
+								parentKey.Close();
+								parentKey =
+									grandparentKey.OpenSubKey
 									(
 										System.Windows.Forms.Application.ProductName,
 										true
 									);
 							}
 
-							userRegistryKey =
-								computerRegistryKey.CreateSubKey
+							childKey =
+								parentKey.CreateSubKey
 								(
 									productVersion
 								);
 						}
 
-						softwareRegistryKey.Close();
-						computerRegistryKey.Close();
+						grandparentKey.Close();
+						parentKey.Close();
 
-						m_DefaultUserRegistryKey = userRegistryKey;
+						m_DefaultUserRegistryKey = childKey;
 					}
 					catch (Exception ex)
 					{
