@@ -93,7 +93,7 @@ namespace Caldezo.Windows.Forms
 					// Detaches the old window the same way as when it is disposed, which also
 					// raises the changed event before the new window is stored.
 					m_PrimaryWindow_Disposing(
-						(object)m_PrimaryWindow, EventArgs.Empty
+						m_PrimaryWindow, EventArgs.Empty
 					);
 				}
 
@@ -392,14 +392,14 @@ namespace Caldezo.Windows.Forms
 
 			// The application is disabled while the dialog is open and its earlier state is
 			// restored in finally, even if showing fails.
-			bool e = Enabled;
+			bool enabled = Enabled;
 			Enabled = false;
 
 			try
 			{
-				// Styles below 33 use the ErrorReport form; the rest map to standard message box
+				// The Brief styles use the ErrorReport form; the rest map to standard message box
 				// buttons.
-				if ((int)style < 33)
+				if (style < Caldezo.MessageBoxStyle.ShortAbortRetryIgnore)
 				{
 					ErrorReport errorReport = new ErrorReport();
 					errorReport.Message = message;
@@ -473,7 +473,7 @@ namespace Caldezo.Windows.Forms
 						result =
 							System.Windows.Forms.MessageBox.Show
 							(
-								(Control)m_PrimaryWindow,
+								m_PrimaryWindow,
 								message,
 								caption,
 								buttons,
@@ -497,7 +497,7 @@ namespace Caldezo.Windows.Forms
 			}
 			finally
 			{
-				Enabled = e;
+				Enabled = enabled;
 			}
 
 			return result;
