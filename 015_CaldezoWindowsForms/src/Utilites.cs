@@ -17,21 +17,21 @@ namespace Caldezo.Windows.Forms
         /// Visible setter rather than the Control one. Returns false for null or for an object that
         /// is neither.
         /// </summary>
-        public static bool SetControlVisibleProperty(object control, bool Value)
+        public static bool SetControlVisibleProperty(object control, bool value)
         {
-            IVisibleProperty svp = control as IVisibleProperty;
+            IVisibleProperty visibleProperty = control as IVisibleProperty;
 
-            if (svp != null)
+            if (visibleProperty != null)
             {
-                svp.Visible = Value;
+                visibleProperty.Visible = value;
                 return true;
             }
 
-            System.Windows.Forms.Control tmp = control as System.Windows.Forms.Control;
+            System.Windows.Forms.Control formsControl = control as System.Windows.Forms.Control;
 
-            if (tmp != null)
+            if (formsControl != null)
             {
-                tmp.Visible = Value;
+                formsControl.Visible = value;
                 return true;
             }
 
@@ -42,21 +42,21 @@ namespace Caldezo.Windows.Forms
         /// Same order as the visibility setter: IEnabledProperty wins over Control, and null or an
         /// unsupported object returns false.
         /// </summary>
-        public static bool SetControlEnabledProperty(object control, bool Value)
+        public static bool SetControlEnabledProperty(object control, bool value)
         {
-            IEnabledProperty svp = control as IEnabledProperty;
+            IEnabledProperty enabledProperty = control as IEnabledProperty;
 
-            if (svp != null)
+            if (enabledProperty != null)
             {
-                svp.Enabled = Value;
+                enabledProperty.Enabled = value;
                 return true;
             }
 
-            System.Windows.Forms.Control tmp = control as System.Windows.Forms.Control;
+            System.Windows.Forms.Control formsControl = control as System.Windows.Forms.Control;
 
-            if (tmp != null)
+            if (formsControl != null)
             {
-                tmp.Enabled = Value;
+                formsControl.Enabled = value;
                 return true;
             }
 
@@ -67,13 +67,13 @@ namespace Caldezo.Windows.Forms
         /// Unlike the other two setters there is no Control fallback, so a plain Windows Forms
         /// control, such as a CheckBox, returns false unless it implements ICheckedProperty.
         /// </summary>
-        public static bool SetControlCheckedProperty(object control, bool Value)
+        public static bool SetControlCheckedProperty(object control, bool value)
         {
-            ICheckedProperty svp = control as ICheckedProperty;
+            ICheckedProperty checkedProperty = control as ICheckedProperty;
 
-            if (svp != null)
+            if (checkedProperty != null)
             {
-                svp.Checked = Value;
+                checkedProperty.Checked = value;
                 return true;
             }
             
