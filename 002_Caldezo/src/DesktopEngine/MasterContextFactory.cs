@@ -28,10 +28,8 @@ namespace Caldezo.DesktopEngine
 			string activityFileName, int clusterFrameSize, bool versions)
 		 : base(application, databaseFileName, activityFileName, clusterFrameSize, versions)
 		{
-			string home = primaryDirectory;
-
-			m_ImportFolder = Path.Combine(home, "Import");
-			m_ExportFolder = Path.Combine(home, "Export");
+			m_ImportFolder = Path.Combine(primaryDirectory, "Import");
+			m_ExportFolder = Path.Combine(primaryDirectory, "Export");
 		}
 		/// <summary>
 		/// Derived classes may set the protected field to null, and the property then throws
@@ -119,7 +117,7 @@ namespace Caldezo.DesktopEngine
 					}
 					if ((newFiles != null && newFiles.Length > 0) || (diffFiles != null && diffFiles.Length > 0))
 					{
-						if (isNew || Application.MessageBox((Caldezo.Windows.Forms.Application)(object)m_Application,
+						if (isNew || Application.MessageBox((Caldezo.Windows.Forms.Application)m_Application,
 							"LoadNewComponents", MessageBoxStyle.YesNo | MessageBoxStyle.DefaultIsSecond | MessageBoxStyle.Exclamation,
 							System.Windows.Forms.MessageBoxIcon.Question, null) == System.Windows.Forms.DialogResult.Yes)
 						{
@@ -182,7 +180,7 @@ namespace Caldezo.DesktopEngine
 							context.HasChanges = true;
 							// If the user declines, no file is deleted, and all files are offered
 							// again on the next import.
-							if (Application.MessageBox((Caldezo.Windows.Forms.Application)(object)m_Application,
+							if (Application.MessageBox((Caldezo.Windows.Forms.Application)m_Application,
 								"SaveSystemDatabaseChanges", MessageBoxStyle.YesNo | MessageBoxStyle.DefaultIsSecond | MessageBoxStyle.Exclamation,
 								System.Windows.Forms.MessageBoxIcon.Question, null) == System.Windows.Forms.DialogResult.Yes)
 							{
