@@ -167,8 +167,7 @@ namespace Caldezo.DesktopEngine
 				}
 				// The chosen type must have a public constructor that takes the application as its
 				// only argument.
-				object o = System.Activator.CreateInstance( t, new object[1]{ m_Application } );
-				return o;
+				return System.Activator.CreateInstance( t, new object[1]{ m_Application } );
 			}
 		#endregion
 	}
