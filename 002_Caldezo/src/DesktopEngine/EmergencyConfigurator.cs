@@ -281,7 +281,7 @@ namespace Caldezo.DesktopEngine
 			IWorkspace workspace = m_Connector.Workspace;
 
 			// The using block disposes the warden once it has been dumped.
-			using (Caldezo.Runtime.NativeWarden nw = ((object)workspace.GetSector()) as Caldezo.Runtime.NativeWarden)
+			using (Caldezo.Runtime.NativeWarden nw = workspace.GetSector() as Caldezo.Runtime.NativeWarden)
 			{
 				Caldezo.Runtime.Diagnostics.DumpObject(nw);
 			}
@@ -344,7 +344,7 @@ namespace Caldezo.DesktopEngine
 
 		private void btnShutdown_Click(object sender, System.EventArgs e)
 		{
-			((Caldezo.Integrator.Application)Caldezo.Windows.Forms.Application.Instance).Shutdown();
+			Caldezo.Windows.Forms.Application.Instance.Shutdown();
 		}
 
 		private void tabControl1_SelectedIndexChanged(object sender, System.EventArgs e)
