@@ -22,7 +22,7 @@ namespace Caldezo.DesktopEngine
 		private System.Windows.Forms.TabControl tabControl1;
 		private System.Windows.Forms.TabPage tbpTools;
 		private System.Windows.Forms.TabPage tbpTables;
-		private System.Windows.Forms.Panel panel1;
+		private System.Windows.Forms.Panel pnlButtons;
 		private System.Windows.Forms.TextBox txtReport;
 		private System.Windows.Forms.DataGrid dgTables;
 		private System.Windows.Forms.Button btnImport;
@@ -70,7 +70,7 @@ namespace Caldezo.DesktopEngine
 			this.tabControl1 = new System.Windows.Forms.TabControl();
 			this.tbpTools = new System.Windows.Forms.TabPage();
 			this.txtReport = new System.Windows.Forms.TextBox();
-			this.panel1 = new System.Windows.Forms.Panel();
+			this.pnlButtons = new System.Windows.Forms.Panel();
 			this.btnCommitTran = new System.Windows.Forms.Button();
 			this.btnBeginTran = new System.Windows.Forms.Button();
 			this.chkHasChanges = new System.Windows.Forms.CheckBox();
@@ -84,7 +84,7 @@ namespace Caldezo.DesktopEngine
 			this.dgTables = new System.Windows.Forms.DataGrid();
 			this.tabControl1.SuspendLayout();
 			this.tbpTools.SuspendLayout();
-			this.panel1.SuspendLayout();
+			this.pnlButtons.SuspendLayout();
 			this.tbpTables.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.dgTables)).BeginInit();
 			this.SuspendLayout();
@@ -104,7 +104,7 @@ namespace Caldezo.DesktopEngine
 			// tbpTools
 			// 
 			this.tbpTools.Controls.Add(this.txtReport);
-			this.tbpTools.Controls.Add(this.panel1);
+			this.tbpTools.Controls.Add(this.pnlButtons);
 			this.tbpTools.Location = new System.Drawing.Point(4, 22);
 			this.tbpTools.Name = "tbpTools";
 			this.tbpTools.Size = new System.Drawing.Size(696, 483);
@@ -122,22 +122,22 @@ namespace Caldezo.DesktopEngine
 			this.txtReport.TabIndex = 1;
 			this.txtReport.Text = "";
 			// 
-			// panel1
+			// pnlButtons
 			// 
-			this.panel1.Controls.Add(this.btnCommitTran);
-			this.panel1.Controls.Add(this.btnBeginTran);
-			this.panel1.Controls.Add(this.chkHasChanges);
-			this.panel1.Controls.Add(this.btnShutdown);
-			this.panel1.Controls.Add(this.btnImport);
-			this.panel1.Controls.Add(this.btnExport);
-			this.panel1.Controls.Add(this.btnReport);
-			this.panel1.Controls.Add(this.btnCollect);
-			this.panel1.Controls.Add(this.btnRollbackTran);
-			this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
-			this.panel1.Location = new System.Drawing.Point(0, 0);
-			this.panel1.Name = "panel1";
-			this.panel1.Size = new System.Drawing.Size(696, 56);
-			this.panel1.TabIndex = 0;
+			this.pnlButtons.Controls.Add(this.btnCommitTran);
+			this.pnlButtons.Controls.Add(this.btnBeginTran);
+			this.pnlButtons.Controls.Add(this.chkHasChanges);
+			this.pnlButtons.Controls.Add(this.btnShutdown);
+			this.pnlButtons.Controls.Add(this.btnImport);
+			this.pnlButtons.Controls.Add(this.btnExport);
+			this.pnlButtons.Controls.Add(this.btnReport);
+			this.pnlButtons.Controls.Add(this.btnCollect);
+			this.pnlButtons.Controls.Add(this.btnRollbackTran);
+			this.pnlButtons.Dock = System.Windows.Forms.DockStyle.Top;
+			this.pnlButtons.Location = new System.Drawing.Point(0, 0);
+			this.pnlButtons.Name = "pnlButtons";
+			this.pnlButtons.Size = new System.Drawing.Size(696, 56);
+			this.pnlButtons.TabIndex = 0;
 			// 
 			// btnCommitTran
 			// 
@@ -241,7 +241,7 @@ namespace Caldezo.DesktopEngine
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.EmergencyConfigurator_Closing);
 			this.tabControl1.ResumeLayout(false);
 			this.tbpTools.ResumeLayout(false);
-			this.panel1.ResumeLayout(false);
+			this.pnlButtons.ResumeLayout(false);
 			this.tbpTables.ResumeLayout(false);
 			((System.ComponentModel.ISupportInitialize)(this.dgTables)).EndInit();
 			this.ResumeLayout(false);
