@@ -58,9 +58,9 @@ namespace Caldezo.DesktopEngine
 		#region Actions
 			public override bool CommandActivated( IConnector message, object sender, object argument )
 			{
-				string s = ((MessageDescriptor)message.Component).Name;
+				string messageName = ((MessageDescriptor)message.Component).Name;
 
-				switch( s )
+				switch( messageName )
 				{
 					case "Open":
 						//Show Open File Dialog
@@ -127,16 +127,16 @@ namespace Caldezo.DesktopEngine
 						dialog.DefaultExt = "vnn";
 						if( dialog.ShowDialog( app.PrimaryWindow ) == DialogResult.OK )
 						{
-							int t = -1;
+							int fileTypeIndex = -1;
 							// The last entry, "All files", is excluded by the upper bound, so
 							// choosing it falls through to matching by extension.
 							if( dialog.FilterIndex > 0 && dialog.FilterIndex < fileTypes.Count )
 							{
-								t = dialog.FilterIndex - 1;
+								fileTypeIndex = dialog.FilterIndex - 1;
 							}
 							else
 							{
-								string e = Path.GetExtension( dialog.FileName ).ToLower();
+								string extension = Path.GetExtension( dialog.FileName ).ToLower();
 								// The extension match also skips the "*.*" entry, so that entry is
 								// never chosen as the target.
 								for( int i = 0; i < fileTypes.Count - 1; i++ )
@@ -144,22 +144,22 @@ namespace Caldezo.DesktopEngine
 									FileTypeEntry entry = (FileTypeEntry)fileTypes[i];
 									// This compares the pattern exactly; a registered entry whose
 									// Name lists several patterns is never matched this way.
-									if( "*" + e == entry.Name.ToLower() )
+									if( "*" + extension == entry.Name.ToLower() )
 									{
-										t = i;
+										fileTypeIndex = i;
 										break;
 									}
 								}
 							}
 
-							ObjectHandle h = ObjectHandle.Null;
-							if( t >= 0 )
+							ObjectHandle fileTypeHandle = ObjectHandle.Null;
+							if( fileTypeIndex >= 0 )
 							{
-								h = ((FileTypeEntry)fileTypes[t]).Id;
+								fileTypeHandle = ((FileTypeEntry)fileTypes[fileTypeIndex]).Id;
 							}
 							// A Null handle covers the vnn and bin entries and any file with no
 							// match; such a file is opened as a native database.
-							if( ObjectHandle.Null.Equals( h ) )
+							if( ObjectHandle.Null.Equals( fileTypeHandle ) )
 							{
 								// An empty template name means LoadContext runs with no import.
 								IContextFactory factory = new SmartContextFactory( app, dialog.FileName, 
@@ -232,7 +232,7 @@ namespace Caldezo.DesktopEngine
 								// A registered file type hands only the file name to its own UI
 								// service; no database is opened here.
 								ObjectHandle uiServiceHandle = ObjectHandle.Null;
-								IComposite ct = DomainContext.AttachConnector( h );
+								IComposite ct = DomainContext.AttachConnector( fileTypeHandle );
 								try
 								{
 									UiFileTypeDescriptor fileType = ((IConnector)ct).Component as UiFileTypeDescriptor;
