@@ -147,21 +147,21 @@ namespace Caldezo.DesktopEngine
 				ObjectHandle dh = Utilites.ResolveHandle( DomainContext, "DomainContexts", "Name", domainName );
 				if( !ObjectHandle.Null.Equals( dh ) )
 				{
-					IComposite i = DomainContext.AttachConnector( dh );
+					IComposite composite = DomainContext.AttachConnector( dh );
 					try
 					{
-						if( i != null )
+						if( composite != null )
 						{
-							IConnector ci = i as IConnector;
+							IConnector ci = composite as IConnector;
 							DomainContextDescriptor d = ci.Component as DomainContextDescriptor;
 							t = d.DomainType;
 						}
 					}
 					finally
 					{
-						if( i != null )
+						if( composite != null )
 						{
-							((IDisposable)i).Dispose();
+							((IDisposable)composite).Dispose();
 						}
 					}
 				}
