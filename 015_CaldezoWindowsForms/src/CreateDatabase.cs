@@ -61,11 +61,11 @@ namespace Caldezo.Windows.Forms
 
 		private void AddRow(string label, Control control, int row)
 		{
-			Label l = new Label();
-			l.Text = label;
-			l.Bounds = new Rectangle(8, 10 + row * 30, 100, 20);
+			Label rowLabel = new Label();
+			rowLabel.Text = label;
+			rowLabel.Bounds = new Rectangle(8, 10 + row * 30, 100, 20);
 			control.Location = new Point(112, 8 + row * 30);
-			this.Controls.Add(l);
+			this.Controls.Add(rowLabel);
 			this.Controls.Add(control);
 		}
 
