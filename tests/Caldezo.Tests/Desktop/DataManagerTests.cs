@@ -11,7 +11,7 @@ namespace Caldezo.Tests.Desktop
 	public class DataManagerTests
 	{
 		/// <summary>
-		/// D12: the data manager's command opens the domain list of the master database; a row is
+		/// The data manager's command opens the domain list of the master database; a row is
 		/// edited through the text-box column and the look-up (combo box) column; with another
 		/// window open, the list closes.
 		/// </summary>

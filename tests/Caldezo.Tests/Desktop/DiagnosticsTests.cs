@@ -18,7 +18,7 @@ namespace Caldezo.Tests.Desktop
 		}
 
 		/// <summary>
-		/// D13: the trace window, a child of the primary window, shows what is traced while it is open.
+		/// The trace window, a child of the primary window, shows what is traced while it is open.
 		/// </summary>
 		[Fact]
 		public void TraceWindowShowsTraceLines()
@@ -54,7 +54,7 @@ namespace Caldezo.Tests.Desktop
 		}
 
 		/// <summary>
-		/// D14: the emergency configurator over the master database: collect, report, export to
+		/// The emergency configurator over the master database: collect, report, export to
 		/// XML and import it back, a transaction rolled back, the Tables tab.
 		/// </summary>
 		[Fact]

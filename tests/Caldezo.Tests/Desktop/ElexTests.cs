@@ -30,7 +30,7 @@ namespace Caldezo.Tests.Desktop
 		}
 
 		/// <summary>
-		/// D3 and D4: a new source, typed rules, Compile into a new knowledge base that lists the
+		/// A new source, typed rules, Compile into a new knowledge base that lists the
 		/// questions and results; answers (one left empty), Calculate, results as the rules say;
 		/// the saved knowledge base opens again with its questions.
 		/// </summary>

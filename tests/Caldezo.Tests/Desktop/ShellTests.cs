@@ -12,7 +12,7 @@ namespace Caldezo.Tests.Desktop
 	public class ShellTests
 	{
 		/// <summary>
-		/// D1: a first start makes the master database from Import/*.xvnn and shows its commands;
+		/// A first start makes the master database from Import/*.xvnn and shows its commands;
 		/// closing asks to save and exports; a second start opens the saved database.
 		/// </summary>
 		[Fact]
@@ -60,7 +60,7 @@ namespace Caldezo.Tests.Desktop
 		}
 	
 		/// <summary>
-		/// D2: Open hands a file of a registered type (a rule source) to its service, and a
+		/// Open hands a file of a registered type (a rule source) to its service, and a
 		/// database to the service of its domain (a knowledge base to Elex).
 		/// </summary>
 		[Fact]
@@ -92,7 +92,7 @@ namespace Caldezo.Tests.Desktop
 		}
 	
 		/// <summary>
-		/// D1 in tray mode: the icon's menu hides and shows the window, and Exit asks to save the
+		/// Tray mode: the icon's menu hides and shows the window, and Exit asks to save the
 		/// master database, exports it and takes the icon away.
 		/// </summary>
 		[Fact]

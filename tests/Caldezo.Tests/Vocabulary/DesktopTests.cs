@@ -14,8 +14,8 @@ using Xunit;
 namespace Caldezo.Tests.Vocabulary
 {
 	/// <summary>
-	/// The vocabulary in the desktop: a new dictionary (D10) from the Vocabulary menu, the import of
-	/// its four files (D6), and the jobs on it.
+	/// The vocabulary in the desktop: a new dictionary from the Vocabulary menu, the import of
+	/// its four files, and the jobs on it.
 	/// </summary>
 	[Collection("Desktop")]
 	public class DesktopTests : System.IDisposable
@@ -106,7 +106,7 @@ namespace Caldezo.Tests.Vocabulary
 			VocabularyDatabaseForm vdf = NewDictionary(messages);
 			Assert.Contains("Failure in row 4: 'X;3;x;NSg;'", messages[0]);
 
-			// D5: the tables of the dictionary in its grid
+			// the tables of the dictionary in its grid
 			ListBox tables = Find<ListBox>(vdf, "m_lstTables");
 			tables.SelectedItem = "ZlStatements";
 			TableView statements = (TableView)vdf.m_DataGrid1.DataSource;
