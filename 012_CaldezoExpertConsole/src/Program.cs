@@ -49,8 +49,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
         return;
       }
 
-      string source_file = string.Empty;
-      string target_file = string.Empty;
+      string kb_file = string.Empty;
+      string data_file = string.Empty;
       string mode = "error";
 
       switch (args[0].ToLower())
@@ -61,8 +61,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
           if (args.Length != 3)
             break;
 
-          source_file = args[1];
-          target_file = args[2];
+          kb_file = args[1];
+          data_file = args[2];
           mode = "load_values";
 
           break;
@@ -73,8 +73,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
           if (args.Length != 3)
             break;
 
-          source_file = args[1];
-          target_file = args[2];
+          kb_file = args[1];
+          data_file = args[2];
           mode = "compile";
 
           break;
@@ -85,8 +85,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
           if (args.Length != 2)
             break;
 
-          source_file = args[1];
-          target_file = string.Empty;
+          kb_file = args[1];
+          data_file = string.Empty;
           mode = "run";
 
           break;
@@ -97,8 +97,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
           if (args.Length != 3)
             break;
 
-          source_file = args[1];
-          target_file = args[2];
+          kb_file = args[1];
+          data_file = args[2];
           mode = "save_inputs";
 
           break;
@@ -109,8 +109,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
           if (args.Length != 3)
             break;
 
-          source_file = args[1];
-          target_file = args[2];
+          kb_file = args[1];
+          data_file = args[2];
           mode = "save_hiddens";
 
           break;
@@ -120,8 +120,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
         {
           if (args.Length == 3)
           {
-            source_file = args[1];
-            target_file = args[2];
+            kb_file = args[1];
+            data_file = args[2];
             mode = "save_outputs";
           }
 
@@ -135,8 +135,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
       {
         case "compile":
         {
-          if (File.Exists(source_file))
-            File.Delete(source_file);
+          if (File.Exists(kb_file))
+            File.Delete(kb_file);
 
           break;
         }
@@ -146,8 +146,8 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
         case "save_hiddens":
         case "save_outputs":
         {
-          if (!File.Exists(source_file))
-            throw new FileNotFoundException("Elex Knowledge Base not found", source_file);
+          if (!File.Exists(kb_file))
+            throw new FileNotFoundException("Elex Knowledge Base not found", kb_file);
 
           break;
         }
@@ -162,7 +162,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
 
       Application context = new Application();
       context.MasterContextDomainName = Caldezo.Elex.Specialized.Concepts.CaldezoExpertElexDomainName;
-      context.DatabaseFileName = source_file;
+      context.DatabaseFileName = kb_file;
       // Instance is set before Initialize so code reached during initialization can find the
       // application.
       Application.Instance = context;
@@ -185,7 +185,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
           {
             case "load_values":
             {
-              using (StreamReader reader = new StreamReader(target_file, Encoding.Default))
+              using (StreamReader reader = new StreamReader(data_file, Encoding.Default))
               {
                 string csv_text = reader.ReadToEnd();
                 LoadInputs(kb, csv_text);
@@ -195,7 +195,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
             }
             case "compile":
             {
-              using (StreamReader reader = new StreamReader(target_file, Encoding.Default))
+              using (StreamReader reader = new StreamReader(data_file, Encoding.Default))
               {
                 string text = reader.ReadToEnd();
                 kb.Compile(text);
@@ -230,7 +230,7 @@ Copyright (C) TorbeNia 2000-2009. All rights reserved.";
               }
 
               // FileMode.Create truncates an existing export file.
-              using (FileStream stream = new FileStream(target_file, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+              using (FileStream stream = new FileStream(data_file, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
               using (StreamWriter writer = new StreamWriter(stream, Encoding.Default))
               {
                 writer.Write(sb.ToString());
